@@ -1,0 +1,249 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Input;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Drawing.Drawing2D;
+using System.Windows.Controls.Primitives;
+using NBug.Core.UI;
+using Microsoft.Win32;
+
+namespace FENTADOR
+{
+    /// <summary>
+    /// MainWindow.xaml에 대한 상호 작용 논리
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        private void pwbox_advanced_pw_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Return && e.Key == Key.Return)
+            {
+                this.btn_advanced_pw_ok_Click(sender, e);
+            }
+        }
+
+        private void combobox_maintenance_unit_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ComboBox obj = sender as ComboBox;
+            Console.WriteLine("comboBox.SelectedIndex = " + obj.SelectedIndex.ToString());
+            if (obj.SelectedIndex == 0)
+            {
+                m_setting.Measure = 0;
+            }
+            else if (obj.SelectedIndex == 1)
+            {
+                m_setting.Measure = 1;
+            }
+
+            setMeasureUI(m_nCurrentMeasureIndex);
+        }
+
+        private void arrows_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            Console.WriteLine("arrows_MouseLeftButtonDown()");
+            // Only a double-click recentres; single clicks pass through.
+            if (e.ClickCount == 2)
+            {
+                // The image is centred by integer division, which truncates. For a 300 table and a
+                // 101 image, the margin is 99 / 2 = 49. The margin goes negative if the image is
+                // larger than the table.
+                int width = m_nTableWidth - m_nImageWidth;
+                int height = m_nTableHeight - m_nImageHeight;
+
+                m_nMarginLeft = width / 2;
+                m_nMarginTop = height / 2;
+
+                // This scales the table-unit margin to on-screen units. For example, a margin of
+                // 100 on a 400 table is a quarter of the UI width.
+                double posX = m_nMarginLeft * MainWindow.TABLE_UI_WIDTH / m_nTableWidth;
+                double posY = m_nMarginTop * MainWindow.TABLE_UI_HEIGHT / m_nTableHeight;
+                setImagePosition(posX, posY);
+                setMarginUI(posX, posY);
+                setMeasureUI(m_nCurrentMeasureIndex);
+            }
+        }
+
+        private void setMeasureUI(int nMeasure)
+        {
+            if (nMeasure == 0)
+            {// mm
+                labelLeftMarginMeasure.Content = "mm";
+                labelTopMarginMeasure.Content = "mm";
+                labelLeftMargin.Content = m_nMarginLeft;
+                labelTopMargin.Content = m_nMarginTop;
+
+            }
+            else if (nMeasure == 1)
+            {// 인치
+                labelLeftMarginMeasure.Content = "Inch";
+                labelTopMarginMeasure.Content = "Inch";
+                // There are 25.4 mm per inch. For example, 50 mm shows as "1.97".
+                string inchMarginLeft = string.Format("{0:f2}", (float)m_nMarginLeft / 25.4);
+                string inchMarginTop = string.Format("{0:f2}", (float)m_nMarginTop / 25.4);
+                labelLeftMargin.Content = inchMarginLeft;
+                labelTopMargin.Content = inchMarginTop;
+            }
+
+            setTableGrid();
+        }
+
+        /// <summary>
+        /// The radio buttons change only for 0 and 1, but any index is still stored in the
+        /// settings.
+        /// </summary>
+        private void getMeasure(int nIndex)
+        {
+            switch (nIndex)
+            {
+                case 0:
+                    radio_measure_mm.IsChecked = true;
+                    radio_measure_inch.IsChecked = false;
+                    break;
+
+                case 1:
+                    radio_measure_mm.IsChecked = false;
+                    radio_measure_inch.IsChecked = true;
+                    break;
+            }
+            m_setting.Measure = nIndex;
+        }
+
+        private void setMeasure(int nIndex)
+        {
+            m_setting.Measure = nIndex;
+        }
+
+        private void btn_open_Click(object sender, RoutedEventArgs e)
+        {
+            System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog();
+            dialog.ShowNewFolderButton = false;
+            dialog.SelectedPath = m_strCurrentImageDir;
+
+            System.Windows.Forms.DialogResult result = dialog.ShowDialog();
+            if (result == System.Windows.Forms.DialogResult.OK)
+            {
+                m_strCurrentImageDir = dialog.SelectedPath;
+                // The folder is saved to settings before the list reloads, so it survives a
+                // restart.
+                m_setting.LastOpenFolder = m_strCurrentImageDir;
+                m_setting.saveSetting();
+                setFolderList(0);
+            }
+        }
+
+        private void btn_refresh_Click(object sender, RoutedEventArgs e)
+        {
+            setFolderList(0);
+        }
+
+        private void btn_clear_Click(object sender, RoutedEventArgs e)
+        {
+            deleteDataFiles();
+        }
+
+        private void btn_chart_Click(object sender, RoutedEventArgs e)
+        {
+            m_strCurrentImageDir = m_strDefaultChartFolder;
+            setFolderList(0);
+        }
+
+        private void btn_last_folder_Click(object sender, RoutedEventArgs e)
+        {
+            // An empty stored path is skipped. The Exists check keeps a removed folder from being
+            // listed.
+            if(m_setting.LastOpenFolder.Length > 0)
+            {
+                DirectoryInfo di = new DirectoryInfo(m_setting.LastOpenFolder);
+                if(di.Exists == true)
+                {
+                    m_strCurrentImageDir = m_setting.LastOpenFolder;
+                    setFolderList(0);
+                }
+            }
+        }
+
+        private void btn_add_joblist_Click(object sender, RoutedEventArgs e)
+        {
+            // Jobs are added only when the processor is idle or has finished loading the image.
+            // Any other status ignores the click without a message.
+            if ((int)m_printJobProcessor.getStatus() == (int)PrintJobProcessor.PRINT_STATUS.PRINT_STATUS_NONE ||
+                m_printJobProcessor.getStatus() == PrintJobProcessor.PRINT_STATUS.PRINT_STATUS_LOAD_IMAGE_COMPLETE)
+            {
+                // A negative index means no folder is selected, and nothing is done.
+                if (m_nCurrentFolderListIndex >= 0)
+                {
+                    var folderList = listview_folder.ItemsSource as List<ImageData>;
+                    Console.WriteLine("btn_add_joblist_Click - " + folderList[m_nCurrentFolderListIndex].Name);
+
+                    foreach (var channel in folderList[m_nCurrentFolderListIndex].ImageInformation.ChannelColors)
+                    {
+                        string strImagePath = folderList[m_nCurrentFolderListIndex].Image;
+                        // The path must hold a dot, at least 8 characters before its extension and
+                        // a backslash, or Substring/Remove throw. Example:
+                        // "C:\abc\Data\img-Preview.png" gives "C:\abc\Data\img-Preview" here.
+                        string strImagePathWithoutExtension = strImagePath.Substring(0, strImagePath.LastIndexOf("."));
+                        int nLength = strImagePathWithoutExtension.Length;
+                        // This assumes the file name ends in the 8-character "-Preview". The
+                        // example becomes "C:\abc\Data\img".
+                        strImagePathWithoutExtension = strImagePathWithoutExtension.Remove(nLength - 8, 8); // "-Preview" 제거
+
+                        string strLast; // "-Preview" 제거 후 마지막 패스 ex) imageName
+                        // The cut starts at the backslash, so strLast keeps it, e.g. "\img".
+                        strLast = strImagePathWithoutExtension.Substring(strImagePathWithoutExtension.LastIndexOf("\\"));
+
+                        string strProcessedImagePath = strImagePathWithoutExtension + strLast; // "-Preview" 제거 후 경로 ex) abc/Data/imageName
+                        // Example: "C:\abc\Data\img\img" plus channel "C" gives
+                        // "C:\abc\Data\img\img_C.bmp".
+                        string strChannelImagePath = strProcessedImagePath + "_" + channel + ".bmp";
+                        FileInfo channelImageFile = new FileInfo(strChannelImagePath);
+                        // The first missing channel file stops the whole add, so no job is queued
+                        // for a partial set.
+                        if (channelImageFile.Exists == false)
+                        {
+                            messagePopup("Alert", "There is an error with the image file. Please check the file.");
+                            return;
+                        }
+                    }
+
+                    // This works on a clone, so the per-job margins and settings do not alter the
+                    // entry in the folder list.
+                    ImageData data = folderList[m_nCurrentFolderListIndex].Clone();
+                    data.LeftMargin = m_nMarginLeft;
+                    data.TopMargin = m_nMarginTop;
+                    data.PrintDirection = combobox_direction.Text;
+                    data.PrintMode = "All";
+                    // int.Parse throws if the copy label does not hold a plain integer.
+                    data.Copy = int.Parse(label_copy.Content.ToString());
+                    data.LayerWhite = 0;
+                    data.LayerColor = 0;
+                    // These strings come from the labels, so they are in the displayed unit: whole
+                    // mm or inches with two decimals.
+                    data.LeftMarginString = labelLeftMargin.Content.ToString();
+                    data.TopMarginString = labelTopMargin.Content.ToString();
+                    data.IsDirectPrint = false;
+                    
+                    Console.WriteLine("data.SizeByte = " + data.SizeByte.ToString());
+                    if (data.ImageInformation.ChannelNum < 10 &&
+                        (data.PrintMode.Contains("Layer") == true))
+                    {
+                        messagePopup("Alert", "You cannot select the layer mode for white media images.");
+                    }
+                    else
+                    {
+                        addJobList(data);                       
+                    }
+                }
+                else
+                {
+                    // 선택된 폴더가 없습니다.
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,206 @@
+using System;
+using System.Net.Sockets;
+using System.Text;
+
+namespace FENTADOR
+{
+    public class SocketClient
+    {
+        public class AsyncObject
+        {
+            public byte[] Buffer;
+            public Socket WorkingSocket;
+            public AsyncObject(int bufferSize)
+            {
+                Buffer = new byte[bufferSize];
+            }
+        }
+
+        private Socket m_ClientSocket = null;
+        private int m_nStatus = 0;
+        private static SocketClient instance;
+        public SocketClient()
+        {
+            m_fnReceiveHandler = new AsyncCallback(handleDataReceive);
+            m_fnSendHandler = new AsyncCallback(handleDataSend);
+            m_fnConnectCallback = new AsyncCallback(handleConnect);
+            m_fnDisconnectCallback = new AsyncCallback(handleDisconnect);
+        }
+
+        public static SocketClient getInstance
+        {
+            get
+            {
+                if (instance == null)
+                    instance = new SocketClient();
+
+                return instance;
+            }
+        }
+
+        private bool g_Connected;
+        public bool Connected
+        {
+            get
+            {
+                return g_Connected;
+            }
+        }
+
+        public void ConnectToServer(string hostName, UInt16 hostPort)
+        {
+            m_ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.IP);
+            bool result = false;
+            try {
+                m_ClientSocket.BeginConnect(hostName, hostPort, m_fnConnectCallback, m_ClientSocket);
+                result = true;
+            } catch(Exception e)
+            {
+                result = false;
+                string strMessage = string.Format("Connect Error : {0}", e.Message);
+                m_callback(strMessage);
+            }
+            g_Connected = result;
+        }
+
+        public void StopClient()
+        {
+            m_ClientSocket.Close();
+        }
+
+        public int GetStatus()
+        {
+            return m_nStatus;
+        }
+
+        public delegate void onMassage(string strMessage);
+        private onMassage m_callback;
+        private AsyncCallback m_fnReceiveHandler;
+        private AsyncCallback m_fnSendHandler;
+        private AsyncCallback m_fnConnectCallback;
+        private AsyncCallback m_fnDisconnectCallback;
+
+        public void setCallback(onMassage _callMessageMethod)
+        {
+            m_callback = _callMessageMethod;
+        }
+
+        public void SendMessage(string message)
+        {
+            AsyncObject obj = new AsyncObject(1);
+            obj.Buffer = Encoding.UTF8.GetBytes(message);
+            obj.WorkingSocket = m_ClientSocket;
+
+            try {
+                m_ClientSocket.BeginSend(obj.Buffer, 0, obj.Buffer.Length, SocketFlags.None, m_fnSendHandler, obj);
+            }
+            catch (Exception e)
+            {
+                string strMessage = string.Format("Send Error : {0}", e.Message);
+                m_callback(strMessage);
+            }
+        }
+
+        public void SendData(byte[] data)
+        {
+            AsyncObject obj = new AsyncObject(1);
+            obj.Buffer = data;
+            obj.WorkingSocket = m_ClientSocket;
+
+            try
+            {
+                m_ClientSocket.BeginSend(obj.Buffer, 0, obj.Buffer.Length, SocketFlags.None, m_fnSendHandler, obj);
+            }
+            catch (Exception e)
+            {
+                string strMessage = string.Format("Send Error : {0}", e.Message);
+                m_callback(strMessage);
+            }
+        }
+        
+
+        private void handleDataReceive(IAsyncResult ar)
+        {
+            AsyncObject obj = (AsyncObject)ar.AsyncState;
+            int received;
+            try
+            {
+                received = obj.WorkingSocket.EndReceive(ar);
+            }
+            catch
+            {
+                return;
+            }
+            if (received > 0)
+            {
+                byte[] packet = new byte[received];
+                Array.Copy(obj.Buffer, packet, received);
+                string message = Encoding.UTF8.GetString(packet);
+                m_callback(message);
+            }
+            try
+            {
+                obj.WorkingSocket.BeginReceive(obj.Buffer, 0, obj.Buffer.Length, SocketFlags.None, m_fnReceiveHandler, obj);
+            }
+            catch (Exception e)
+            {
+                string strMessage = string.Format("Receive Error : {0}", e.Message);
+                m_callback(strMessage);
+            }
+        }
+
+        private void handleDataSend(IAsyncResult ar)
+        {
+            AsyncObject obj = (AsyncObject)ar.AsyncState;
+            int sent;
+            try
+            {
+                sent = obj.WorkingSocket.EndSend(ar);
+            }
+            catch (Exception e)
+            {
+                string strMessage = string.Format("Send Error : {0}", e.Message);
+                m_callback(strMessage);
+                return;
+            }
+            if (sent > 0)
+            {
+                byte[] packet = new byte[sent];
+                Array.Copy(obj.Buffer, packet, sent);
+
+                string message = Encoding.UTF8.GetString(obj.Buffer);
+                string strMessage = string.Format("Send message : {0}", message);
+                m_callback(strMessage);
+            }
+        }
+
+        private void handleConnect(IAsyncResult ar)
+        {
+            Console.WriteLine("handleConnect");
+            if (g_Connected)
+            {
+                m_nStatus = 1;
+                
+                AsyncObject obj = new AsyncObject(4096);
+                obj.WorkingSocket = m_ClientSocket;
+                try
+                {
+                    m_ClientSocket.BeginReceive(obj.Buffer, 0, obj.Buffer.Length, SocketFlags.None, m_fnReceiveHandler, obj);
+                }
+                catch(Exception e)
+                {
+                    string strMessage = string.Format("BeginReceive Error : {0}", e.Message);
+                    m_callback(strMessage);
+                }
+            }
+        }
+
+        private void handleDisconnect(IAsyncResult ar)
+        {
+            Console.WriteLine("handleDisconnect");
+            m_nStatus = 0;
+            m_ClientSocket.EndDisconnect(ar);
+            m_ClientSocket.Close();
+        }
+    }
+}
