@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Threading;
-using FTD3XX_NET;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -83,7 +82,7 @@ namespace FENTADOR
                 m_printJobProcessor.getStatus() == PrintJobProcessor.PRINT_STATUS.PRINT_STATUS_LOAD_IMAGE_COMPLETE)
             {
 
-                if (m_mainWindow.getWaitingStatus() == (int)MainWindow.WAITING_STATUS.PRINT_NONE)
+                if (m_mainWindow.getWaitingStatus() == (int)MainWindow.WaitingStatus.None)
                 {
                     if (m_mainWindow.isPrintReady())
                     {

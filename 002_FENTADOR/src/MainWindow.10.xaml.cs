@@ -1,11 +1,6 @@
 #define USE_PUMP
 
-using DataStructor;
-using FTD3XX_NET;
 using Microsoft.Win32;
-using NBug;
-using ScottPlot;
-using ScottPlot.Plottables;
 using System;
 using System.Diagnostics;
 using System.Drawing;
@@ -33,7 +28,7 @@ namespace FENTADOR
     public delegate void EventHandler_USB_Log(string format, params object[] values);
 
     public delegate void OnDataSet(int nChannel, int nPass, byte[] row1, string strFileName);
-    public partial class MainWindow : Window, IComponentConnector, IStyleConnector
+    public partial class MainWindow : Window, IStyleConnector
     {
         [DebuggerNonUserCode]
         [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
@@ -48,7 +43,7 @@ namespace FENTADOR
             }
         }
 
-        private enum WaitingStatus
+        internal enum WaitingStatus
         {
             None = 0,
             SetX = 1,

@@ -73,6 +73,9 @@ namespace FENTADOR
         private double m_dY2Pos = 0.0;
 
         private int m_nCleaning = 0;
+        private const int CLEANING_PROC_MOVE_WIPER_CAP_DOWN = 1;
+        private const int CLEANING_PROC_MOVE_WIPER_END = 2;
+        private const int CLEANING_PROC_WIPERING = 3;
 
         private int m_nWaveformProgress = 0;
         private int m_nWaveformRow = 4;

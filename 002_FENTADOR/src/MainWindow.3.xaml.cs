@@ -702,12 +702,12 @@ namespace FENTADOR
         }
 
         /// <summary>
-        /// Printing can start only from the WAIT or LOAD_IMAGE_COMPLETE states. A second press
+        /// Printing can start only from the STOP (idle) or LOAD_IMAGE_COMPLETE states. A second press
         /// while printing or paused does nothing here.
         /// </summary>
         private void startPrint()
         {
-            if (m_printJobProcessor.getStatus() != PrintJobProcessor.PRINT_STATUS.PRINT_STATUS_WAIT
+            if (m_printJobProcessor.getStatus() != PrintJobProcessor.PRINT_STATUS.PRINT_STATUS_STOP
                 && m_printJobProcessor.getStatus() != PrintJobProcessor.PRINT_STATUS.PRINT_STATUS_LOAD_IMAGE_COMPLETE)
                 return;
 

@@ -10,7 +10,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Drawing.Drawing2D;
 using System.Windows.Controls.Primitives;
-using NBug.Core.UI;
 using Microsoft.Win32;
 
 namespace FENTADOR
@@ -172,7 +171,7 @@ namespace FENTADOR
         {
             // Jobs are added only when the processor is idle or has finished loading the image.
             // Any other status ignores the click without a message.
-            if ((int)m_printJobProcessor.getStatus() == (int)PrintJobProcessor.PRINT_STATUS.PRINT_STATUS_NONE ||
+            if ((int)m_printJobProcessor.getStatus() == (int)PrintJobProcessor.PRINT_STATUS.PRINT_STATUS_STOP ||
                 m_printJobProcessor.getStatus() == PrintJobProcessor.PRINT_STATUS.PRINT_STATUS_LOAD_IMAGE_COMPLETE)
             {
                 // A negative index means no folder is selected, and nothing is done.

@@ -14,11 +14,9 @@ using System.Windows.Media.Animation;
 
 using System.Windows.Forms;
 
-using WJPUILIB;
 
 using MessageBox = System.Windows.MessageBox;
 
-using NBug;
 
 namespace FENTADOR
 {
@@ -114,12 +112,12 @@ namespace FENTADOR
                     
                     // Messages are routed by sender name first and then by command. A sender that
                     // matches none of the three names is ignored.
-                    if (strSenderName.CompareTo(ParsingData.kDevice_Waveform) == 0)
+                    if (strSenderName.CompareTo(ParsingData.NAME_WAVEFORM) == 0)
                     {
                         // Waveformeditor.exe Parsing값입니다.
                         switch (strDeviceCmd)
                         {
-                            case ParsingData.kCMD_WAVEFORM_APPLY:
+                            case ParsingData.CMD_WAVEFORM_APPLY:
                                 // Invoke blocks this receive thread until the UI thread has run
                                 // the delegate. A long-running delegate therefore holds up the
                                 // next incoming message.
@@ -134,7 +132,7 @@ namespace FENTADOR
                                         String strParam = parsingData.strtok(param, '=');
                                         String strValue = parsingData.strtok(null, '=');
 
-                                        if (strParam.CompareTo(ParsingData.kD_FILE) == 0)
+                                        if (strParam.CompareTo(ParsingData.PARAMETER_FILE) == 0)
                                         {
                                             // The file is set before the popup is shown, which
                                             // lets the popup read m_strWaveformFile. If the
@@ -151,12 +149,12 @@ namespace FENTADOR
                                 break;
                         }
                     }
-                    else if (strSenderName.CompareTo(ParsingData.kDevice_WASABI) == 0)
+                    else if (strSenderName.CompareTo(ParsingData.BOARD_NAME_WASABI) == 0)
                     {
                         switch (strDeviceCmd)
                         {
                             // Host는 Error, Debug, get을 Wasabi로 보내는 Device는 동일합니다.
-                            case ParsingData.kCMD_ERROR:
+                            case ParsingData.CMD_ERROR:
                                 // Error reports from WASABI go into the system log as
                                 // "[Error][task][code] msg". Any field that is missing stays empty
                                 // in that line.
@@ -170,15 +168,15 @@ namespace FENTADOR
                                         String strParam = parsingData.strtok(param, '=');
                                         String strValue = parsingData.strtok(null, '=');
 
-                                        if (strParam.CompareTo(ParsingData.kD_TASK) == 0)
+                                        if (strParam.CompareTo(ParsingData.PARAMETER_TASK) == 0)
                                         {
                                             strTask = strValue;
                                         }
-                                        else if (strParam.CompareTo(ParsingData.kD_CODE) == 0)
+                                        else if (strParam.CompareTo(ParsingData.PARAMETER_CODE) == 0)
                                         {
                                             strCode = strValue;
                                         }
-                                        else if (strParam.CompareTo(ParsingData.kD_MSG) == 0)
+                                        else if (strParam.CompareTo(ParsingData.PARAMETER_MESSAGE) == 0)
                                         {
                                             strMsg = strValue;
                                         }
@@ -191,7 +189,7 @@ namespace FENTADOR
 
                             // Debug lines are logged, and lines from the Print task also drive the
                             // print-run stopwatch and the elapsed-time timer.
-                            case ParsingData.kCMD_DEBUG:
+                            case ParsingData.CMD_DEBUG:
                                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                 {
                                     String strTask = "";
@@ -201,11 +199,11 @@ namespace FENTADOR
                                         String strParam = parsingData.strtok(param, '=');
                                         String strValue = parsingData.strtok(null, '=');
 
-                                        if (strParam.CompareTo(ParsingData.kD_TASK) == 0)
+                                        if (strParam.CompareTo(ParsingData.PARAMETER_TASK) == 0)
                                         {
                                             strTask = strValue;
                                         }
-                                        else if (strParam.CompareTo(ParsingData.kD_MSG) == 0)
+                                        else if (strParam.CompareTo(ParsingData.PARAMETER_MESSAGE) == 0)
                                         {
                                             strMsg = strValue;
                                         }
@@ -260,11 +258,11 @@ namespace FENTADOR
                                 }));
                                 break;
 
-                            case ParsingData.kCMD_GET:
+                            case ParsingData.CMD_GET:
                                 // Which "get" reply this is depends only on the name of the first
                                 // field. The servo, home-check, sensor IO and info replies are
                                 // each told apart that way.
-                                if (strFirstParam.CompareTo(ParsingData.kD_ALL_SERVO) == 0)
+                                if (strFirstParam.CompareTo(ParsingData.PARAMETER_ALL_SERVO) == 0)
                                 {
                                     this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                     {
@@ -272,13 +270,13 @@ namespace FENTADOR
                                         {
                                             String strParam = parsingData.strtok(param, '=');
                                             String strValue = parsingData.strtok(null, '=');
-                                            if (strParam.CompareTo(ParsingData.kD_X_SERVO) == 0)
+                                            if (strParam.CompareTo(ParsingData.PARAMETER_X_SERVO) == 0)
                                             {
                                                 BitmapImage image = null;
                                                 // Any value other than on or off leaves image null,
                                                 // which clears the icon, and it leaves both the flag
                                                 // and the home button as they were.
-                                                if (strValue.CompareTo(ParsingData.kD_ON) == 0)
+                                                if (strValue.CompareTo(ParsingData.VALUE_ON) == 0)
                                                 {
                                                     m_isXservoOn = true;
 
@@ -288,7 +286,7 @@ namespace FENTADOR
                                                     // reports on.
                                                     btn_motion_asisx_home.IsEnabled = true;
                                                 }
-                                                else if (strValue.CompareTo(ParsingData.kD_OFF) == 0)
+                                                else if (strValue.CompareTo(ParsingData.VALUE_OFF) == 0)
                                                 {
                                                     m_isXservoOn = false;
 
@@ -299,10 +297,10 @@ namespace FENTADOR
 
                                                 image_x_servo_connect.Source = image;
                                             }
-                                            else if (strParam.CompareTo(ParsingData.kD_Y_SERVO) == 0)
+                                            else if (strParam.CompareTo(ParsingData.PARAMETER_Y_SERVO) == 0)
                                             {
                                                 BitmapImage image = null;
-                                                if (strValue.CompareTo(ParsingData.kD_ON) == 0)
+                                                if (strValue.CompareTo(ParsingData.VALUE_ON) == 0)
                                                 {
                                                     m_isYservoOn = true;
 
@@ -310,7 +308,7 @@ namespace FENTADOR
                                                     image = new BitmapImage(uri);
                                                     btn_motion_asisy_home.IsEnabled = true;
                                                 }
-                                                else if (strValue.CompareTo(ParsingData.kD_OFF) == 0)
+                                                else if (strValue.CompareTo(ParsingData.VALUE_OFF) == 0)
                                                 {
                                                     m_isYservoOn = false;
 
@@ -350,7 +348,7 @@ namespace FENTADOR
                                     // Invoke.
                                     getAllHomeChecked();
                                 }
-                                else if (strFirstParam.CompareTo(ParsingData.kD_ALL_HOMECHECKED) == 0)
+                                else if (strFirstParam.CompareTo(ParsingData.PARAMETER_ALL_HOMECHECKED) == 0)
                                 {
                                     this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                     {
@@ -358,27 +356,27 @@ namespace FENTADOR
                                         {
                                             String strParam = parsingData.strtok(param, '=');
                                             String strValue = parsingData.strtok(null, '=');
-                                            if (strParam.CompareTo(ParsingData.kD_X_HOMECHECKED) == 0)
+                                            if (strParam.CompareTo(ParsingData.PARAMETER_X_HOMECHECKED) == 0)
                                             {
-                                                if (strValue.CompareTo(ParsingData.kD_ON) == 0)
+                                                if (strValue.CompareTo(ParsingData.VALUE_ON) == 0)
                                                 {
                                                     m_isXhomeChecked = true;
                                                     enableXMotionButtons(true);
                                                 }
-                                                else if (strValue.CompareTo(ParsingData.kD_OFF) == 0)
+                                                else if (strValue.CompareTo(ParsingData.VALUE_OFF) == 0)
                                                 {
                                                     m_isXhomeChecked = false;
                                                     enableXMotionButtons(false);
                                                 }
                                             }
-                                            else if (strParam.CompareTo(ParsingData.kD_Y_HOMECHECKED) == 0)
+                                            else if (strParam.CompareTo(ParsingData.PARAMETER_Y_HOMECHECKED) == 0)
                                             {
-                                                if (strValue.CompareTo(ParsingData.kD_ON) == 0)
+                                                if (strValue.CompareTo(ParsingData.VALUE_ON) == 0)
                                                 {
                                                     m_isYhomeChecked = true;
                                                     enableYMotionButtons(true);
                                                 }
-                                                else if (strValue.CompareTo(ParsingData.kD_OFF) == 0)
+                                                else if (strValue.CompareTo(ParsingData.VALUE_OFF) == 0)
                                                 {
                                                     m_isYhomeChecked = false;
                                                     enableYMotionButtons(false);
@@ -402,7 +400,7 @@ namespace FENTADOR
                                         }
                                     }));
                                 }
-                                else if (strFirstParam.CompareTo(ParsingData.kD_MCB_DC_IO) == 0)
+                                else if (strFirstParam.CompareTo(ParsingData.PARAMETER_MCB_DC_IO) == 0)
                                 {
                                     this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                     {
@@ -414,7 +412,7 @@ namespace FENTADOR
 
                                             switch (strParam)
                                             {
-                                                case ParsingData.kD_X:
+                                                case ParsingData.PARAMETER_X:
                                                     // The sensor byte arrives as hex text. For example,
                                                     // "A1" gives 0xA1, which sets bits 0x01, 0x20 and
                                                     // 0x80: front wiper, X home and X servo alarm. Text
@@ -511,7 +509,7 @@ namespace FENTADOR
                                                     }
                                                     break;
 
-                                                case ParsingData.kD_Y:
+                                                case ParsingData.PARAMETER_Y:
                                                     // Reuses the val declared in the X case. C# case
                                                     // labels share one scope within the switch.
                                                     val = Convert.ToInt32(strValue, 16);
@@ -602,7 +600,7 @@ namespace FENTADOR
                                         }
                                     }));
                                 }
-                                else if (strFirstParam.CompareTo(ParsingData.kD_INFO) == 0)
+                                else if (strFirstParam.CompareTo(ParsingData.CMD_INFO) == 0)
                                 {
                                     this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                     {
@@ -612,26 +610,26 @@ namespace FENTADOR
                                             String strValue = parsingData.strtok(null, '=');
                                             switch (strParam)
                                             {
-                                                case ParsingData.kINFO:
+                                                case ParsingData.CMD_TIME:
                                                     Console.WriteLine("Time : " + strValue);
 
                                                     m_machineInfo.setDate(strValue);
 
                                                     break;
 
-                                                case ParsingData.kVERSION:
+                                                case ParsingData.PARAMETER_VERSION:
                                                     Console.WriteLine("Version : " + strValue);
 
                                                     m_machineInfo.setVersion(strValue);
                                                     break;
 
-                                                case ParsingData.kSERIAL:
+                                                case ParsingData.PARAMETER_SERIAL:
                                                     Console.WriteLine("Serial : " + strValue);
 
                                                     m_machineInfo.setSerial(strValue);
                                                     break;
 
-                                                case ParsingData.kTOP:
+                                                case ParsingData.PARAMETER_TOP:
                                                     Console.WriteLine("Top : " + strValue);
 
                                                     // float.Parse uses the current culture and throws on
@@ -641,7 +639,7 @@ namespace FENTADOR
                                                     textbox_mechanic_offset_y1.Text = strValue;
                                                     break;
 
-                                                case ParsingData.kLEFT:
+                                                case ParsingData.PARAMETER_LEFT:
                                                     Console.WriteLine("Left : " + strValue);
 
                                                     m_machineInfo.setLeftOffset(float.Parse(strValue));
@@ -679,8 +677,8 @@ namespace FENTADOR
                                         break;
 
                                     case WaitingStatus.ServoX:
-                                    case WaitingStatus.ServoY1:
-                                    case WaitingStatus.ServoY2:
+                                    case WaitingStatus.ServoY:
+                                    case WaitingStatus.ServoB:
                                     case WaitingStatus.ServoAll:
                                         m_waitingPesponseStatus = WaitingStatus.None;
                                         break;
@@ -691,7 +689,7 @@ namespace FENTADOR
                                 break;
 
 
-                            case ParsingData.kCMD_MOVE:
+                            case ParsingData.CMD_MOVE:
                                 Console.WriteLine("ParsingData.CMD_MOVE");
                                 // The move reply reports positions: x is the X position, xe is the
                                 // servo encoder, and b1 and b2 are the Y1 and Y2 positions.
@@ -788,7 +786,7 @@ namespace FENTADOR
                                                         // end. The leg toward the start sends its move
                                                         // without calling setWaitingStatus.
                                                         setWaitingStatus(WaitingStatus.MoveX, 10000);
-                                                        m_socketServer.makeMessage(ParsingData.kStatus_Accept, ParsingData.kDevice_WASABI, ParsingData.kMulti_0, ParsingData.kCMD_MOVE, new List<String>() { ParsingData.kD_X + "=" + textbox_axisxEnd.Text.ToString() });
+                                                        m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_X + "=" + textbox_axisxEnd.Text.ToString() });
 
                                                         Console.WriteLine("To End");
                                                     }));
@@ -801,7 +799,7 @@ namespace FENTADOR
 
                                                     this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                                     {
-                                                        m_socketServer.makeMessage(ParsingData.kStatus_Accept, ParsingData.kDevice_WASABI, ParsingData.kMulti_0, ParsingData.kCMD_MOVE, new List<String>() { ParsingData.kD_X + "=" + textbox_axisxStart.Text.ToString() });
+                                                        m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_X + "=" + textbox_axisxStart.Text.ToString() });
 
                                                         Console.WriteLine("To Start");
                                                     }));
@@ -826,7 +824,7 @@ namespace FENTADOR
 
                                                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                                 {
-                                                    m_socketServer.makeMessage(ParsingData.kStatus_Accept, ParsingData.kDevice_WASABI, ParsingData.kMulti_0, ParsingData.kCMD_MOVE, new List<String>() { ParsingData.kD_Y + "=" + textbox_axisyEnd.Text.ToString() });
+                                                    m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_Y + "=" + textbox_axisyEnd.Text.ToString() });
                                                 }));
                                             }
                                             else if (m_nAxisYDest == 1)
@@ -835,7 +833,7 @@ namespace FENTADOR
 
                                                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                                 {
-                                                    m_socketServer.makeMessage(ParsingData.kStatus_Accept, ParsingData.kDevice_WASABI, ParsingData.kMulti_0, ParsingData.kCMD_MOVE, new List<String>() { ParsingData.kD_Y + "=" + textbox_axisyStart.Text.ToString() });
+                                                    m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_Y + "=" + textbox_axisyStart.Text.ToString() });
                                                 }));
                                             }
                                         }
@@ -855,7 +853,7 @@ namespace FENTADOR
 
                                                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                                 {
-                                                    m_socketServer.makeMessage(ParsingData.kStatus_Accept, ParsingData.kDevice_WASABI, ParsingData.kMulti_0, ParsingData.kCMD_MOVE, new List<String>() { ParsingData.kD_B + "=" + textbox_axisbEnd.Text.ToString() });
+                                                    m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_B + "=" + textbox_axisbEnd.Text.ToString() });
                                                 }));
                                             }
                                             else if (m_nAxisBDest == 1)
@@ -864,7 +862,7 @@ namespace FENTADOR
 
                                                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                                 {
-                                                    m_socketServer.makeMessage(ParsingData.kStatus_Accept, ParsingData.kDevice_WASABI, ParsingData.kMulti_0, ParsingData.kCMD_MOVE, new List<String>() { ParsingData.kD_B + "=" + textbox_axisbStart.Text.ToString() });
+                                                    m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_B + "=" + textbox_axisbStart.Text.ToString() });
                                                 }));
                                             }
                                         }
@@ -897,7 +895,7 @@ namespace FENTADOR
 
                                                 setWaitingStatus(WaitingStatus.SetX, 10000);
 
-                                                m_socketServer.makeMessage(ParsingData.kStatus_Accept, ParsingData.kDevice_WASABI, ParsingData.kMulti_0, ParsingData.kCMD_SET, new List<String>() { ParsingData.kXAxis_X_ACCELERATION + "=" + textbox_axisxAccDec.Text.ToString(), ParsingData.kXAxis_X_DECELERATION + "=" + textbox_axisxAccDec.Text.ToString(), ParsingData.kXAxis_X_VELOCITY + "=" + textbox_axisxVelocity.Text.ToString() });
+                                                m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_SET, new List<String>() { ParsingData.PARAMETER_X_ACC + "=" + textbox_axisxAccDec.Text.ToString(), ParsingData.PARAMETER_X_DEC + "=" + textbox_axisxAccDec.Text.ToString(), ParsingData.PARAMETER_X_VEL + "=" + textbox_axisxVelocity.Text.ToString() });
 
                                             }));
                                         }
@@ -916,7 +914,7 @@ namespace FENTADOR
                                                 // plain move and does not restart the sequence.
                                                 m_nCleaning = 0;
 
-                                                m_socketServer.makeMessage(ParsingData.kStatus_Accept, ParsingData.kDevice_WASABI, ParsingData.kMulti_0, ParsingData.kCMD_MOVE, new List<String>() { ParsingData.kD_X + "=" + 0.ToString() });
+                                                m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_X + "=" + 0.ToString() });
 
                                                 // Status polling starts again, with servo and board
                                                 // IO offset by 500 ms so their replies do not arrive
@@ -969,7 +967,7 @@ namespace FENTADOR
 
                                             // Home Check결과를 받아 Home Check Failed를 확인합니다.
                                             // On : Success / Off : Failed
-                                            if (strFirstParam.CompareTo(ParsingData.kD_ALL_SERVO) == 0 && strFirstValue.CompareTo(ParsingData.kD_HOMING) == 0)
+                                            if (strFirstParam.CompareTo(ParsingData.PARAMETER_ALL_SERVO) == 0 && strFirstValue.CompareTo(ParsingData.VALUE_HOMING) == 0)
                                             {
                                                 // This compares against "0" with no newline, unlike
                                                 // the check near the top of the handler.
@@ -991,19 +989,19 @@ namespace FENTADOR
                                                 // Any field named after an axis marks that axis as
                                                 // home-checked, whatever its value. Only the status
                                                 // field, checked above, records failure.
-                                                if (strParam.CompareTo(ParsingData.kD_ALL_SERVO) == 0)
+                                                if (strParam.CompareTo(ParsingData.PARAMETER_ALL_SERVO) == 0)
                                                 {
                                                     m_isXhomeChecked = true;
                                                     enableXMotionButtons(true);
                                                     m_isYhomeChecked = true;
                                                     enableYMotionButtons(true);
                                                 }
-                                                else if (strParam.CompareTo(ParsingData.kD_X) == 0)
+                                                else if (strParam.CompareTo(ParsingData.PARAMETER_X) == 0)
                                                 {
                                                     m_isXhomeChecked = true;
                                                     enableXMotionButtons(true);
                                                 }
-                                                else if (strParam.CompareTo(ParsingData.kD_Y) == 0)
+                                                else if (strParam.CompareTo(ParsingData.PARAMETER_Y) == 0)
                                                 {
                                                     m_isYhomeChecked = true;
                                                     enableYMotionButtons(true);
@@ -1027,16 +1025,16 @@ namespace FENTADOR
                                 }
                                 break;
 
-                            case ParsingData.kCMD_STOP:
+                            case ParsingData.CMD_STOP:
                                 Console.WriteLine("ParsingData.CMD_STOP");
                                 m_waitingPesponseStatus = WaitingStatus.None;
                                 break;
 
-                            case ParsingData.kCMD_SET:
+                            case ParsingData.CMD_SET:
                                 Console.WriteLine("ParsingData.CMD_SET");
                                 // A USB 3.0 reset acknowledgement can come from either WASABI or
                                 // the print board, and both set the same completion flag.
-                                if (strFirstParam.CompareTo(ParsingData.kD_USB30) == 0 && strFirstValue.CompareTo(ParsingData.kSET_USB30_RESET) == 0)
+                                if (strFirstParam.CompareTo(ParsingData.PARAMETER_USB_30) == 0 && strFirstValue.CompareTo(ParsingData.VALUE_USB_RESET) == 0)
                                 {
                                     m_isUsbResetComplete = true;
                                 }
@@ -1060,7 +1058,7 @@ namespace FENTADOR
 
                                                     this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                                     {
-                                                        m_socketServer.makeMessage(ParsingData.kStatus_Accept, ParsingData.kDevice_WASABI, ParsingData.kMulti_0, ParsingData.kCMD_MOVE, new List<String>() { ParsingData.kD_X + "=" + 0.ToString() });
+                                                        m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_X + "=" + 0.ToString() });
                                                     }));
 
                                                     break;
@@ -1072,7 +1070,7 @@ namespace FENTADOR
                                                     {
                                                         // 1904 is the X target used for the wiper end
                                                         // position in these cleaning steps.
-                                                        m_socketServer.makeMessage(ParsingData.kStatus_Accept, ParsingData.kDevice_WASABI, ParsingData.kMulti_0, ParsingData.kCMD_MOVE, new List<String>() { ParsingData.kD_X + "=" + 1904.ToString() });
+                                                        m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_X + "=" + 1904.ToString() });
                                                     }));
 
                                                     break;
@@ -1080,7 +1078,7 @@ namespace FENTADOR
                                                 case CLEANING_PROC_WIPERING:
                                                     this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                                     {
-                                                        m_socketServer.makeMessage(ParsingData.kStatus_Accept, ParsingData.kDevice_WASABI, ParsingData.kMulti_0, ParsingData.kCMD_MOVE, new List<String>() { ParsingData.kD_X + "=" + 1904.ToString() });
+                                                        m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_X + "=" + 1904.ToString() });
                                                     }));
 
                                                     break;
@@ -1097,11 +1095,11 @@ namespace FENTADOR
                                                 // endpoint m_nAxisXDest currently names.
                                                 if (m_nAxisXDest == 0)
                                                 {
-                                                    m_socketServer.makeMessage(ParsingData.kStatus_Accept, ParsingData.kDevice_WASABI, ParsingData.kMulti_0, ParsingData.kCMD_MOVE, new List<String>() { ParsingData.kD_X + "=" + textbox_axisxStart.Text.ToString() });
+                                                    m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_X + "=" + textbox_axisxStart.Text.ToString() });
                                                 }
                                                 else if (m_nAxisXDest == 1)
                                                 {
-                                                    m_socketServer.makeMessage(ParsingData.kStatus_Accept, ParsingData.kDevice_WASABI, ParsingData.kMulti_0, ParsingData.kCMD_MOVE, new List<String>() { ParsingData.kD_X + "=" + textbox_axisxEnd.Text.ToString() });
+                                                    m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_X + "=" + textbox_axisxEnd.Text.ToString() });
                                                 }
                                             }));
                                         }
@@ -1124,14 +1122,14 @@ namespace FENTADOR
                                         {
                                             this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                             {
-                                                m_socketServer.makeMessage(ParsingData.kStatus_Accept, ParsingData.kDevice_WASABI, ParsingData.kMulti_0, ParsingData.kCMD_MOVE, new List<String>() { ParsingData.kD_Y + "=" + textbox_axisyStart.Text.ToString() });
+                                                m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_Y + "=" + textbox_axisyStart.Text.ToString() });
                                             }));
                                         }
                                         else if (m_nAxisYDest == 1)
                                         {
                                             this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                             {
-                                                m_socketServer.makeMessage(ParsingData.kStatus_Accept, ParsingData.kDevice_WASABI, ParsingData.kMulti_0, ParsingData.kCMD_MOVE, new List<String>() { ParsingData.kD_Y + "=" + textbox_axisyEnd.Text.ToString() });
+                                                m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_Y + "=" + textbox_axisyEnd.Text.ToString() });
                                             }));
                                         }
                                         break;
@@ -1150,21 +1148,21 @@ namespace FENTADOR
                                         {
                                             this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                             {
-                                                m_socketServer.makeMessage(ParsingData.kStatus_Accept, ParsingData.kDevice_WASABI, ParsingData.kMulti_0, ParsingData.kCMD_MOVE, new List<String>() { ParsingData.kD_B + "=" + textbox_axisbStart.Text.ToString() });
+                                                m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_B + "=" + textbox_axisbStart.Text.ToString() });
                                             }));
                                         }
                                         else if (m_nAxisBDest == 1)
                                         {
                                             this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                             {
-                                                m_socketServer.makeMessage(ParsingData.kStatus_Accept, ParsingData.kDevice_WASABI, ParsingData.kMulti_0, ParsingData.kCMD_MOVE, new List<String>() { ParsingData.kD_B + "=" + textbox_axisbEnd.Text.ToString() });
+                                                m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_B + "=" + textbox_axisbEnd.Text.ToString() });
                                             }));
                                         }
                                         break;
 
                                     case WaitingStatus.ServoX:
-                                    case WaitingStatus.ServoY1:
-                                    case WaitingStatus.ServoY2:
+                                    case WaitingStatus.ServoY:
+                                    case WaitingStatus.ServoB:
                                     case WaitingStatus.ServoAll:
                                         Console.WriteLine("WaitingStatus.ServoX/Y1/Y2/All");
                                         m_waitingPesponseStatus = WaitingStatus.None;
@@ -1184,10 +1182,10 @@ namespace FENTADOR
                                 }
                                 break;
 
-                            case ParsingData.kCMD_PRINT:
+                            case ParsingData.CMD_PRINT:
                                 break;
 
-                            case ParsingData.kCMD_CLEAN:
+                            case ParsingData.CMD_CLEAN:
                                 // Only a clean reply that arrives while Cleaning is pending closes
                                 // the spinner. A late reply after the wait has ended is ignored.
                                 if (m_waitingPesponseStatus == WaitingStatus.Cleaning)
@@ -1205,14 +1203,14 @@ namespace FENTADOR
                                 break;
                         }
                     }
-                    else if (strSenderName.CompareTo(ParsingData.kDevice_PMB) == 0)
+                    else if (strSenderName.CompareTo(ParsingData.BOARD_NAME_PMB) == 0)
                     {
                         // Print board messages are handled with the same error and debug logging
                         // as WASABI, but debug output here never touches the print timer.
                         switch (strDeviceCmd)
                         {
                             // Host는 Error, Debug, get을 Wasabi로 보내는 Device는 동일합니다.
-                            case ParsingData.kCMD_ERROR:
+                            case ParsingData.CMD_ERROR:
                                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                 {
                                     String strTask = "";
@@ -1223,15 +1221,15 @@ namespace FENTADOR
                                         String strParam = parsingData.strtok(param, '=');
                                         String strValue = parsingData.strtok(null, '=');
 
-                                        if (strParam.CompareTo(ParsingData.kD_TASK) == 0)
+                                        if (strParam.CompareTo(ParsingData.PARAMETER_TASK) == 0)
                                         {
                                             strTask = strValue;
                                         }
-                                        else if (strParam.CompareTo(ParsingData.kD_CODE) == 0)
+                                        else if (strParam.CompareTo(ParsingData.PARAMETER_CODE) == 0)
                                         {
                                             strCode = strValue;
                                         }
-                                        else if (strParam.CompareTo(ParsingData.kD_MSG) == 0)
+                                        else if (strParam.CompareTo(ParsingData.PARAMETER_MESSAGE) == 0)
                                         {
                                             strMsg = strValue;
                                         }
@@ -1242,7 +1240,7 @@ namespace FENTADOR
                                 }));
                                 break;
 
-                            case ParsingData.kCMD_DEBUG:
+                            case ParsingData.CMD_DEBUG:
                                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                 {
                                     String strTask = "";
@@ -1252,11 +1250,11 @@ namespace FENTADOR
                                         String strParam = parsingData.strtok(param, '=');
                                         String strValue = parsingData.strtok(null, '=');
 
-                                        if (strParam.CompareTo(ParsingData.kD_TASK) == 0)
+                                        if (strParam.CompareTo(ParsingData.PARAMETER_TASK) == 0)
                                         {
                                             strTask = strValue;
                                         }
-                                        else if (strParam.CompareTo(ParsingData.kD_MSG) == 0)
+                                        else if (strParam.CompareTo(ParsingData.PARAMETER_MESSAGE) == 0)
                                         {
                                             strMsg = strValue;
                                         }
@@ -1268,19 +1266,19 @@ namespace FENTADOR
                                 break;
 
 
-                            case ParsingData.kCMD_GET:
+                            case ParsingData.CMD_GET:
                                 break;
 
 
-                            case ParsingData.kCMD_SET:
-                                if (strFirstParam.CompareTo(ParsingData.kD_USB30) == 0 && strFirstValue.CompareTo(ParsingData.kSET_USB30_RESET) == 0)
+                            case ParsingData.CMD_SET:
+                                if (strFirstParam.CompareTo(ParsingData.PARAMETER_USB_30) == 0 && strFirstValue.CompareTo(ParsingData.VALUE_USB_RESET) == 0)
                                 {
                                     m_isUsbResetComplete = true;
                                 }
                                 break;
 
 
-                            case ParsingData.kCMD_W_SET:
+                            case ParsingData.CMD_WAVEFORM_SET:
                                 break;
                             default:
                                 break;

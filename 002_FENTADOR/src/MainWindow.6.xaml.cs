@@ -11,10 +11,6 @@ using System.Xml.Serialization;
 
 namespace FENTADOR
 {
-    using FTD3XX_NET;
-    using FTD3XX_NET_Sample;
-    using NLogger;
-    using Logger = NLogger.Logger;
 
     public partial class MainWindow : System.Windows.Window
     {
@@ -270,7 +266,7 @@ namespace FENTADOR
 
                                     // cancel print
                                     stopPrint();
-                                    m_printJobProcessor.setCancelMode(PrintJobProcessor.PRINT_STATUS.PRINT_STATUS_WAITING);
+                                    m_printJobProcessor.setCancelMode(0);
                                     // This flag records that the run ended because of a
                                     // transmission failure rather than a normal finish.
                                     m_isError = true;
@@ -284,7 +280,7 @@ namespace FENTADOR
 
                                     // cancel print
                                     stopPrint();
-                                    m_printJobProcessor.setCancelMode(PrintJobProcessor.PRINT_STATUS.PRINT_STATUS_WAITING);
+                                    m_printJobProcessor.setCancelMode(0);
                                     m_isError = true;
 
                                     messagePopup("Aborted", "Data transmission aborted");

@@ -7,7 +7,6 @@ using System.Media;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Net.Sockets;
-using FENTADOR.Src;
 
 
 namespace FENTADOR

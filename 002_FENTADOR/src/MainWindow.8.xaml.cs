@@ -11,11 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using FENTADOR.Adapter;
-using FENTADOR.Agent;
-using FENTADOR.Controller;
-using FENTADOR.Usb_Driver;
-using FENTADOR.Utils;
 
 namespace FENTADOR
 {

@@ -11,7 +11,6 @@ using System.Drawing;
 using System.IO;
 using System.Drawing.Imaging;
 using System.Windows.Media.Animation;
-using System.Runtime.Serialization.Json;
 using FENTADOR.Control;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;

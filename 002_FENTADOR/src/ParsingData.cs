@@ -234,6 +234,8 @@ namespace FENTADOR
         public const string PARAMETER_RESUME = "resume";
         public const string PARAMETER_MEM = "mem";
         public const string PARAMETER_PAUSE_DONE = "pause_done";
+        public const string CMD_JOB = "job";
+        public const string CMD_STATUS_PRINTING = "printing";
 
         public const string PARAMETER_X_ROW_DISTANCE = "xrowdis";
         public const string PARAMETER_X_DOT_NUM = "xdotnum";
@@ -352,6 +354,15 @@ namespace FENTADOR
         public const string ERROR_SERVO_DISTANCE_BELOW_ZERO = "102";
         public const string ERROR_SERVO_OUTOFVELECITY = "103";
         public const string ERROR_SERVO_PARAMETER_VALUE_ZERO = "104";
+
+        /// <summary>
+        /// Command error codes that a board puts in the status field of its reply.
+        /// </summary>
+        public const string kCMD_ERROR_ERRORDATA = "1";
+        public const string kCMD_ERROR_NOTSUPPORTED = "2";
+        public const string kCMD_ERROR_OUTOFRANGE = "3";
+        public const string kCMD_ERROR_NOTSUPPORTEDCMD = "4";
+        public const string kCMD_ERROR_INVALIDSTATUS = "5";
 
         /// <summary>
         /// Parse error codes in the 200 range, reported back as strings like the servo codes.

@@ -212,6 +212,48 @@ namespace FENTADOR
             PRINT_STATUS_READY,
         };
 
+        // Rows (one per head) that the config block and the row offsets are laid out for.
+        private enum HeadIndex
+        {
+            HEAD_END = 4
+        };
+
+        // Number of heads sent to the board with the row offsets.
+        private enum HEADS
+        {
+            HEAD = 4
+        };
+
+        // Bits of the control register (config word 105).
+        [Flags]
+        private enum MCB_CONFIG : uint
+        {
+            NONE = 0x0,
+            TB1 = 0x1,
+            TB2 = 0x2,
+            BI_FORWARD = 0x4,
+            BI_REVERSE = 0x8,
+            UNI_FORWARD = 0x10,
+            UNI_REVERSE = 0x20,
+            ENCODER = 0x40,
+            ENCODER_MPGPIN1X = 0x80,
+            ENCODER_MPGPIN1Y = 0x100,
+            SPIT = 0x200
+        };
+
+        // Print directions (m_nDirection) and word indices of the config block.
+        private enum ConfigIndex
+        {
+            PRINT_DIRRECTION_BI_FORWARD = 0,
+            PRINT_DIRRECTION_BI_REVERSE = 1,
+            PRINT_DIRRECTION_UNI_FORWARD_BOTTOM = 2,
+            PRINT_DIRRECTION_UNI_REVERSE_BOTTOM = 3,
+            SPIT_COUNT = 93,
+            SPIT_FREQUENCY = 94,
+            SPIT_INTERVAL_TIME = 95,
+            SPIT_ENABLE = 105
+        };
+
         public enum SendDataMode
         {
             CONFIG,
@@ -2480,7 +2522,7 @@ namespace FENTADOR
                     string strEthernetLedStateId = parsingData.strtok(strEthernetLedState, '=');
                     string strEthernetLedStateData = parsingData.strtok(null, '=');
 
-                    if (strParam.CompareTo(ParsingData.PARSE_WASABI) == 0)
+                    if (strParam.CompareTo(ParsingData.BOARD_NAME_WASABI) == 0)
                     {
                         switch (strValue)
                         {
@@ -2533,7 +2575,7 @@ namespace FENTADOR
                                         {
                                             case ParsingData.CMD_STOP:
                                                 break;
-                                            case ParsingData.CMD_PAUSE:
+                                            case ParsingData.PARAMETER_PAUSE:
                                                 // A pause reply while stopped means the user stopped
                                                 // the job, so it starts the cancel sequence.
                                                 // Otherwise it is a normal pause.
@@ -2546,16 +2588,16 @@ namespace FENTADOR
                                                     m_callback("pause", "", 0, 0);
                                                 }
                                                 break;
-                                            case ParsingData.CMD_PAUSE_DONE:
+                                            case ParsingData.PARAMETER_PAUSE_DONE:
                                                 break;
-                                            case ParsingData.CMD_RESUME:
+                                            case ParsingData.PARAMETER_RESUME:
                                                 m_callback("resume", "", 0, 0);
                                                 break;
                                             default:
                                                 break;
                                         }
                                     }
-                                    else if (strParamId.CompareTo(ParsingData.CMD_STATUS) == 0)
+                                    else if (strParamId.CompareTo(ParsingData.PARAMETER_STATUS) == 0)
                                     {
                                         if (m_printStatus == PRINT_STATUS.PRINT_STATUS_CANCEL1)
                                         {
@@ -2581,7 +2623,7 @@ namespace FENTADOR
 
                                 break;
                             case ParsingData.CMD_GET:
-                                if (strCmdId.CompareTo(ParsingData.CMD_ALL_SERVO) == 0 || strCmdId.CompareTo(ParsingData.CMD_ALL_HOME_CHECKED) == 0 || strCmdId.CompareTo(ParsingData.CMD_MCB_DC_IO) == 0)
+                                if (strCmdId.CompareTo(ParsingData.PARAMETER_ALL_SERVO) == 0 || strCmdId.CompareTo(ParsingData.PARAMETER_ALL_HOMECHECKED) == 0 || strCmdId.CompareTo(ParsingData.PARAMETER_MCB_DC_IO) == 0)
                                 {
                                     return;
                                 }
@@ -2598,7 +2640,7 @@ namespace FENTADOR
                                         string strParamId = parsingData.strtok(strTemp, '=');
                                         string strParamData = parsingData.strtok(null, '=');
 
-                                        if (strParamId.CompareTo(ParsingData.CMD_X) == 0)
+                                        if (strParamId.CompareTo(ParsingData.PARAMETER_X) == 0)
                                         {
                                             isXaxisMoving = true;
                                         }
@@ -2615,7 +2657,7 @@ namespace FENTADOR
 
                                             m_callback("pass", m_nTable.ToString(), m_nPassCount, m_nPassNum);
                                         }
-                                        else if (strParamId.CompareTo(ParsingData.CMD_MEM) == 0)
+                                        else if (strParamId.CompareTo(ParsingData.PARAMETER_MEM) == 0)
                                         {
                                             // Refills only while X is not moving in this same
                                             // message. The count sent is limited to nLeftCount -
@@ -2691,7 +2733,7 @@ namespace FENTADOR
                                                 System.Console.WriteLine("Parsing Error - strParamValue = " + strTemp);
                                             }
                                         }
-                                        else if (strParamId.CompareTo(ParsingData.CMD_ELASPED_TIME) == 0)
+                                        else if (strParamId.CompareTo(ParsingData.CMD_ELAPSED_TIME) == 0)
                                         {
                                             if (m_printStatus == PRINT_STATUS.PRINT_STATUS_PRINTING_END)
                                             {

@@ -1,7 +1,6 @@
 /*
  * Holds a mask string and a list of float lists as settable properties, with no logic of its own.
  */
-using FTD3XX_NET;
 using System.Collections.Generic;
 
 namespace FENTADOR
