@@ -1099,6 +1099,7 @@ namespace FENTADOR
         {
             if (nSelected == 0)
             {
+                m_realClose = true;
                 if (!m_isError)
                 {
                     m_socketServer.makeMessage("0", "WASABI", "0", "set", new List<string>(new string[] { "all_servo=off" }));

@@ -74,8 +74,8 @@ namespace FENTADOR
 
 
                     // The status value is compared against "0\n", so here the trailing newline of
-                    // the message is expected to stay on the last field. The homing check further
-                    // down compares the same value against "0" with no newline.
+                    // the message is expected to stay on the last field, as in the homing check
+                    // further down.
                     if (strStatusParam.CompareTo("status") == 0)
                     {
                         if (strStatusValue.CompareTo("0\n") == 0)
@@ -969,9 +969,7 @@ namespace FENTADOR
                                             // On : Success / Off : Failed
                                             if (strFirstParam.CompareTo(ParsingData.PARAMETER_ALL_SERVO) == 0 && strFirstValue.CompareTo(ParsingData.VALUE_HOMING) == 0)
                                             {
-                                                // This compares against "0" with no newline, unlike
-                                                // the check near the top of the handler.
-                                                if (strStatusValue.CompareTo("0") == 0)
+                                                if (strStatusValue.CompareTo("0\n") == 0)
                                                 {
                                                     m_isHomeCheckFailed = false;
                                                 }
@@ -1108,11 +1106,12 @@ namespace FENTADOR
                                     case WaitingStatus.SetY:
                                         Console.WriteLine("WaitingStatus.SetY1");
                                         // When repeating, the wait status is set without a
-                                        // timeout, so a repeat run is never cut off by the 10 s
-                                        // timer.
+                                        // timeout and the one armed with SetY is stopped, so a
+                                        // repeat run is never cut off by the 10 s timer.
                                         if (m_isAxisYRepeat)
                                         {
                                             m_waitingPesponseStatus = WaitingStatus.MoveY;
+                                            m_timeoutTimer.Change(-1, -1);
                                         }
                                         else
                                         {
@@ -1139,6 +1138,7 @@ namespace FENTADOR
                                         if (m_isAxisBRepeat)
                                         {
                                             m_waitingPesponseStatus = WaitingStatus.MoveB;
+                                            m_timeoutTimer.Change(-1, -1);
                                         }
                                         else
                                         {

@@ -168,7 +168,7 @@ namespace FENTADOR
 
         private void Btn_motion_b2_up_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
-            m_socketServer.makeMessage("0", "WASABI", "0", "move", new List<string>() { "z2=stop" });
+            m_socketServer.makeMessage("0", "WASABI", "0", "stop", new List<string>() { "z2=stop" });
         }
 
         /// <summary>
@@ -185,7 +185,7 @@ namespace FENTADOR
 
         private void Btn_motion_b2_down_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
-            m_socketServer.makeMessage("0", "WASABI", "0", "move", new List<string>() { "z2=stop" });
+            m_socketServer.makeMessage("0", "WASABI", "0", "stop", new List<string>() { "z2=stop" });
         }
 
         /// <summary>
@@ -204,8 +204,6 @@ namespace FENTADOR
 
         private void Btn_motion_b1_up_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
-            // This handler uses the "stop" command word, while the B2 release handlers send "move"
-            // with z2=stop.
             m_socketServer.makeMessage("0", "WASABI", "0", "stop", new List<string>() { "z=stop" });
         }
 

@@ -454,7 +454,7 @@ namespace FENTADOR
         }
         /// <summary>
         /// Checks the K, C, M and Y waveform files, then sends each one to the PMB board as a
-        /// separate "wset" message per parameter. It ends with "wcal" to WASABI. Returns 1 to 4 for
+        /// separate "wset" message per parameter. It ends with "wcal" to WASABI. Returns 3 to 6 for
         /// a missing K, C, M or Y file, in that order, and 0 once sending has been done.
         /// </summary>
         private int sendWaveform()
@@ -477,36 +477,6 @@ namespace FENTADOR
                 FileInfo fi = new FileInfo(m_setting.LastOpenWaveformK);
                 if (fi.Exists == false)
                 {
-                    return 1;
-                }
-            }
-            else
-            {
-                return 1;
-            }
-
-            // Slot C is reported with the "G" text, both here and again by the caller, so this
-            // case shows two popups.
-            if (m_setting.LastOpenWaveformC.CompareTo("") != 0)
-            {
-                FileInfo fi = new FileInfo(m_setting.LastOpenWaveformC);
-                if (fi.Exists == false)
-                {
-                    messagePopup("No file", "Please check G waveform file.");
-                    return 2;
-                }
-            }
-            else
-            {
-                messagePopup("No file", "Please select G waveform file.");
-                return 2;
-            }
-
-            if (m_setting.LastOpenWaveformM.CompareTo("") != 0)
-            {
-                FileInfo fi = new FileInfo(m_setting.LastOpenWaveformM);
-                if (fi.Exists == false)
-                {
                     return 3;
                 }
             }
@@ -515,9 +485,9 @@ namespace FENTADOR
                 return 3;
             }
 
-            if (m_setting.LastOpenWaveformY.CompareTo("") != 0)
+            if (m_setting.LastOpenWaveformC.CompareTo("") != 0)
             {
-                FileInfo fi = new FileInfo(m_setting.LastOpenWaveformY);
+                FileInfo fi = new FileInfo(m_setting.LastOpenWaveformC);
                 if (fi.Exists == false)
                 {
                     return 4;
@@ -526,6 +496,32 @@ namespace FENTADOR
             else
             {
                 return 4;
+            }
+
+            if (m_setting.LastOpenWaveformM.CompareTo("") != 0)
+            {
+                FileInfo fi = new FileInfo(m_setting.LastOpenWaveformM);
+                if (fi.Exists == false)
+                {
+                    return 5;
+                }
+            }
+            else
+            {
+                return 5;
+            }
+
+            if (m_setting.LastOpenWaveformY.CompareTo("") != 0)
+            {
+                FileInfo fi = new FileInfo(m_setting.LastOpenWaveformY);
+                if (fi.Exists == false)
+                {
+                    return 6;
+                }
+            }
+            else
+            {
+                return 6;
             }
 
             // Index i is also sent as "wrow": K=0, C=1, M=2, Y=3, so the slot order decides the
