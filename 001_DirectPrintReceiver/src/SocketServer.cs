@@ -245,8 +245,7 @@ namespace DirectPrintReceiver
                 int nTempStartIndex = 0;
                 int nTempEndIndex = 0;
 
-                int nTempCounter = nReceived;
-                while (nTempStartIndex < (nTempCounter - 1))
+                while (nTempStartIndex < (byteRecv.Length - 1))
                 {
                     #region COMMAND PROCESSING
                     while ((m_strImageName.Length == 0) ||
@@ -283,7 +282,7 @@ namespace DirectPrintReceiver
                             int nTemp1 = byteRecv.Length - nTempStartIndex;
                             m_commandTemp = new byte[nTemp1];
                             Array.Copy(byteRecv, nTempStartIndex, m_commandTemp, 0, nTemp1);
-                            nTempEndIndex = 0;
+                            nTempStartIndex = byteRecv.Length; // the next read completes it
                             break;
                         }
 
@@ -344,11 +343,9 @@ namespace DirectPrintReceiver
                                     }
                                     else
                                     {
-                                        string strFileHeader = strCommand.Substring(0, nIndex);
-                                        string strFileExtension = strCommand.Substring(nIndex);
-                                        m_strFileName = strFileHeader + "(" + m_nExistCount.ToString() + ")" + strFileExtension;
+                                        m_strFileName = m_strImageName + strCommand.Substring(m_strImageName.LastIndexOf("(")); // job_K.bmp -> job(1)_K.bmp
                                     }
-                                    if (m_strFileName.IndexOf("_Preview") == (strCommand.Length - 12))
+                                    if (m_strFileName.IndexOf("_Preview") == (m_strFileName.Length - 12))
                                     {
                                         m_strPreviewFileName = m_strFileName;
                                     }
