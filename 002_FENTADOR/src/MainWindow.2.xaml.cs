@@ -48,6 +48,7 @@ namespace FENTADOR
         private int m_nImageHeight = 0; // 이미지 높이
         private int m_nMarginLeft = 0; // 좌측 여백
         private int m_nMarginTop = 0; // 상측 여백
+        private Point m_pointDragStart; // where a drag of the preview image started
 
         private int m_nAxisXDest = 0; // X축 목표좌표
         private int m_nAxisYDest = 0; // Y축 목표좌표
@@ -128,6 +129,8 @@ namespace FENTADOR
             {
                 m_maintenance.initialize();
             }
+
+            listview_folder.SelectionChanged += new SelectionChangedEventHandler(listview_folder_SelectionChanged);
 
             // Reopens the last image folder so the folder list is filled before the window is
             // shown.
@@ -712,6 +715,76 @@ namespace FENTADOR
                 LoadingSpinner.Visibility = Visibility.Hidden;
                 label_status.Content = "Ready";
             }
+        }
+
+        /// <summary>
+        /// Also called from timer and print threads, so the popup is filled through the
+        /// Dispatcher. btn_message_popup_ok_Click hides it again.
+        /// </summary>
+        public void messagePopup(string strTitle, string strMessage)
+        {
+            this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
+                delegate ()
+                {
+                    label_message_popup_title.Content = strTitle;
+                    textblock_message_popup.Text = strMessage;
+                    message_popup.Visibility = Visibility.Visible;
+                }));
+        }
+
+        /// <summary>
+        /// The callers attach their own Click handlers to the two buttons after opening.
+        /// </summary>
+        private void selectPopupOpen(string strTitle, string strMessage, string strButton1, string strButton2)
+        {
+            label_select_popup_title.Content = strTitle;
+            textblock_select_popup.Text = strMessage;
+            btn_select_popup_1.Content = strButton1;
+            btn_select_popup_2.Content = strButton2;
+            select_popup.Visibility = Visibility.Visible;
+        }
+
+        /// <summary>
+        /// Detaches every handler the callers attach on open, so a choice made in one popup
+        /// does not also run the handlers of an earlier one.
+        /// </summary>
+        private void selectPopupClose()
+        {
+            select_popup.Visibility = Visibility.Hidden;
+            btn_select_popup_1.Click -= closePopupOK;
+            btn_select_popup_2.Click -= closePopupCancel;
+            btn_select_popup_1.Click -= selectCancelAll;
+            btn_select_popup_2.Click -= selectSkip;
+        }
+
+        /// <summary>
+        /// Each line gets a time stamp, e.g. "[2018.05.18 13:24:54:003] SW Close". Also called
+        /// from the print thread, so the text box is written through the Dispatcher.
+        /// </summary>
+        private void addSystemLog(string strLog)
+        {
+            this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
+                delegate ()
+                {
+                    textbox_systemLog.AppendText("[" + DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss:fff") + "] " + strLog + "\r\n");
+                }));
+        }
+
+        private void addJobLog(string strLog)
+        {
+            this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
+                delegate ()
+                {
+                    textbox_jobLog.AppendText("[" + DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss:fff") + "] " + strLog + "\r\n");
+                }));
+        }
+
+        /// <summary>
+        /// The error log starts empty each run; btn_advanced_export_Click exports this list.
+        /// </summary>
+        private void setErrorLog()
+        {
+            listview_error_log.ItemsSource = new List<ErrorLogData>();
         }
     }
 }

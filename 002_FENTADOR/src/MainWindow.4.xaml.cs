@@ -68,6 +68,84 @@ namespace FENTADOR
             }
         }
 
+        /// <summary>
+        /// The arrow buttons over the preview show only while the pointer is on them.
+        /// </summary>
+        private void arrows_MouseEnter(object sender, MouseEventArgs e)
+        {
+            arrows.Opacity = 1;
+        }
+
+        private void arrows_MouseLeave(object sender, MouseEventArgs e)
+        {
+            arrows.Opacity = 0;
+        }
+
+        /// <summary>
+        /// The dialog works in the unit shown and accepts only margins that keep the image on the
+        /// table; numberPopupTopMarginCallback stores the value.
+        /// </summary>
+        private void topMargin_Click(object sender, RoutedEventArgs e)
+        {
+            Console.WriteLine("topMargin_Click");
+
+            bool isInch = m_setting.Measure == 1;
+            int nMax = m_nTableHeight - m_nImageHeight;
+            var inputDialog = new InputNumberDialog(this, isInch ? mmToInch(m_nMarginTop) : m_nMarginTop, 0, isInch ? mmToInch(nMax) : nMax, true, isInch);
+            inputDialog.setCallback(new onComplete(numberPopupTopMarginCallback));
+            inputDialog.ShowDialog();
+        }
+
+        private void leftMargin_Click(object sender, RoutedEventArgs e)
+        {
+            Console.WriteLine("leftMargin_Click");
+
+            bool isInch = m_setting.Measure == 1;
+            int nMax = m_nTableWidth - m_nImageWidth;
+            var inputDialog = new InputNumberDialog(this, isInch ? mmToInch(m_nMarginLeft) : m_nMarginLeft, 0, isInch ? mmToInch(nMax) : nMax, true, isInch);
+            inputDialog.setCallback(new onComplete(numberPopupLeftMarginCallback));
+            inputDialog.ShowDialog();
+        }
+
+        /// <summary>
+        /// The move cursor shows the preview image can be dragged. It is set on the window, so it
+        /// stays during a drag until the release.
+        /// </summary>
+        private void imgPrintingPreview_MouseEnter(object sender, MouseEventArgs e)
+        {
+            Cursor = Cursors.SizeAll;
+        }
+
+        private void imgPrintingPreview_MouseLeave(object sender, MouseEventArgs e)
+        {
+            Cursor = null;
+        }
+
+        /// <summary>
+        /// The mouse is captured so the release is seen even when it happens off the image.
+        /// </summary>
+        private void imgPrintingPreview_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            m_pointDragStart = e.GetPosition(this);
+            ((UIElement)sender).CaptureMouse();
+        }
+
+        /// <summary>
+        /// The image moves by the drag distance when released, turned from preview pixels into
+        /// whole table mm; moveImage drops a move that would leave the table.
+        /// </summary>
+        private void imgPrintingPreview_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            UIElement image = (UIElement)sender;
+            // A release without a press on the image is no drag.
+            if (!image.IsMouseCaptured)
+                return;
+
+            image.ReleaseMouseCapture();
+            Vector drag = e.GetPosition(this) - m_pointDragStart;
+            moveImage((int)(drag.X * m_nTableWidth / TABLE_UI_WIDTH), (int)(drag.Y * m_nTableHeight / TABLE_UI_HEIGHT));
+        }
+
         private void setMeasureUI(int nMeasure)
         {
             if (nMeasure == 0)
@@ -76,6 +154,10 @@ namespace FENTADOR
                 labelTopMarginMeasure.Content = "mm";
                 labelLeftMargin.Content = m_nMarginLeft;
                 labelTopMargin.Content = m_nMarginTop;
+                labelWidthMeasure.Content = "mm";
+                labelHeightMeasure.Content = "mm";
+                labelWidth.Content = m_nImageWidth;
+                labelHeight.Content = m_nImageHeight;
 
             }
             else if (nMeasure == 1)
@@ -87,6 +169,10 @@ namespace FENTADOR
                 string inchMarginTop = string.Format("{0:f2}", (float)m_nMarginTop / 25.4);
                 labelLeftMargin.Content = inchMarginLeft;
                 labelTopMargin.Content = inchMarginTop;
+                labelWidthMeasure.Content = "Inch";
+                labelHeightMeasure.Content = "Inch";
+                labelWidth.Content = string.Format("{0:f2}", (float)m_nImageWidth / 25.4);
+                labelHeight.Content = string.Format("{0:f2}", (float)m_nImageHeight / 25.4);
             }
 
             setTableGrid();
@@ -165,6 +251,128 @@ namespace FENTADOR
                     setFolderList(0);
                 }
             }
+        }
+
+        /// <summary>
+        /// Lists the jobs of the current image folder, laid out like the direct print folder: a
+        /// preview "job_Preview.png" beside a folder "job" holding "job.xml" and "job_K.bmp" and so
+        /// on. A preview whose XML is missing or unreadable is left out. The list is ordered by
+        /// m_nOrder, and row nIndex is selected afterwards.
+        /// </summary>
+        private void setFolderList(int nIndex)
+        {
+            List<ImageData> folderList = new List<ImageData>();
+            label_path.Content = m_strCurrentImageDir;
+
+            DirectoryInfo directoryInfo = new DirectoryInfo(m_strCurrentImageDir);
+            if (directoryInfo.Exists)
+            {
+                foreach (FileInfo info in directoryInfo.GetFiles("*_Preview.*"))
+                {
+                    // "job_Preview.png" gives "job\job", the start of "job\job.xml" and "job\job_K.bmp".
+                    string strName = info.Name.Substring(0, info.Name.LastIndexOf("_"));
+                    string strFile = info.DirectoryName + "\\" + strName + "\\" + strName;
+                    ImageInfo xmlinfo = m_xmlParser.DirectPrintimageInfoParse(strFile + ".xml");
+                    if (xmlinfo == null)
+                        continue;
+
+                    // Total bytes of the channel bitmaps, shown in KB or MB as for direct print.
+                    double dSize = 0;
+                    foreach (string ch in xmlinfo.ChannelColors)
+                    {
+                        FileInfo bmpInfo = new FileInfo(strFile + "_" + ch + ".bmp");
+                        if (bmpInfo.Exists)
+                            dSize += bmpInfo.Length;
+                    }
+                    string strSize = dSize.ToString("#,#") + "B";
+                    if (dSize > 1024.0 * 1024.0)
+                        strSize = (dSize / 1024.0 / 1024.0).ToString("#,#") + "MB";
+                    else if (dSize > 1024.0)
+                        strSize = (dSize / 1024.0).ToString("#,#") + "KB";
+
+                    // The C dpi pair is used when both are set, otherwise the W pair.
+                    bool isColorDpi = xmlinfo.XCDpi != 0 && xmlinfo.YCDpi != 0;
+                    int nXDpi = isColorDpi ? xmlinfo.XCDpi : xmlinfo.XWDpi;
+                    int nYDpi = isColorDpi ? xmlinfo.YCDpi : xmlinfo.YWDpi;
+
+                    folderList.Add(new ImageData()
+                    {
+                        Image = info.FullName,
+                        Name = info.Name,
+                        Size = strSize,
+                        SizeByte = dSize,
+                        Date = string.Format("{0:yyyy.MM.dd HH:mm:ss}", info.LastWriteTime),
+                        // The direct print index: 600 x 600 is 0, 600 x 2400 is 3, 1200 x 600 is 4.
+                        Resolution = (nXDpi / 600 - 1) * 4 + nYDpi / 600 - 1,
+                        ResolutionText = nXDpi.ToString() + " X " + nYDpi.ToString(),
+                        Grayscale = xmlinfo.BitPerPixel.ToString(),
+                        ImageInformation = xmlinfo,
+                    });
+                }
+            }
+
+            switch (m_nOrder)
+            {
+                case ORDER_NAME_ASC: folderList.Sort(new NameAscOrderingClass()); break;
+                case ORDER_NAME_DESC: folderList.Sort(new NameDescOrderingClass()); break;
+                case ORDER_RESOLUTION_ASC: folderList.Sort(new ResolutionAscOrderingClass()); break;
+                case ORDER_RESOLUTION_DESC: folderList.Sort(new ResolutionDescOrderingClass()); break;
+                case ORDER_DATE_ASC: folderList.Sort(new DateAscOrderingClass()); break;
+                case ORDER_DATE_DESC: folderList.Sort(new DateDescOrderingClass()); break;
+            }
+
+            listview_folder.ItemsSource = folderList;
+            // An index past the end leaves nothing selected.
+            listview_folder.SelectedIndex = nIndex;
+        }
+
+        /// <summary>
+        /// The chosen image is drawn on the table preview at margin 0, scaled like the margins, and
+        /// its size in mm is kept for the margin limits. With no row chosen the preview is empty.
+        /// </summary>
+        private void listview_folder_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            m_nCurrentFolderListIndex = listview_folder.SelectedIndex;
+            if (m_nCurrentFolderListIndex < 0)
+            {
+                imgPrintingPreview.Source = null;
+                return;
+            }
+
+            ImageData data = listview_folder.SelectedItem as ImageData;
+            getImageSize(data.ImageInformation, out m_nImageWidth, out m_nImageHeight);
+            imgPrintingPreview.Source = loadPreviewImage(data.Image);
+            imgPrintingPreview.Width = m_nImageWidth * TABLE_UI_WIDTH / m_nTableWidth;
+            imgPrintingPreview.Height = m_nImageHeight * TABLE_UI_HEIGHT / m_nTableHeight;
+
+            m_nMarginLeft = 0;
+            m_nMarginTop = 0;
+            setImagePosition(0, 0);
+            setMarginUI(0, 0);
+            setMeasureUI(m_nCurrentMeasureIndex);
+        }
+
+        /// <summary>
+        /// The list grows or shrinks only when setFolderList fills it again; it then starts at
+        /// the top, where the selected first row is.
+        /// </summary>
+        private void listview_folder_ScrollChanged(object sender, ScrollChangedEventArgs e)
+        {
+            if (e.ExtentHeightChange != 0)
+            {
+                ((ScrollViewer)e.OriginalSource).ScrollToTop();
+            }
+        }
+
+        /// <summary>
+        /// Image size in whole mm from its pixels and dpi, e.g. 1200 pixels at 600 dpi give 50 mm.
+        /// The C dpi pair is used when both are set, otherwise the W pair.
+        /// </summary>
+        private void getImageSize(ImageInfo info, out int nWidth, out int nHeight)
+        {
+            bool isColorDpi = info.XCDpi != 0 && info.YCDpi != 0;
+            nWidth = (int)(info.Xpixel * 25.4 / (isColorDpi ? info.XCDpi : info.XWDpi));
+            nHeight = (int)(info.Ypixel * 25.4 / (isColorDpi ? info.YCDpi : info.YWDpi));
         }
 
         private void btn_add_joblist_Click(object sender, RoutedEventArgs e)

@@ -454,6 +454,20 @@ namespace FENTADOR
             m_socketServer.makeMessage("0", "WASABI", "0", "move", new List<string> { "wiper=homing" });
         }
 
+        /// <summary>
+        /// Pressing Up starts a Y jog toward home (Down jogs toward the end), and the release
+        /// handler stops it. In distance mode the move is sent on release instead.
+        /// </summary>
+        private void btn_motion_jog_arrowUp1_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            Console.WriteLine("btn_motion_jog_arrowUp_PreviewMouseDown");
+
+            if (m_nMotionMode == 0)
+            {
+                m_socketServer.makeMessage("0", "WASABI", "0", "move", new List<string> { "y=joghome" });
+            }
+        }
+
         private void Btn_motion_asisb_home_Click(object sender, RoutedEventArgs e)
         {
             // All axis moves are refused while another command is awaiting a reply, so only one
@@ -816,6 +830,123 @@ namespace FENTADOR
         {
             lvDataBinding.Items.Clear();
             lvDataBinding.Items.Refresh();
+        }
+
+        /// <summary>
+        /// Shows the chosen job on the print tab. The table keeps its progress, since a job may
+        /// be chosen while one prints.
+        /// </summary>
+        private void LvDataBinding_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            m_nCurrentJobListIndex = lvDataBinding.SelectedIndex;
+            setInfo(m_nCurrentJobListIndex);
+            setTablePreviewImage(false);
+            setPrintingPreviewImage(m_nCurrentJobListIndex < 0);
+        }
+
+        /// <summary>
+        /// An index outside the job list leaves the labels as they are; test prints run with no
+        /// job in the list.
+        /// </summary>
+        private void setInfo(int nIndex)
+        {
+            if (nIndex < 0 || nIndex >= lvDataBinding.Items.Count)
+                return;
+
+            ImageData data = lvDataBinding.Items[nIndex] as ImageData;
+            label_info_name.Content = data.Name;
+            label_info_w_h.Content = data.ImageInformation.Xpixel.ToString() + " x " + data.ImageInformation.Ypixel.ToString();
+            label_info_resolution.Content = data.ResolutionText;
+            label_info_margin.Content = data.LeftMarginString + " / " + data.TopMarginString;
+
+            // Only the inks the job uses are shown.
+            List<string> colors = data.ImageInformation.ChannelColors;
+            image_colors_k.Visibility = colors.Contains("K") ? Visibility.Visible : Visibility.Collapsed;
+            image_colors_c.Visibility = colors.Contains("C") ? Visibility.Visible : Visibility.Collapsed;
+            image_colors_m.Visibility = colors.Contains("M") ? Visibility.Visible : Visibility.Collapsed;
+            image_colors_y.Visibility = colors.Contains("Y") ? Visibility.Visible : Visibility.Collapsed;
+            image_colors_w1.Visibility = colors.Contains("W1") ? Visibility.Visible : Visibility.Collapsed;
+            image_colors_w2.Visibility = colors.Contains("W2") ? Visibility.Visible : Visibility.Collapsed;
+            image_colors_w3.Visibility = colors.Contains("W3") ? Visibility.Visible : Visibility.Collapsed;
+            image_colors_w4.Visibility = colors.Contains("W4") ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        /// <summary>
+        /// The job being printed is the head of the list, since finished jobs are removed.
+        /// </summary>
+        private void setCopyNumber()
+        {
+            label_current_copy.Content = m_nCurrentCopy;
+            if (lvDataBinding.Items.Count > 0)
+            {
+                label_total_copy.Content = (lvDataBinding.Items[0] as ImageData).Copy;
+            }
+        }
+
+        /// <summary>
+        /// Draws the job at m_nCurrentJobListIndex on the print tab's table at its margins, scaled
+        /// from table mm to the smaller preview. With no job there (-1 once the list is empty) the
+        /// image and its marks get no size. isResetProgress empties the progress bar.
+        /// </summary>
+        private void setTablePreviewImage(bool isResetProgress)
+        {
+            if (isResetProgress)
+            {
+                table1ImageProgress.Height = 0;
+            }
+
+            int nWidth = 0;
+            int nHeight = 0;
+            Thickness margin = new Thickness();
+            imgTable1Preview.Source = null;
+            if (m_nCurrentJobListIndex >= 0 && m_nCurrentJobListIndex < lvDataBinding.Items.Count)
+            {
+                ImageData data = lvDataBinding.Items[m_nCurrentJobListIndex] as ImageData;
+                getImageSize(data.ImageInformation, out nWidth, out nHeight);
+                margin = new Thickness(data.LeftMargin * PREVIEW_UI_WIDTH / m_nTableWidth, data.TopMargin * PREVIEW_UI_HEIGHT / m_nTableHeight, 0, 0);
+                imgTable1Preview.Source = loadPreviewImage(data.Image);
+            }
+
+            imgTable1Preview.Width = nWidth * PREVIEW_UI_WIDTH / m_nTableWidth;
+            imgTable1Preview.Height = nHeight * PREVIEW_UI_HEIGHT / m_nTableHeight;
+            imgTable1Preview.Margin = margin;
+            table1ImageBorder.Width = imgTable1Preview.Width;
+            table1ImageBorder.Height = imgTable1Preview.Height;
+            table1ImageBorder.Margin = margin;
+            table1ImageProgress.Width = imgTable1Preview.Width;
+
+            // The margin marks run from the table edges to the image, as on the setup preview.
+            table1ImageLeftMargin.Margin = new Thickness(0, margin.Top, 0, 0);
+            table1ImageLeftMargin.Width = margin.Left;
+            table1ImageTopMargin.Margin = new Thickness(margin.Left, 0, 0, 0);
+            table1ImageTopMargin.Height = margin.Top;
+        }
+
+        /// <summary>
+        /// Shows the preview of the job at m_nCurrentJobListIndex beside the job list, or
+        /// nothing when isClear is set.
+        /// </summary>
+        private void setPrintingPreviewImage(bool isClear)
+        {
+            image_joblist_preview.Source = null;
+            if (!isClear)
+            {
+                image_joblist_preview.Source = loadPreviewImage((lvDataBinding.Items[m_nCurrentJobListIndex] as ImageData).Image);
+            }
+        }
+
+        /// <summary>
+        /// The file is read at once and not kept open, since preview files are deleted while the
+        /// program runs.
+        /// </summary>
+        private BitmapImage loadPreviewImage(string strPath)
+        {
+            BitmapImage bitmap = new BitmapImage();
+            bitmap.BeginInit();
+            bitmap.CacheOption = BitmapCacheOption.OnLoad;
+            bitmap.UriSource = new Uri(strPath);
+            bitmap.EndInit();
+            return bitmap;
         }
 
         private void Btn_maintenance_save_Click(object sender, RoutedEventArgs e)
