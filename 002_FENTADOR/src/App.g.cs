@@ -27,16 +27,6 @@ namespace FENTADOR {
                 return;
             }
             _contentLoaded = true;
-            this.StartupUri = new System.Uri("MainWindow.xaml", System.UriKind.Relative);
-            
-            #line 5 "..\..\App.xaml"
-            System.Uri resourceLocater = new System.Uri("/FENTADOR;component/app.xaml", System.UriKind.Relative);
-            
-            #line 1 "..\..\App.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-            #line default
-            #line hidden
         }
         
         /// <summary>
@@ -48,7 +38,7 @@ namespace FENTADOR {
         public static void Main() {
             FENTADOR.App app = new FENTADOR.App();
             app.InitializeComponent();
-            app.Run();
+            app.Run(new FENTADOR.MainWindow());
         }
     }
 }
