@@ -240,15 +240,14 @@ namespace FENTADOR
                         data |= dt4;
 
                         // nX is the pixel count up to the end of this byte pair. Pixels past the
-                        // image width are shifted out, 2 output bits each.
+                        // image width are cleared, 2 output bits each.
                         int nX = (j + 2) << 3;
 
                         if (nX > m_nWidth)
                         {
                             int nClearBitCount = (nX - m_nWidth) * 2;
 
-                            data >>= nClearBitCount;
-                            data <<= nClearBitCount;
+                            data &= (int)(-1L << nClearBitCount);
                         }
                         // Word nIdx of every nozzle line is stored in a block of 320 entries,
                         // indexed by line, so nUsedNozzles must not exceed 320.

@@ -72,13 +72,13 @@ namespace FENTADOR
         }
 
         /// <summary>
-        /// Runs only while the print job processor is ready or has finished loading an image, the
+        /// Runs only while the print job processor is idle or has finished loading an image, the
         /// main window is waiting on nothing and reports print-ready; otherwise the tick does
         /// nothing.
         /// </summary>
         private void checkFolder(Object stateInfo)
         {
-            if (m_printJobProcessor.getStatus() == PrintJobProcessor.PRINT_STATUS.PRINT_STATUS_READY ||
+            if (m_printJobProcessor.getStatus() == PrintJobProcessor.PRINT_STATUS.PRINT_STATUS_STOP ||
                 m_printJobProcessor.getStatus() == PrintJobProcessor.PRINT_STATUS.PRINT_STATUS_LOAD_IMAGE_COMPLETE)
             {
 

@@ -156,10 +156,10 @@ namespace FENTADOR
 				}
 				else
 				{
-					// Rounds the width up to a multiple of 32 and uses one bit per pixel for 320
-					// rows, so 1000 pixels gives 1024 and 320 * 1024 / 8 = 40960 bytes.
+					// Rounds the width up to a multiple of 32 and uses two bits per pixel for 320
+					// rows, as a loaded channel does, so 1000 pixels gives 1024 and 320 * 1024 / 4 = 81920 bytes.
 					var nBitmapWidth = (int)Math.Ceiling(m_nXpixel / 32.0) * 32;
-					int nMemorySize = 320 * nBitmapWidth / 8;
+					int nMemorySize = 320 * nBitmapWidth / 4;
 					b = new byte[nMemorySize];
 				}
 				

@@ -349,7 +349,7 @@ namespace FENTADOR
                 m_isWasabiTimeSet = true;
             } 
             else
-            if (strBoardName.CompareTo("MCB-AC") == 0 && !m_isMcbTimeSet)
+            if (strBoardName.CompareTo("MCB-DC") == 0 && !m_isMcbTimeSet)
             {
                 m_isMcbTimeSet = true;
             }
