@@ -88,22 +88,20 @@ namespace FENTADOR
         private void topMargin_Click(object sender, RoutedEventArgs e)
         {
             Console.WriteLine("topMargin_Click");
-
-            bool isInch = m_setting.Measure == 1;
-            int nMax = m_nTableHeight - m_nImageHeight;
-            var inputDialog = new InputNumberDialog(this, isInch ? mmToInch(m_nMarginTop) : m_nMarginTop, 0, isInch ? mmToInch(nMax) : nMax, true, isInch);
-            inputDialog.setCallback(new onComplete(numberPopupTopMarginCallback));
-            inputDialog.ShowDialog();
+            showMarginDialog(m_nMarginTop, m_nTableHeight - m_nImageHeight, numberPopupTopMarginCallback);
         }
 
         private void leftMargin_Click(object sender, RoutedEventArgs e)
         {
             Console.WriteLine("leftMargin_Click");
+            showMarginDialog(m_nMarginLeft, m_nTableWidth - m_nImageWidth, numberPopupLeftMarginCallback);
+        }
 
+        private void showMarginDialog(int nMargin, int nMax, onComplete callback)
+        {
             bool isInch = m_setting.Measure == 1;
-            int nMax = m_nTableWidth - m_nImageWidth;
-            var inputDialog = new InputNumberDialog(this, isInch ? mmToInch(m_nMarginLeft) : m_nMarginLeft, 0, isInch ? mmToInch(nMax) : nMax, true, isInch);
-            inputDialog.setCallback(new onComplete(numberPopupLeftMarginCallback));
+            var inputDialog = new InputNumberDialog(this, isInch ? mmToInch(nMargin) : nMargin, 0, isInch ? mmToInch(nMax) : nMax, true, isInch);
+            inputDialog.setCallback(callback);
             inputDialog.ShowDialog();
         }
 
