@@ -328,6 +328,9 @@ namespace FENTADOR
                                                         index++;
                                                         //delete xml
                                                         xmlInfo.Delete();
+                                                        // One job a tick: the next tick finds the processor
+                                                        // loading it and waits; the rest follow one by one.
+                                                        return;
                                                     }
                                                     else
                                                     {

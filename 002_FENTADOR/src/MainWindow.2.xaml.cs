@@ -786,5 +786,24 @@ namespace FENTADOR
         {
             listview_error_log.ItemsSource = new List<ErrorLogData>();
         }
+
+        /// <summary>
+        /// A board's error report becomes the next numbered row, and the list view shows it.
+        /// </summary>
+        private void addErrorLog(string strTask, string strCode, string strMsg)
+        {
+            List<ErrorLogData> listError = listview_error_log.ItemsSource as List<ErrorLogData>;
+            DateTime now = DateTime.Now;
+            listError.Add(new ErrorLogData()
+            {
+                No = listError.Count + 1,
+                Date = now.ToString("yyyy.MM.dd"),
+                Time = now.ToString("HH:mm:ss"),
+                Event = strTask,
+                Status = strCode,
+                Contents = strMsg,
+            });
+            listview_error_log.Items.Refresh();
+        }
     }
 }

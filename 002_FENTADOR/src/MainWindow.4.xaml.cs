@@ -262,10 +262,11 @@ namespace FENTADOR
             List<ImageData> folderList = new List<ImageData>();
             label_path.Content = m_strCurrentImageDir;
 
-            DirectoryInfo directoryInfo = new DirectoryInfo(m_strCurrentImageDir);
-            if (directoryInfo.Exists)
+            // No folder yet ("") or one that is gone leaves the list empty; Directory.Exists
+            // does not throw on an empty path as new DirectoryInfo("") does.
+            if (Directory.Exists(m_strCurrentImageDir))
             {
-                foreach (FileInfo info in directoryInfo.GetFiles("*_Preview.*"))
+                foreach (FileInfo info in new DirectoryInfo(m_strCurrentImageDir).GetFiles("*_Preview.*"))
                 {
                     // "job_Preview.png" gives "job\job", the start of "job\job.xml" and "job\job_K.bmp".
                     string strName = info.Name.Substring(0, info.Name.LastIndexOf("_"));

@@ -184,6 +184,7 @@ namespace FENTADOR
 
                                     String strLog = "[Error][" + strTask + "][" + strCode + "] " + strMsg;
                                     addSystemLog(strLog);
+                                    addErrorLog(strTask, strCode, strMsg);
                                 }));
                                 break;
 
@@ -597,6 +598,18 @@ namespace FENTADOR
                                                 default:
                                                     break;
                                             }
+                                        }
+                                    }));
+                                }
+                                else if (strFirstParam.CompareTo(ParsingData.PARAMETER_SYSTEM) == 0)
+                                {
+                                    // The reply to the system log's error-code button: each field
+                                    // goes into the system log.
+                                    this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
+                                    {
+                                        foreach (string param in dataArray)
+                                        {
+                                            addSystemLog("[System] " + param.Trim());
                                         }
                                     }));
                                 }
@@ -1237,6 +1250,7 @@ namespace FENTADOR
 
                                     String strLog = "[Error][" + strTask + "][" + strCode + "] " + strMsg;
                                     addSystemLog(strLog);
+                                    addErrorLog(strTask, strCode, strMsg);
                                 }));
                                 break;
 

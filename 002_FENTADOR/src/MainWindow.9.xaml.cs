@@ -51,6 +51,15 @@ namespace FENTADOR
             arrows.MouseEnter += arrows_MouseEnter;
             arrows.MouseLeave += arrows_MouseLeave;
             arrows.MouseLeftButtonDown += arrows_MouseLeftButtonDown;
+            // The arrows grid covers the table under the image: its clear background takes the
+            // double-click beside the image, and the buttons sit at its edges. The arrows also
+            // show while the pointer is over the image, which lies on the table.
+            arrows.Background = System.Windows.Media.Brushes.Transparent;
+            arrows.Width = TABLE_UI_WIDTH;
+            arrows.Height = TABLE_UI_HEIGHT;
+            arrows.Opacity = 0;
+            imgPrintingPreview.MouseEnter += arrows_MouseEnter;
+            imgPrintingPreview.MouseLeave += arrows_MouseLeave;
             btn_arrowUp = Clicked<Button>("btn_arrowUp", btn_arrowUp_Click);
             imageArrowUp = Named<Image>("imageArrowUp");
             btn_arrowDown = Clicked<Button>("btn_arrowDown", btn_arrowDown_Click);
@@ -59,6 +68,12 @@ namespace FENTADOR
             imageArrowLeft = Named<Image>("imageArrowLeft");
             btn_arrowRight = Clicked<Button>("btn_arrowRight", btn_arrowRight_Click);
             imageArrowRight = Named<Image>("imageArrowRight");
+            btn_arrowUp.HorizontalAlignment = btn_arrowDown.HorizontalAlignment = HorizontalAlignment.Center;
+            btn_arrowUp.VerticalAlignment = VerticalAlignment.Top;
+            btn_arrowDown.VerticalAlignment = VerticalAlignment.Bottom;
+            btn_arrowLeft.VerticalAlignment = btn_arrowRight.VerticalAlignment = VerticalAlignment.Center;
+            btn_arrowLeft.HorizontalAlignment = HorizontalAlignment.Left;
+            btn_arrowRight.HorizontalAlignment = HorizontalAlignment.Right;
             topMargin = Clicked<Button>("topMargin", topMargin_Click);
             labelTopMargin = Named<Label>("labelTopMargin");
             labelTopMarginMeasure = Named<Label>("labelTopMarginMeasure");
@@ -116,6 +131,9 @@ namespace FENTADOR
             btn_play = Clicked<Button>("btn_play", btn_message_Click);
             btn_pause = Clicked<Button>("btn_pause", btn_message_Click);
             btn_cancel = Clicked<Button>("btn_cancel", btn_message_Click);
+            // Nothing prints yet: startPrint enables these, and "done" disables them again.
+            btn_pause.IsEnabled = false;
+            btn_cancel.IsEnabled = false;
             image_joblist_preview = Named<Image>("image_joblist_preview");
             lvDataBinding = Named<ListView>("lvDataBinding");
 
@@ -398,6 +416,7 @@ namespace FENTADOR
             // waveform popup
             waveform_popup = Named<Grid>("waveform_popup");
             label_waveform_popup_title = Named<Label>("label_waveform_popup_title");
+            label_waveform_popup_title.Content = "Apply Waveform";
             cb_waveform_k = Named<CheckBox>("cb_waveform_k");
             cb_waveform_m = Named<CheckBox>("cb_waveform_m");
             cb_waveform_c = Named<CheckBox>("cb_waveform_c");
@@ -428,6 +447,7 @@ namespace FENTADOR
             // initialization popup
             init_popup = Named<Grid>("init_popup");
             label_init_title = Named<Label>("label_init_title");
+            label_init_title.Content = "Initialization";
             btn_init_close = Clicked<Button>("btn_init_close", btn_init_close_Click);
             ellipse_wasabi_connection = Named<Ellipse>("ellipse_wasabi_connection");
             ellipse_usb_connection = Named<Ellipse>("ellipse_usb_connection");
@@ -442,8 +462,10 @@ namespace FENTADOR
             // serial number popup
             serial_popup = Named<Grid>("serial_popup");
             label_serial_title = Named<Label>("label_serial_title");
+            label_serial_title.Content = "Serial Number";
             tb_serial = Named<TextBox>("tb_serial");
             label_serial_alert = Named<Label>("label_serial_alert");
+            label_serial_alert.Content = "The serial number must be 11 characters.";
             label_serial_alert.Visibility = Visibility.Hidden;
             btn_serial_ok = Clicked<Button>("btn_serial_ok", btn_serial_ok_Click);
             btn_serial_cancel = Clicked<Button>("btn_serial_cancel", btn_serial_cancel_Click);
@@ -460,7 +482,7 @@ namespace FENTADOR
 
             // The previews' image, borders and margin marks are moved by their Margin from the
             // preview's top left corner.
-            foreach (var element in new FrameworkElement[] { imagePreview, imgPrintingPreview, printImageBorder, printImageLeftMargin, printImageTopMargin,
+            foreach (var element in new FrameworkElement[] { imagePreview, arrows, imgPrintingPreview, printImageBorder, printImageLeftMargin, printImageTopMargin,
                 table1Preview, imgTable1Preview, table1ImageBorder, table1ImageProgress, table1ImageLeftMargin, table1ImageTopMargin })
             {
                 element.HorizontalAlignment = HorizontalAlignment.Left;
@@ -476,8 +498,9 @@ namespace FENTADOR
                 Docked(Row(btn_order_name, btn_order_resolution, btn_order_date), Dock.Top),
                 Docked(Add(new StackPanel(),
                     Row(labelWidth, labelWidthMeasure, labelHeight, labelHeightMeasure),
-                    Add(imagePreview, tableBorder, table1, imgPrintingPreview, printImageBorder, printImageLeftMargin, printImageTopMargin,
-                        Add(arrows, Row(btn_arrowUp, imageArrowUp, btn_arrowDown, imageArrowDown, btn_arrowLeft, imageArrowLeft, btn_arrowRight, imageArrowRight))),
+                    Add(imagePreview, tableBorder, table1,
+                        Add(arrows, btn_arrowUp, imageArrowUp, btn_arrowDown, imageArrowDown, btn_arrowLeft, imageArrowLeft, btn_arrowRight, imageArrowRight),
+                        imgPrintingPreview, printImageBorder, printImageLeftMargin, printImageTopMargin),
                     Row(topMargin, labelTopMargin, labelTopMarginMeasure, leftMargin, labelLeftMargin, labelLeftMarginMeasure),
                     Row(combobox_direction, set_copy, label_copy, btn_add_joblist)), Dock.Bottom),
                 listview_folder);
