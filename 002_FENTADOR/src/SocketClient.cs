@@ -49,23 +49,26 @@ namespace FENTADOR
 
         public void ConnectToServer(string hostName, UInt16 hostPort)
         {
+            StopClient();
             m_ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.IP);
-            bool result = false;
+            g_Connected = true;
             try {
                 m_ClientSocket.BeginConnect(hostName, hostPort, m_fnConnectCallback, m_ClientSocket);
-                result = true;
             } catch(Exception e)
             {
-                result = false;
+                g_Connected = false;
+                m_ClientSocket.Close();
                 string strMessage = string.Format("Connect Error : {0}", e.Message);
                 m_callback(strMessage);
             }
-            g_Connected = result;
         }
 
         public void StopClient()
         {
-            m_ClientSocket.Close();
+            g_Connected = false;
+            m_nStatus = 0;
+            if (m_ClientSocket != null)
+                m_ClientSocket.Close();
         }
 
         public int GetStatus()
@@ -127,9 +130,11 @@ namespace FENTADOR
             {
                 received = obj.WorkingSocket.EndReceive(ar);
             }
-            catch
+            catch (Exception e)
             {
-                return;
+                received = 0;
+                if (g_Connected && obj.WorkingSocket == m_ClientSocket)
+                    m_callback(string.Format("Receive Error : {0}", e.Message));
             }
             if (received > 0)
             {
@@ -137,6 +142,12 @@ namespace FENTADOR
                 Array.Copy(obj.Buffer, packet, received);
                 string message = Encoding.UTF8.GetString(packet);
                 m_callback(message);
+            }
+            else
+            {
+                if (obj.WorkingSocket == m_ClientSocket)
+                    StopClient();
+                return;
             }
             try
             {
@@ -177,7 +188,22 @@ namespace FENTADOR
         private void handleConnect(IAsyncResult ar)
         {
             Console.WriteLine("handleConnect");
-            if (g_Connected)
+            Socket socket = (Socket)ar.AsyncState;
+            try
+            {
+                socket.EndConnect(ar);
+            }
+            catch (Exception e)
+            {
+                if (g_Connected && socket == m_ClientSocket)
+                {
+                    StopClient();
+                    string strMessage = string.Format("Connect Error : {0}", e.Message);
+                    m_callback(strMessage);
+                }
+                return;
+            }
+            if (g_Connected && socket == m_ClientSocket)
             {
                 m_nStatus = 1;
                 

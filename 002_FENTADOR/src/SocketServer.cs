@@ -93,14 +93,13 @@ namespace FENTADOR
                 m_ServerSocket.Bind(new IPEndPoint(IPAddress.Any, PORT));
                 m_ServerSocket.Listen(5);
                 m_ServerSocket.BeginAccept(m_fnAcceptHandler, null);
-                
+                m_nStatus = 1;
             }
             catch (Exception e)
             {
                 string strMessage = string.Format("Socket Error : {0}", e.Message);
                 m_mainCallback(strMessage, 0);
             }
-            m_nStatus = 1;
 
             wasabi_connection = false;
             mcb_connection = false;
@@ -111,9 +110,10 @@ namespace FENTADOR
 
         public void checkClientsConnection(Object stateInfo)
         {
-            for (int i = m_listConnectedClients.Count - 1; i >= 0; i--)
+            Socket[] arrClients = getConnectedClients();
+            for (int i = arrClients.Length - 1; i >= 0; i--)
             {
-                Socket clientSocket = m_listConnectedClients[i];
+                Socket clientSocket = arrClients[i];
                 Console.WriteLine(i.ToString() + " : " + clientSocket.Handle.ToString() + " : " + clientSocket.RemoteEndPoint.ToString());
                 if (!sendMessage("ping\n", clientSocket))
                 {
@@ -135,7 +135,8 @@ namespace FENTADOR
                     }
 
                     clientSocket.Close();
-                    m_listConnectedClients.RemoveAt(i);
+                    lock (m_listConnectedClients)
+                        m_listConnectedClients.Remove(clientSocket);
                 }
                 else
                 {
@@ -169,6 +170,10 @@ namespace FENTADOR
             if (m_nStatus == 1)
             {
                 m_ServerSocket.Close();
+                foreach (var socket in getConnectedClients())
+                    socket.Close();
+                lock (m_listConnectedClients)
+                    m_listConnectedClients.Clear();
             }
             m_nStatus = 0;
             m_timer.Change(-1, -1);
@@ -203,7 +208,7 @@ namespace FENTADOR
 
         public void SendMessageAll(string message)
         {
-            foreach (var socket in m_listConnectedClients)
+            foreach (var socket in getConnectedClients())
             {
                 sendMessage(message, socket);
             }
@@ -252,9 +257,10 @@ namespace FENTADOR
         {
             string strDestinationIP = getIpFromBoardname(strBoardName);
 
-            for (int j = m_listConnectedClients.Count - 1; j >= 0; j--)
+            Socket[] arrClients = getConnectedClients();
+            for (int j = arrClients.Length - 1; j >= 0; j--)
             {
-                Socket clientSocket = m_listConnectedClients[j];
+                Socket clientSocket = arrClients[j];
                 string strClientIPInfo = clientSocket.RemoteEndPoint.ToString();
                 strClientIPInfo = strClientIPInfo.Substring(0, strClientIPInfo.IndexOf(":"));
                 if (strDestinationIP.CompareTo(strClientIPInfo) == 0)
@@ -290,27 +296,38 @@ namespace FENTADOR
 
         public void sendData(byte[] data)
         {
-            AsyncObject obj = new AsyncObject(1);
-            obj.Buffer = data;
-            obj.WorkingSocket = m_ServerSocket;
+            foreach (var socket in getConnectedClients())
+            {
+                AsyncObject obj = new AsyncObject(1);
+                obj.Buffer = data;
+                obj.WorkingSocket = socket;
 
-            try
-            {
-                m_ServerSocket.BeginSend(obj.Buffer, 0, obj.Buffer.Length, SocketFlags.None, m_fnSendHandler, obj);
-            }
-            catch (Exception e)
-            {
-                string strMessage = string.Format("Send Error : {0}", e.Message);
-                m_printCallback(strMessage, 0);
-                m_mainCallback(strMessage, 0);
+                try
+                {
+                    socket.BeginSend(obj.Buffer, 0, obj.Buffer.Length, SocketFlags.None, m_fnSendHandler, obj);
+                }
+                catch (Exception e)
+                {
+                    string strMessage = string.Format("Send Error : {0}", e.Message);
+                    m_printCallback(strMessage, 0);
+                    m_mainCallback(strMessage, 0);
+                }
             }
         }
         
         private void handleClientConnectionRequest(IAsyncResult ar)
         {
             Console.WriteLine("Client Connected");
-            Socket clientSocket = m_ServerSocket.EndAccept(ar);
-            m_ServerSocket.BeginAccept(m_fnAcceptHandler, null);
+            Socket clientSocket;
+            try
+            {
+                clientSocket = m_ServerSocket.EndAccept(ar);
+                m_ServerSocket.BeginAccept(m_fnAcceptHandler, null);
+            }
+            catch (ObjectDisposedException)
+            {
+                return;
+            }
             string strIP = getRemoteIp(clientSocket);
             string strBoardName = "";
             if (strIP.CompareTo(IP_WASABI) == 0)
@@ -341,7 +358,8 @@ namespace FENTADOR
             AsyncObject obj = new AsyncObject(4096);
             obj.WorkingSocket = clientSocket;
 
-            m_listConnectedClients.Add(clientSocket);
+            lock (m_listConnectedClients)
+                m_listConnectedClients.Add(clientSocket);
             clientSocket.BeginReceive(obj.Buffer, 0, obj.Buffer.Length, SocketFlags.None, m_fnReceiveHandler, obj);
             
             if(strBoardName.CompareTo("WASABI") == 0 && !m_isWasabiTimeSet)
@@ -405,9 +423,10 @@ namespace FENTADOR
                     {
                         string strDestinationIP = getIpFromBoardname(strTargetBoardName);
 
-                        for (int j = m_listConnectedClients.Count - 1; j >= 0; j--)
+                        Socket[] arrClients = getConnectedClients();
+                        for (int j = arrClients.Length - 1; j >= 0; j--)
                         {
-                            Socket clientSocket = m_listConnectedClients[j];
+                            Socket clientSocket = arrClients[j];
                             string tmpClientIP = clientSocket.RemoteEndPoint.ToString();
                             tmpClientIP = tmpClientIP.Substring(0, tmpClientIP.IndexOf(":"));
                             if (strDestinationIP.CompareTo(tmpClientIP) == 0)
@@ -419,6 +438,10 @@ namespace FENTADOR
                     
                 }
             }
+            else
+            {
+                return;
+            }
             try {
                 obj.ClearBuffer();
                 obj.WorkingSocket.BeginReceive(obj.Buffer, 0, obj.Buffer.Length, SocketFlags.None, m_fnReceiveHandler, obj);
@@ -429,6 +452,12 @@ namespace FENTADOR
                 m_printCallback(strMessage, 0);
                 m_mainCallback(strMessage, 0);
             }
+        }
+
+        private Socket[] getConnectedClients()
+        {
+            lock (m_listConnectedClients)
+                return m_listConnectedClients.ToArray();
         }
 
         private static string getRemoteIp(Socket socket)
