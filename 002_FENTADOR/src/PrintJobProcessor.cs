@@ -1116,11 +1116,14 @@ namespace FENTADOR
             for (int nPass = 1; nPass <= PassCount; nPass++)
             {
                 double dSize = sendPassData(nPass);
-                // sendPassData returns -1 only for a missing file. Send failures come back as a
-                // size value and are not caught here.
+                // sendPassData returns -1 for a missing file and -ERROR_SEND for a failed send.
                 if (dSize == -1)
                 {
                     return ERROR_FILE;
+                }
+                if (dSize == -ERROR_SEND)
+                {
+                    return ERROR_SEND;
                 }
 
                 dAccSize += dSize;
@@ -1187,9 +1190,8 @@ namespace FENTADOR
                 }
                 numBytesToRead = imageDataArray.Length;
 
-                // The byte count must be a multiple of 4. Otherwise BlockCopy into the shorter
-                // uint array throws.
-                uint[] configArray = new uint[imageDataArray.Length / 4];
+                // Any 1 to 3 trailing bytes fill the last uint, zero-padded.
+                uint[] configArray = new uint[(imageDataArray.Length + 3) / 4];
 
                 Buffer.BlockCopy(imageDataArray, 0, configArray, 0, imageDataArray.Length);
 
@@ -1223,7 +1225,8 @@ namespace FENTADOR
                         else
                         {
                             m_callback("send", "error", 0, 0);
-                            return ERROR_SEND;
+                            fileStream.Close();
+                            return -ERROR_SEND;
                         }
                     }
 
@@ -1248,8 +1251,8 @@ namespace FENTADOR
 
         /// <summary>
         /// Reads one merged pass file and sends it as image packets of at most 0x00fffff4 words.
-        /// Returns the number of words sent, or -1 if the file is missing. An aborted transfer is
-        /// reported but the loop continues with the next chunk.
+        /// Returns the number of words sent, -1 if the file is missing, or -ERROR_SEND if a chunk
+        /// fails. An aborted transfer is reported but the loop continues with the next chunk.
         /// </summary>
         private double sendPassData(int nPass)
         {
@@ -1291,7 +1294,7 @@ namespace FENTADOR
                 }
                 numBytesToRead = imageDataArray.Length;
 
-                uint[] configArray = new uint[imageDataArray.Length / 4];
+                uint[] configArray = new uint[(imageDataArray.Length + 3) / 4];
 
                 Buffer.BlockCopy(imageDataArray, 0, configArray, 0, imageDataArray.Length);
 
@@ -1323,7 +1326,8 @@ namespace FENTADOR
                         else
                         {
                             m_callback("send", "error", 0, 0);
-                            return ERROR_SEND;
+                            fileStream.Close();
+                            return -ERROR_SEND;
                         }
                     }
 
@@ -2359,6 +2363,11 @@ namespace FENTADOR
                     if (m_setting.dataEnable)
                     {
 						nResult = makeSendData(dStartPos, m_nPassNum, colorMode, nTable, m_nDirection, nCurrentLayer);
+						if (nResult != NO_ERROR)
+						{
+							closeUSB();
+							return nResult;
+						}
 					}
 
 					m_printStatus = PRINT_STATUS.PRINT_STATUS_PRINTING_START;
@@ -2784,7 +2793,7 @@ namespace FENTADOR
 
         /// <summary>
         /// Tries to open the USB device up to 3 times in total, with a pause between attempts. The
-        /// retry counter is cleared only after a final failure.
+        /// retry counter is cleared after a final failure and after a success.
         /// </summary>
         public bool openUSB(bool isFirstOpen)
         {
@@ -2832,6 +2841,7 @@ namespace FENTADOR
                 return false;
             }
 
+            m_nOpenRetryCount = 0;
             return true;
         }
 

@@ -12,8 +12,8 @@ namespace FENTADOR
     class SendData
     {
         /// <summary>
-        /// Called with 0 when a send finishes or is stopped; it is never called when a pass fails,
-        /// so the caller must learn about failures through the processor's own callback.
+        /// Called with 0 when a send finishes or is stopped, and with FT_DEVICE_NOT_OPENED when USB
+        /// cannot be opened; a failed pass is reported through the processor's own callback.
         /// </summary>
         public onSendData m_callback;
         
@@ -25,8 +25,8 @@ namespace FENTADOR
         private int m_nCompletePass;
 
         /// <summary>
-        /// False while a send loop is running and set back to true when it ends normally or by
-        /// stop; a failed pass returns without restoring it.
+        /// False while a send loop is running and set back to true when it ends normally, by stop
+        /// or by a failed pass.
         /// </summary>
         private Boolean m_isSendEnable;
         /// <summary>
@@ -108,10 +108,12 @@ namespace FENTADOR
             m_isStopSend = false;
             m_isSendEnable = false;
 
-            // A failed open is ignored, and the loop goes on to try sending anyway.
+            // A failed open ends the send and reports the device as not opened.
             if (!m_printJobProcessor.openUSB(true))
             {
-                
+                m_isSendEnable = true;
+                m_callback((int)FTD3XX_NET.FTDI.FT_STATUS.FT_DEVICE_NOT_OPENED);
+                return;
             }
 
             m_nCompletePass = 0;
@@ -158,10 +160,12 @@ namespace FENTADOR
 
                 double result = sendPassData(i);
 
-                // A failed pass returns without closing USB, resetting m_isSendEnable or firing
-                // m_callback.
+                // A failed pass has been reported through the processor's callback; the send
+                // ends with USB closed.
                 if (result == -1)
                 {
+                    m_printJobProcessor.closeUSB();
+                    m_isSendEnable = true;
                     return;
                 }
             }
@@ -192,13 +196,12 @@ namespace FENTADOR
                 uint[] imageData = loadPassData(i);
                 if (imageData != null)
                 {
-                    // This memory wait has no stop check, so a stop request is seen only after
-                    // memory frees up.
+                    // A stop request also ends this memory wait.
                     while (true)
                     {
                         int nMemory = m_printJobProcessor.getMemory();
 
-                        if (nMemory > 1)
+                        if (nMemory > 1 || m_isStopSend == true)
                         {
                             break;
                         }
@@ -219,14 +222,21 @@ namespace FENTADOR
                         return;
                     }
 
-                    // The result is ignored, so a chunk failure is reported only through the
-                    // processor callback and the loop goes on to the next pass.
-                    sendData(imageData);
+                    // A chunk failure has been reported through the processor callback and ends
+                    // the send.
+                    if (sendData(imageData) == -1)
+                    {
+                        m_printJobProcessor.closeUSB();
+                        m_isSendEnable = true;
+                        return;
+                    }
                 }
                 else
                 {
-                    // A missing pass file ends the send silently, with USB left open and no
-                    // callback.
+                    // A missing pass file is reported and ends the send.
+                    m_printJobProcessor.m_callback("send", "error", 0, 0);
+                    m_printJobProcessor.closeUSB();
+                    m_isSendEnable = true;
                     return;
                 }
             }
@@ -248,7 +258,9 @@ namespace FENTADOR
 
             if (!m_printJobProcessor.openUSB(true))
             {
-
+                m_isSendEnable = true;
+                m_callback((int)FTD3XX_NET.FTDI.FT_STATUS.FT_DEVICE_NOT_OPENED);
+                return;
             }
 
             m_nCompletePass = 0;
@@ -272,6 +284,8 @@ namespace FENTADOR
 
                     if (result == -1)
                     {
+                        m_printJobProcessor.closeUSB();
+                        m_isSendEnable = true;
                         return;
                     }
                 }
@@ -338,8 +352,8 @@ namespace FENTADOR
                 }
 
                 nNumBytesToRead = dataArray.Length;
-                // Any 1 to 3 trailing bytes that do not fill a whole uint are dropped.
-                uint[] imageDataArray = new uint[dataArray.Length / 4];
+                // Any 1 to 3 trailing bytes fill the last uint, zero-padded.
+                uint[] imageDataArray = new uint[(dataArray.Length + 3) / 4];
                 Buffer.BlockCopy(dataArray, 0, imageDataArray, 0, dataArray.Length);
 
                 int nIndex = 0;
@@ -372,9 +386,8 @@ namespace FENTADOR
                         {
                             m_printJobProcessor.m_callback("send", "error", 0, 0);
                         }
-                        
-                        // Returning early skips fileStream.Close(), so the file stays open until
-                        // the stream is finalized.
+
+                        fileStream.Close();
                         return -1;
                     }
                     else
@@ -394,6 +407,7 @@ namespace FENTADOR
             {
                 // Notify the user that the file was not found.
                 Console.WriteLine("No file : strFilePath = " + path);
+                m_printJobProcessor.m_callback("send", "error", 0, 0);
 
                 return -1;
             }
@@ -448,7 +462,7 @@ namespace FENTADOR
                 }
 
                 nNumBytesToRead = dataArray.Length;
-                uint[] imageDataArray = new uint[dataArray.Length / 4];
+                uint[] imageDataArray = new uint[(dataArray.Length + 3) / 4];
                 Buffer.BlockCopy(dataArray, 0, imageDataArray, 0, dataArray.Length);
 
                 fileStream.Close();
@@ -566,7 +580,7 @@ namespace FENTADOR
                 }
 
                 nNumBytesToRead = dataArray.Length;
-                uint[] imageDataArray = new uint[dataArray.Length / 4];
+                uint[] imageDataArray = new uint[(dataArray.Length + 3) / 4];
                 Buffer.BlockCopy(dataArray, 0, imageDataArray, 0, dataArray.Length);
                 
                 int nIndex = 0;
@@ -598,6 +612,7 @@ namespace FENTADOR
                             m_printJobProcessor.m_callback("send", "error", 0, 0);
                         }
 
+                        fileStream.Close();
                         return -1;
                     }
                     else
@@ -616,6 +631,7 @@ namespace FENTADOR
             {
                 // Notify the user that the file was not found.
                 Console.WriteLine("No file : strFilePath = " + path);
+                m_printJobProcessor.m_callback("send", "error", 0, 0);
 
                 return -1;
             }
