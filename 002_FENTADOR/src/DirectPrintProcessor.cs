@@ -58,9 +58,22 @@ namespace FENTADOR
                 m_timer.Change(Timeout.Infinite, Timeout.Infinite);
             }
 
-            // The timer fires every second on a thread-pool thread, and a slow pass can overlap
-            // the next tick because nothing stops the timer during a pass.
-            m_timer = new System.Threading.Timer(checkFolder, null, 1000, 1000);
+            // The timer fires every second on a thread-pool thread; a tick that comes while a
+            // slow pass still runs is skipped, so one job is never reported twice.
+            m_timer = new System.Threading.Timer(stateInfo =>
+            {
+                if (Monitor.TryEnter(m_xmlParser))
+                {
+                    try
+                    {
+                        checkFolder(stateInfo);
+                    }
+                    finally
+                    {
+                        Monitor.Exit(m_xmlParser);
+                    }
+                }
+            }, null, 1000, 1000);
 
             m_setting = Setting.getInstance;
         }
@@ -111,10 +124,13 @@ namespace FENTADOR
                                     case ".jpg":
                                     case ".jpeg":
                                     case ".png":
-                                        // Assumes the file name holds an underscore; LastIndexOf
-                                        // returns -1 otherwise and Substring throws, ending the
-                                        // tick. Example: "C:\drop\job1_Preview.png" gives folder
+                                        // A name without an underscore is no preview and is
+                                        // skipped. Example: "C:\drop\job1_Preview.png" gives folder
                                         // "C:\drop\job1".
+                                        if (info.Name.LastIndexOf("_") < 0)
+                                        {
+                                            break;
+                                        }
                                         string imageFolder = info.FullName.Substring(0, info.FullName.LastIndexOf("_"));
 
                                         string imageFile = info.Name;
@@ -336,12 +352,19 @@ namespace FENTADOR
                                                     {
                                                         // The XML exists but could not be parsed, so the
                                                         // folder named after the job prefix is removed
-                                                        // recursively; Delete throws if it is in use, ending
-                                                        // this tick.
-                                                        DirectoryInfo imageInfoPath = new DirectoryInfo(imageFolder);
-                                                        if (imageInfoPath.Exists)
+                                                        // recursively; if it is in use, it is left for a
+                                                        // later tick.
+                                                        try
                                                         {
-                                                            imageInfoPath.Delete(true);
+                                                            DirectoryInfo imageInfoPath = new DirectoryInfo(imageFolder);
+                                                            if (imageInfoPath.Exists)
+                                                            {
+                                                                imageInfoPath.Delete(true);
+                                                            }
+                                                        }
+                                                        catch (Exception e)
+                                                        {
+                                                            Console.WriteLine(e.Message);
                                                         }
                                                     }
                                                 }

@@ -66,7 +66,7 @@ namespace FENTADOR
             Console.WriteLine(dw.ToString() + " " + dh.ToString());
 
             addLabel(0, 0, 25, 20, m_nMax.ToString());
-            int nHalf = (m_nMax - m_nMin) / 2;
+            int nHalf = m_nMin + (m_nMax - m_nMin) / 2;
             // The top margin is added and then subtracted, so it cancels. With dh 100, the three
             // scale labels sit at y 0, 50 and 100.
             addLabel(0, (int)(m_dTopMargin + dh / 2 - m_dTopMargin), 25, 20, nHalf.ToString());
@@ -78,7 +78,7 @@ namespace FENTADOR
                 // The value is scaled by dh over the range and measured up from the bottom of the
                 // plot, and the trailing 10 equals the top margin. With dh 100 and a range of
                 // 0–100, value 50 gives y 60.
-                int nValueY = (int)(dh - dh / (m_nMax - m_nMin) * (m_values[i].Value)) + 10;
+                int nValueY = (int)(dh - dh / (m_nMax - m_nMin) * (m_values[i].Value - m_nMin)) + 10;
                 Console.WriteLine(nValueX.ToString() + " " + nValueY.ToString());
 
                 drawEllipse(nValueX, nValueY);
@@ -90,7 +90,7 @@ namespace FENTADOR
                     // The next point is recomputed with the same formula so the line ends at the
                     // centre of the next dot. The last value gets no line.
                     int nValueX2 = (int)(dw2 * (i + 1) + dw2 / 2 + m_dLeftMargin);
-                    int nValueY2 = (int)(dh - dh / (m_nMax - m_nMin) * (m_values[i + 1].Value)) + 10;
+                    int nValueY2 = (int)(dh - dh / (m_nMax - m_nMin) * (m_values[i + 1].Value - m_nMin)) + 10;
                     Console.WriteLine(nValueX2.ToString() + " " + nValueY2.ToString());
 
                     drawLine(nValueX, nValueX2, nValueY, nValueY2);

@@ -114,7 +114,7 @@ namespace FENTADOR
             {
                 dataStr = "";
             }
-            if (dataStr.Length < m_nMaxLength)
+            if (dataStr.Length < m_nMaxLength || e.Key == Key.Return)
             {
                 switch (e.Key)
                 {

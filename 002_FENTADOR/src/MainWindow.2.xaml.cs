@@ -733,10 +733,12 @@ namespace FENTADOR
         }
 
         /// <summary>
-        /// The callers attach their own Click handlers to the two buttons after opening.
+        /// The callers attach their own Click handlers to the two buttons after opening; those of
+        /// a popup opened before are detached first.
         /// </summary>
         private void selectPopupOpen(string strTitle, string strMessage, string strButton1, string strButton2)
         {
+            selectPopupClose();
             label_select_popup_title.Content = strTitle;
             textblock_select_popup.Text = strMessage;
             btn_select_popup_1.Content = strButton1;

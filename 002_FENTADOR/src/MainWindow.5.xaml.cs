@@ -931,8 +931,9 @@ namespace FENTADOR
 
                                                 // Status polling starts again, with servo and board
                                                 // IO offset by 500 ms so their replies do not arrive
-                                                // together. The old timer references are replaced
-                                                // without being stopped here.
+                                                // together. The old timers are disposed first.
+                                                m_mcbTimer.Dispose();
+                                                m_isbTimer.Dispose();
                                                 m_mcbTimer = new System.Threading.Timer(getAllServo, null, 0, 1000);
                                                 m_isbTimer = new System.Threading.Timer(getBoardIO, null, 500, 1000);
                                                 motion_jog.IsEnabled = true;

@@ -115,8 +115,10 @@ namespace FENTADOR
 
                                 // The servo and board polls start only after loading completes.
                                 // They are staggered by 500 ms so both one-second polls do not
-                                // fire together. Each "complete" creates new timers and replaces
-                                // the references held in these fields.
+                                // fire together. Each "complete" disposes the old timers and
+                                // creates new ones.
+                                m_mcbTimer.Dispose();
+                                m_isbTimer.Dispose();
                                 m_mcbTimer = new System.Threading.Timer(new TimerCallback(getAllServo), null, 0, 1000);
                                 m_isbTimer = new System.Threading.Timer(new TimerCallback(getBoardIO), null, 500, 1000);
 
@@ -1038,8 +1040,13 @@ namespace FENTADOR
 
         private void setForwardAdjustmentValues(int nIndex)
         {
-            // int.Parse throws on non-numeric text. If the third box fails, the first two fields
-            // are already written.
+            // If any box holds empty or non-numeric text, nothing is written.
+            int nValue;
+            if (!int.TryParse(textbox_forward_k.Text, out nValue) || !int.TryParse(textbox_forward_c.Text, out nValue) ||
+                !int.TryParse(textbox_forward_m.Text, out nValue) || !int.TryParse(textbox_forward_y.Text, out nValue))
+            {
+                return;
+            }
             if(nIndex == 0)
             {
                 m_maintenance.headOffsetParameters.XoffsetH1_600_forward_dot = int.Parse(textbox_forward_k.Text);

@@ -26,9 +26,15 @@ namespace FENTADOR
         {
             // defaultParameters is fetched here but not read again in this method.
             HeadOffsetParameters defaultParameters = m_maintenance.getDefaultValueToShow();
-            // Writes the four text boxes (K, C, M, Y) into head 1 to 4 for the selected dpi.
-            // int.Parse throws on empty or non-numeric text. Any index other than 0 or 1 writes
-            // nothing.
+            // Writes the four text boxes (K, C, M, Y) into head 1 to 4 for the selected dpi. If
+            // any box holds empty or non-numeric text, or the index is not 0 or 1, nothing is
+            // written.
+            int nValue;
+            if (!int.TryParse(textbox_reverse_k.Text, out nValue) || !int.TryParse(textbox_reverse_c.Text, out nValue) ||
+                !int.TryParse(textbox_reverse_m.Text, out nValue) || !int.TryParse(textbox_reverse_y.Text, out nValue))
+            {
+                return;
+            }
             if (nIndex == 0)
             {
                 m_maintenance.headOffsetParameters.XoffsetH1_600_reverse_dot = int.Parse(textbox_reverse_k.Text);
@@ -70,10 +76,14 @@ namespace FENTADOR
         /// <param name="nIndex">0 = 600 dpi // 1 = 1200 dpi // 2 = 1800 dpi // 3 = 2400 dpi</param>
         private void setFeedingAdjustment(int nIndex)
         {
+            // Empty or non-numeric text writes nothing.
+            float fValue;
+            if (!float.TryParse(textbox_feeding_adjustment.Text, out fValue))
+            {
+                return;
+            }
             switch (nIndex)
             {
-                // float.Parse throws on empty or non-numeric text, so a bad entry aborts the radio
-                // switch before the index changes.
                 case 0: m_maintenance.headOffsetParameters.FAum600 = float.Parse(textbox_feeding_adjustment.Text); break;
                 case 1: m_maintenance.headOffsetParameters.FAum1200 = float.Parse(textbox_feeding_adjustment.Text); break;
                 case 2: m_maintenance.headOffsetParameters.FAum1800 = float.Parse(textbox_feeding_adjustment.Text); break;
@@ -102,6 +112,11 @@ namespace FENTADOR
         /// <param name="nIndex">0 = 600 dpi // 1 = 1200 dpi</param>
         private void setBiOffset(int nIndex)
         {
+            float fValue;
+            if (!float.TryParse(textbox_bi_offset.Text, out fValue))
+            {
+                return;
+            }
             switch (nIndex)
             {
                 case 0: m_maintenance.headOffsetParameters.BiOffset600 = float.Parse(textbox_bi_offset.Text); break;
@@ -121,6 +136,13 @@ namespace FENTADOR
 
         private void setHomeAdjustment()
         {
+            // If any box holds empty or non-numeric text, nothing is written.
+            float fValue;
+            if (!float.TryParse(textbox_adjustment_x.Text, out fValue) || !float.TryParse(textbox_adjustment_y.Text, out fValue) ||
+                !float.TryParse(textbox_adjustment_b.Text, out fValue) || !float.TryParse(textbox_adjustment_wiper.Text, out fValue))
+            {
+                return;
+            }
             m_maintenance.headOffsetParameters.XHomeOffset = float.Parse(textbox_adjustment_x.Text);
             m_maintenance.headOffsetParameters.YHomeOffset = float.Parse(textbox_adjustment_y.Text);
             m_maintenance.headOffsetParameters.BHomeOffset = float.Parse(textbox_adjustment_b.Text);
@@ -138,6 +160,11 @@ namespace FENTADOR
 
         private void setMechanicalOffset()
         {
+            double dValue;
+            if (!double.TryParse(textbox_mechanic_offset_x1.Text, out dValue) || !double.TryParse(textbox_mechanic_offset_y1.Text, out dValue))
+            {
+                return;
+            }
             m_maintenance.headOffsetParameters.MechanicalOffsetX1 = double.Parse(textbox_mechanic_offset_x1.Text);
             m_maintenance.headOffsetParameters.MechanicalOffsetY1 = double.Parse(textbox_mechanic_offset_y1.Text);
         }
@@ -876,9 +903,13 @@ namespace FENTADOR
         {
             if (m_waitingPesponseStatus == WaitingStatus.None)
             {
-                // double.Parse throws on an empty or non-numeric entry. That happens before the
-                // spinner or the wait status is set, so nothing is left waiting.
-                double t = double.Parse(tb_spit_time.Text);
+                // An empty or non-numeric entry spits nothing; the spinner and the wait status are
+                // not set, so nothing is left waiting.
+                double t;
+                if (!double.TryParse(tb_spit_time.Text, out t))
+                {
+                    return;
+                }
                 // Rounds the spit time to one decimal place. Example: 2.34 becomes 23.4, rounds to
                 // 23, then becomes 2.3. The same rounded value is both sent and used for the
                 // timeout.

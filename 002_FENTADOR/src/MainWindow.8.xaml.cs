@@ -74,12 +74,16 @@ namespace FENTADOR
         }
 
         /// <summary>
-        /// Commits the spit time when focus leaves. double.Parse throws on empty or non-numeric
-        /// text, since TextChanged lets such text through.
+        /// Commits the spit time when focus leaves; empty or non-numeric text, which TextChanged
+        /// lets through, commits nothing.
         /// </summary>
         private void tb_spit_time_LostFocus(object sender, RoutedEventArgs e)
         {
-            double iSpitTime = double.Parse(tb_spit_time.Text);
+            double iSpitTime;
+            if (!double.TryParse(tb_spit_time.Text, out iSpitTime))
+            {
+                return;
+            }
             iSpitTime = Math.Round(iSpitTime * 10) / 10;
             tb_spit_time.Text = iSpitTime.ToString();
             // Narrowed to float for the setting, then saved to disk at once.
@@ -658,9 +662,9 @@ namespace FENTADOR
             if (fi.Exists)
             {
                 StreamReader file;
-                // Throws if the name has no '.'. The check is Contains, so any extension
-                // containing "hwf" counts as .hwf.
-                if(strFileName.Substring(strFileName.LastIndexOf(".")).Contains("hwf"))
+                // A name without an extension goes to the converter. The check is Contains, so
+                // any extension containing "hwf" counts as .hwf.
+                if(Path.GetExtension(strFileName).Contains("hwf"))
                 {
                     file = new StreamReader(strFileName);
                 }
@@ -672,8 +676,8 @@ namespace FENTADOR
 
                 int counter = 0;
                 string line;
-                // The reader is never disposed, so the file handle stays open until garbage
-                // collection.
+                // The reader is closed once its lines are read.
+                using (file)
                 while ((line = file.ReadLine()) != null)
                 {
                     // All spaces are removed so "wdropt = 1" and "wdropt=1" read the same.
@@ -746,7 +750,7 @@ namespace FENTADOR
             {
                 int counter = 0;
                 string line;
-                StreamReader file = new StreamReader(strFileName);
+                using (StreamReader file = new StreamReader(strFileName))
                 while ((line = file.ReadLine()) != null)
                 {
                     line = line.Replace(" ", "");
@@ -924,12 +928,16 @@ namespace FENTADOR
 
         /// <summary>
         /// The offsets are stored locally and also sent to the board in one message. Y goes to
-        /// "top" and X to "left". Either Parse throws on bad input before anything is applied.
+        /// "top" and X to "left". Empty or non-numeric text in either box applies nothing.
         /// </summary>
         private void saveMechanicalOffsetSetting(object sender, RoutedEventArgs e)
         {
-            float fOffsetY1 = float.Parse(textbox_mechanic_offset_y1.Text);
-            float fOffsetX1 = float.Parse(textbox_mechanic_offset_x1.Text);
+            float fOffsetY1;
+            float fOffsetX1;
+            if (!float.TryParse(textbox_mechanic_offset_y1.Text, out fOffsetY1) || !float.TryParse(textbox_mechanic_offset_x1.Text, out fOffsetX1))
+            {
+                return;
+            }
 
 
             m_machineInfo.setTopOffset(fOffsetY1);
@@ -1020,7 +1028,11 @@ namespace FENTADOR
         /// </summary>
         private void setPreSpitTime()
         {
-            double iTime = double.Parse(tb_pre_spit_time.Text);
+            double iTime;
+            if (!double.TryParse(tb_pre_spit_time.Text, out iTime))
+            {
+                return;
+            }
             iTime = Math.Round(iTime * 10) / 10;
             tb_pre_spit_time.Text = iTime.ToString();
             m_setting.PreSpitTime = (float)iTime;
@@ -1080,7 +1092,11 @@ namespace FENTADOR
         /// </summary>
         private void tb_auto_cleaning_interval_LostFocus(object sender, RoutedEventArgs e)
         {
-            int intervalTime = int.Parse(tb_auto_cleaning_interval.Text);
+            int intervalTime;
+            if (!int.TryParse(tb_auto_cleaning_interval.Text, out intervalTime))
+            {
+                return;
+            }
             if (intervalTime!=m_setting.AutoCleaningInterval)
             {
                 m_setting.AutoCleaningInterval = intervalTime;

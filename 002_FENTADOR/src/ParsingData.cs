@@ -500,21 +500,23 @@ namespace FENTADOR
             // split below replaces the shared token list; reading strData afterwards would return
             // a header token instead.
             string strTemp = strtok(strMessage, '#');                    //#0,Console,[0],Server,[0], set_device,pWeaver=PMB.0
+            if (strTemp.Length == 0)
+            {
+                // A leading '#' is the line's prefix character, so the header is the next piece.
+                strTemp = "#" + strtok(null, '#');
+            }
             string strData = strtok(null, '#');
 
-            // When the line holds no '#', Split returns the whole line as the only piece, so
-            // equality with the input is the "no separator" test. A line starting with '#' yields
-            // an empty first piece here, which is why the header is normally expected to be the
-            // text before a leading '#'.
+            // When the line holds no '#' (besides a leading one), the header piece is the whole
+            // line, so equality with the input is the "no separator" test.
             if (strTemp.CompareTo(strMessage) == 0)
             {
                 bResult = false;
             }
             else
             {
-                // The header text is the first '#' piece. With a line of the form "Wasabi,..#data"
-                // the piece starts with the device name; with "#..." this piece is empty and the
-                // header fields end up coming from an empty string.
+                // The header text is the first '#' piece, or the second one after a leading '#'; it
+                // starts with the prefix character and then the device name.
                 string sTemp = strtok(strTemp, ',');
 
                 while (sTemp != null)

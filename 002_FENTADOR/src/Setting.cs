@@ -37,7 +37,7 @@ namespace FENTADOR
 
         /// <summary>
         /// These flags, the spit count, frequency and interval, TopSensor and SlowMode are not
-        /// saved, so they keep their defaults, or zero if initialize never ran, across restarts.
+        /// saved; a load sets the flags and the spit values to the defaults of initialize.
         /// </summary>
         public Boolean dataEnable { get; set; }
         public Boolean motionEnable { get; set; }
@@ -272,6 +272,11 @@ namespace FENTADOR
                 }
 
                 HeadDisable = 0;
+                dataEnable = true;
+                motionEnable = true;
+                SpitCount = 20;
+                SpitFrequency = 10000;
+                SpitInterval = 12;
             }
             else
             {

@@ -22,6 +22,20 @@ namespace FENTADOR.Tests
             Assert.Equal("3", parsing.strtok(null, '='));
         }
 
+        // The documented form starts with '#' as its prefix character.
+        [Fact]
+        public void LineWithLeadingSeparator_ReadsHeaderAndFields()
+        {
+            ParsingData parsing = new ParsingData();
+
+            Assert.True(parsing.parsingCommand("#Wasabi,0,Server,0,LOCAL,0,set#x=10,y=2.5"));
+
+            Assert.Equal(new[] { "Wasabi", "0", "Server", "0", "LOCAL", "0", "set" }, new[] {
+                parsing.getDeviceName(), parsing.getDeviceNum(), parsing.getSenderName(), parsing.getSenderNum(),
+                parsing.getReceiverName(), parsing.getReceiverNum(), parsing.getDeviceCMD() });
+            Assert.Equal(new[] { "x=10", "y=2.5" }, parsing.getDataArray());
+        }
+
         [Theory]
         [InlineData("ping\n")]                                       // no '#'
         [InlineData(">Pantera,0,WASABI,0,Server,0,get#mem=2\n")]     // not the Wasabi protocol

@@ -79,6 +79,19 @@ namespace FENTADOR.Tests
             Assert.Equal("0|0||||||||c:\\direct\\|True|True|60|2|3|False", Persisted(m_setting));
         }
 
+        // A start with a saved file: the fields the file does not hold take their defaults.
+        [Fact]
+        public void Fentador_SavedFile_UnsavedFieldsTakeDefaults()
+        {
+            m_setting.initialize();
+            FentadorSetting started = new FentadorSetting();
+
+            started.loadSetting();
+
+            Assert.Equal("True|True|20|10000|12", string.Join("|", started.dataEnable, started.motionEnable,
+                started.SpitCount, started.SpitFrequency, started.SpitInterval));
+        }
+
         // The receiver keeps direct_print_path ending in '\' whether or not the file has one.
         [Theory]
         [InlineData("d:\\jobs\\")]
