@@ -26,11 +26,10 @@ namespace FENTADOR
         /// </summary>
         public void parseBmp(string strPath)
         {
-            FileStream fileStream = File.Open(strPath, FileMode.Open, FileAccess.Read, FileShare.Read);
-
-            // The stream opened above is used only for its length; getDataArray opens its own
-            // stream on the same path.
-            m_nDataArray = getDataArray(strPath, 0, (int)fileStream.Length);
+            // This stream is used only for its length; getDataArray opens its own stream on the
+            // same path.
+            using (FileStream fileStream = File.Open(strPath, FileMode.Open, FileAccess.Read, FileShare.Read))
+                m_nDataArray = getDataArray(strPath, 0, (int)fileStream.Length);
 
             m_nFileSize = 0;
             m_nFileSize |= (m_nDataArray[5] << 24);
@@ -95,29 +94,30 @@ namespace FENTADOR
         /// </summary>
         private byte[] getDataArray(string strPath, int nStartOffset, int nLength)
         {
-            FileStream stream = File.Open(strPath, FileMode.Open, FileAccess.Read, FileShare.Read);
-
-            byte[] data = new byte[nLength];
-            int nOffset = nStartOffset;
-            int nNumBytesToRead = nLength;
-
-            while (nNumBytesToRead > 0)
+            using (FileStream stream = File.Open(strPath, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
-                Console.WriteLine("numBytesToRead = " + nNumBytesToRead.ToString());
-                int n = stream.Read(data, nOffset, nNumBytesToRead);
+                byte[] data = new byte[nLength];
+                int nOffset = nStartOffset;
+                int nNumBytesToRead = nLength;
 
-                Console.WriteLine(strPath + " - n = " + n.ToString());
+                while (nNumBytesToRead > 0)
+                {
+                    Console.WriteLine("numBytesToRead = " + nNumBytesToRead.ToString());
+                    int n = stream.Read(data, nOffset, nNumBytesToRead);
 
-                if (n == 0)
-                    break;
+                    Console.WriteLine(strPath + " - n = " + n.ToString());
 
-                nOffset += n;
-                nNumBytesToRead -= n;
+                    if (n == 0)
+                        break;
+
+                    nOffset += n;
+                    nNumBytesToRead -= n;
+                }
+
+                nLength = data.Length;
+
+                return data;
             }
-
-            nLength = data.Length;
-
-            return data;
         }
 
         /// <summary>
@@ -292,7 +292,8 @@ namespace FENTADOR
 
         /// <summary>
         /// Variant layout. Lines are split into 4 quarter planes by line number mod 4. Each group
-        /// of 4 lines packs into 2-bit slots, with 16 slots per word and 20 words per pixel column.
+        /// of 4 lines packs into 2-bit slots, with 16 slots per word and 10 words per pixel column in
+        /// each plane.
         /// </summary>
         public int[] getPassData2(int nBpp, int nPass, int nCurrentPass, int nUsedNozzles, int plane, int nExtendLines, bool isOdd)
         {
@@ -375,7 +376,7 @@ namespace FENTADOR
                     nOutOffset = (nLineCount & 3) * (nIsize >> 2);
                     int nWordIndex = nGroup >> 4;
                     int nSlot = nGroup & 15;
-                    int nOutStride = 20;
+                    int nOutStride = 10;
 
                     for (int j = 0; j < nsrcstrideBytes; j++)
                     {
@@ -402,7 +403,7 @@ namespace FENTADOR
                     nOutOffset = (nLineCount & 3) * (nIsize >> 2);
                     int nWordIndex = nGroup >> 4;
                     int nSlot = nGroup & 15;
-                    int nOutStride = 20;
+                    int nOutStride = 10;
 
                     for (int j = 0; j < nsrcstrideBytes; j++)
                     {

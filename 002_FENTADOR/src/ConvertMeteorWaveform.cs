@@ -27,223 +27,223 @@ namespace FENTADOR
 
             StreamReader resultReader = null;
             
-            StreamReader reader = new StreamReader(strFileName);
-
             string strString;
 
-            if ((strString = reader.ReadLine()) != null)       // Ricoh 또는 A147이냐를 구분해서 처리한다.
+            using (StreamReader reader = new StreamReader(strFileName))
             {
-                // Spaces are removed from every line before any matching.
-                strString = strString.Replace(" ", "");
-                Console.WriteLine(strString);
-
-                if (strString.IndexOf("Ricoh") > -1)
+                if ((strString = reader.ReadLine()) != null)       // Ricoh 또는 A147이냐를 구분해서 처리한다.
                 {
-                    if (strString.IndexOf("v4.0") > -1)
+                    // Spaces are removed from every line before any matching.
+                    strString = strString.Replace(" ", "");
+                    Console.WriteLine(strString);
+
+                    if (strString.IndexOf("Ricoh") > -1)
                     {
-                        float fStartTime = 0;
-                        float fStartVoltage = 0;
-                        float fEndVoltage = 0;
-                        List<int> dropArray = new List<int>();
-                        List<int> dropArrayOrg = new List<int>();
-                        List<float> sectionArray = new List<float>();
-                        List<float> voltArray = new List<float>();
-                        List<float> timeArray = new List<float>();
+                        if (strString.IndexOf("v4.0") > -1)
+                        {
+                            float fStartTime = 0;
+                            float fStartVoltage = 0;
+                            float fEndVoltage = 0;
+                            List<int> dropArray = new List<int>();
+                            List<int> dropArrayOrg = new List<int>();
+                            List<float> sectionArray = new List<float>();
+                            List<float> voltArray = new List<float>();
+                            List<float> timeArray = new List<float>();
 
-                        timeArray.Add(0f);
+                            timeArray.Add(0f);
 
+                            while ((strString = reader.ReadLine()) != null)
+                            {
+                                strString = strString.Replace(" ", "");
+                                Console.WriteLine(strString);
+                                nLineIndex++;
+
+                                if (strString.Length <= 0)
+                                    continue;
+
+                                if (strString.IndexOf("MN") > -1)
+                                {
+                                    // "MN" lines list drop numbers after the second field. Drop n sets
+                                    // bit n, so bit 0 is never used; drops 1 and 3 give 10.
+                                    string strIndex = strString.Substring(2);
+                                    string[] parts = strIndex.Split(',');
+
+                                    if (parts.Length < 3)
+                                        continue;
+
+                                    int nDrop = 0;
+                                    for (int i = 2; i < parts.Length; i++)
+                                    {
+                                        string strN = parts[i];
+                                        switch (strN)
+                                        {
+                                            case "1": nDrop |= (1 << 1); break;
+                                            case "2": nDrop |= (1 << 2); break;
+                                            case "3": nDrop |= (1 << 3); break;
+                                            case "4": nDrop |= (1 << 4); break;
+                                            case "5": nDrop |= (1 << 5); break;
+                                            case "6": nDrop |= (1 << 6); break;
+                                            case "7": nDrop |= (1 << 7); break;
+                                            case "8": nDrop |= (1 << 8); break;
+                                        }
+                                    }
+                                    dropArray.Add(nDrop);
+                                    Console.WriteLine("data = " + nDrop.ToString());
+                                    continue;
+                                }
+
+                                string[] strArray = strString.Split(',');
+
+                                // Segment rows need at least 6 fields: start volt, ramp time, end
+                                // volt, duration, pulse flag and more.
+                                if (strArray.Length <= 5)
+                                    continue;
+
+                                float fV1 = float.Parse(strArray[0]);
+                                float fT = float.Parse(strArray[1]);
+                                float fV2 = float.Parse(strArray[2]);
+                                float fD = float.Parse(strArray[3]);
+
+                                bool isPulse = strArray[4].CompareTo("0") == 0 ? false : true;
+
+                                // Divides the voltage change by the ramp time; a ramp time of 0 gives
+                                // 0, a step. Volts 0 to 20 with a ramp time of 4 gives 5.
+                                float fDelta = (fT != 0) ? Math.Abs((fV1 - fV2) / fT) : 0;
+                                fDelta = (float)Math.Round(fDelta, 2);
+                            
+                                // A flat segment adds one point; a ramp adds the start and end points.
+                                if (fV1 == fV2)         // 유지보다 - 직선으로 그려준다
+                                {
+                                    voltArray.Add(fV2);
+                                    timeArray.Add(fStartTime + fD);
+                                }
+                                else
+                                {
+                                    voltArray.Add(fV1);
+                                    voltArray.Add(fV2);
+
+                                    timeArray.Add(fStartTime + fDelta);
+                                    timeArray.Add(fStartTime + fD);
+                                }
+                                fStartTime += fD;
+
+                                // A first voltage of 0 is not kept, so the next non-zero start voltage
+                                // becomes the rest voltage.
+                                if (fStartVoltage == 0)
+                                {
+                                    fStartVoltage = fV1;
+                                }
+                            
+                                fEndVoltage = fV2;
+                            
+                                if(isPulse)
+                                {
+                                    // A flagged row closes a pulse at the running end time.
+                                    sectionArray.Add((float)fStartTime);
+
+                                    nPulseCount++;
+                                }
+                            }
+
+                            // copy
+                            for (int i = 0; i < sectionArray.Count; i++)
+                            {
+                                // Keeps one drop mask per pulse. There must be at least as many MN
+                                // rows as pulses, or indexing throws.
+                                dropArrayOrg.Add(dropArray[i]);
+                            }
+
+                            voltArray.Add(fEndVoltage);
+                            resultReader = convertWaveformDataToStream(fStartVoltage, dropArrayOrg, sectionArray, timeArray, voltArray);
+                        }
+                    }
+                    else if(strString.IndexOf("A147") > -1)
+                    {
                         while ((strString = reader.ReadLine()) != null)
                         {
                             strString = strString.Replace(" ", "");
                             Console.WriteLine(strString);
                             nLineIndex++;
 
-                            if (strString.Length <= 0)
-                                continue;
-
-                            if (strString.IndexOf("MN") > -1)
+                            // HeadType and Version must come first, in that order. Lines before each
+                            // of them are dropped.
+                            if (strHeadType.CompareTo("") == 0)
                             {
-                                // "MN" lines list drop numbers after the second field. Drop n sets
-                                // bit n, so bit 0 is never used; drops 1 and 3 give 10.
-                                string strIndex = strString.Substring(2);
-                                string[] parts = strIndex.Split(',');
-
-                                if (parts.Length < 3)
-                                    continue;
-
-                                int nDrop = 0;
-                                for (int i = 2; i < parts.Length; i++)
+                                if (strString.IndexOf("HeadType") > -1)
                                 {
-                                    string strN = parts[i];
-                                    switch (strN)
-                                    {
-                                        case "1": nDrop |= (1 << 1); break;
-                                        case "2": nDrop |= (1 << 2); break;
-                                        case "3": nDrop |= (1 << 3); break;
-                                        case "4": nDrop |= (1 << 4); break;
-                                        case "5": nDrop |= (1 << 5); break;
-                                        case "6": nDrop |= (1 << 6); break;
-                                        case "7": nDrop |= (1 << 7); break;
-                                        case "8": nDrop |= (1 << 8); break;
-                                    }
+                                    int nStartIndex = strString.IndexOf('"');
+                                    int nEndIndex = strString.IndexOf('"', nStartIndex + 1);
+
+                                    // The start index points at the opening quote, so the stored type
+                                    // keeps that quote.
+                                    strHeadType = strString.Substring(nStartIndex, nEndIndex - nStartIndex);
+                                    Console.WriteLine("strHeadType = " + strHeadType);
                                 }
-                                dropArray.Add(nDrop);
-                                Console.WriteLine("data = " + nDrop.ToString());
                                 continue;
                             }
 
-                            string[] strArray = strString.Split(',');
-
-                            // Segment rows need at least 6 fields: start volt, ramp time, end
-                            // volt, duration, pulse flag and more.
-                            if (strArray.Length <= 5)
+                            if (strVersion.CompareTo("") == 0)
+                            {
+                                if (strString.IndexOf("Version") > -1)
+                                {
+                                    int nStartIndex = strString.IndexOf('=');
+                                    strVersion = strString.Substring(nStartIndex + 1);
+                                    Console.WriteLine("strVersion = " + strVersion);
+                                }
                                 continue;
-
-                            float fV1 = float.Parse(strArray[0]);
-                            float fT = float.Parse(strArray[1]);
-                            float fV2 = float.Parse(strArray[2]);
-                            float fD = float.Parse(strArray[3]);
-
-                            bool isPulse = strArray[4].CompareTo("0") == 0 ? false : true;
-
-                            // Divides the voltage change by the ramp time, so a ramp time of 0 on
-                            // a sloped segment gives infinity. Volts 0 to 20 with a ramp time of 4
-                            // gives 5.
-                            float fDelta = Math.Abs((fV1 - fV2) / fT);
-                            fDelta = (float)Math.Round(fDelta, 2);
-                            
-                            // A flat segment adds one point; a ramp adds the start and end points.
-                            if (fV1 == fV2)         // 유지보다 - 직선으로 그려준다
-                            {
-                                voltArray.Add(fV2);
-                                timeArray.Add(fStartTime + fD);
                             }
-                            else
-                            {
-                                voltArray.Add(fV1);
-                                voltArray.Add(fV2);
 
-                                timeArray.Add(fStartTime + fDelta);
-                                timeArray.Add(fStartTime + fD);
-                            }
-                            fStartTime += fD;
-
-                            // A first voltage of 0 is not kept, so the next non-zero start voltage
-                            // becomes the rest voltage.
-                            if (fStartVoltage == 0)
+                            if (strString.IndexOf("Pulse") > -1)
                             {
-                                fStartVoltage = fV1;
-                            }
-                            
-                            fEndVoltage = fV2;
-                            
-                            if(isPulse)
-                            {
-                                // A flagged row closes a pulse at the running end time.
-                                sectionArray.Add((float)fStartTime);
-
                                 nPulseCount++;
+                                PulseData pulseData = new PulseData();
+                                pulseData.segDatas = new List<List<float>>();
+
+                                pulseDatas.Add(pulseData);
+                                continue;
                             }
-                        }
 
-                        // copy
-                        for (int i = 0; i < sectionArray.Count; i++)
-                        {
-                            // Keeps one drop mask per pulse. There must be at least as many MN
-                            // rows as pulses, or indexing throws.
-                            dropArrayOrg.Add(dropArray[i]);
-                        }
-
-                        voltArray.Add(fEndVoltage);
-                        resultReader = convertWaveformDataToStream(fStartVoltage, dropArrayOrg, sectionArray, timeArray, voltArray);
-                    }
-                }
-                else if(strString.IndexOf("A147") > -1)
-                {
-                    while ((strString = reader.ReadLine()) != null)
-                    {
-                        strString = strString.Replace(" ", "");
-                        Console.WriteLine(strString);
-                        nLineIndex++;
-
-                        // HeadType and Version must come first, in that order. Lines before each
-                        // of them are dropped.
-                        if (strHeadType.CompareTo("") == 0)
-                        {
-                            if (strString.IndexOf("HeadType") > -1)
-                            {
-                                int nStartIndex = strString.IndexOf('"');
-                                int nEndIndex = strString.IndexOf('"', nStartIndex + 1);
-
-                                // The start index points at the opening quote, so the stored type
-                                // keeps that quote.
-                                strHeadType = strString.Substring(nStartIndex, nEndIndex - nStartIndex);
-                                Console.WriteLine("strHeadType = " + strHeadType);
-                            }
-                            continue;
-                        }
-
-                        if (strVersion.CompareTo("") == 0)
-                        {
-                            if (strString.IndexOf("Version") > -1)
+                            if(strString.IndexOf("GLMask") > -1)
                             {
                                 int nStartIndex = strString.IndexOf('=');
-                                strVersion = strString.Substring(nStartIndex + 1);
-                                Console.WriteLine("strVersion = " + strVersion);
+
+                                // GLMask and Seg lines before the first Pulse line index -1 and throw.
+                                var pulseData = pulseDatas[nPulseCount - 1];
+                                pulseData.strGLMask = strString.Substring(nStartIndex + 1);
+
+                                int idx = pulseData.strGLMask.IndexOf(";");
+
+                                // Drops a trailing ';' comment. An index of 0 is not cut.
+                                if (idx > 0)
+                                    pulseData.strGLMask = pulseData.strGLMask.Substring(0, idx);
+
+                                pulseDatas[nPulseCount - 1] = pulseData;
+                                Console.WriteLine("strGLMask = " + pulseDatas[nPulseCount - 1].strGLMask);
+                                continue;
                             }
-                            continue;
-                        }
 
-                        if (strString.IndexOf("Pulse") > -1)
-                        {
-                            nPulseCount++;
-                            PulseData pulseData = new PulseData();
-                            pulseData.segDatas = new List<List<float>>();
-
-                            pulseDatas.Add(pulseData);
-                            continue;
-                        }
-
-                        if(strString.IndexOf("GLMask") > -1)
-                        {
-                            int nStartIndex = strString.IndexOf('=');
-
-                            // GLMask and Seg lines before the first Pulse line index -1 and throw.
-                            var pulseData = pulseDatas[nPulseCount - 1];
-                            pulseData.strGLMask = strString.Substring(nStartIndex + 1);
-
-                            int idx = pulseData.strGLMask.IndexOf(";");
-
-                            // Drops a trailing ';' comment. An index of 0 is not cut.
-                            if (idx > 0)
-                                pulseData.strGLMask = pulseData.strGLMask.Substring(0, idx);
-
-                            pulseDatas[nPulseCount - 1] = pulseData;
-                            Console.WriteLine("strGLMask = " + pulseDatas[nPulseCount - 1].strGLMask);
-                            continue;
-                        }
-
-                        if(strString.IndexOf("Seg") > -1)
-                        {
-                            int nStartIndex = strString.IndexOf('=');
-
-                            var pulseData = pulseDatas[nPulseCount - 1];
-
-                            var strTestData = new List<float>();
-                            string strData = strString.Substring(nStartIndex + 1);
-                            string[] dataArray = strData.Split(',');
-
-                            foreach (string str in dataArray)
+                            if(strString.IndexOf("Seg") > -1)
                             {
-                                strTestData.Add(float.Parse(str));
-                                Console.WriteLine("data = " + str);
+                                int nStartIndex = strString.IndexOf('=');
+
+                                var pulseData = pulseDatas[nPulseCount - 1];
+
+                                var strTestData = new List<float>();
+                                string strData = strString.Substring(nStartIndex + 1);
+                                string[] dataArray = strData.Split(',');
+
+                                foreach (string str in dataArray)
+                                {
+                                    strTestData.Add(float.Parse(str));
+                                    Console.WriteLine("data = " + str);
+                                }
+
+                                pulseData.segDatas.Add(strTestData);
                             }
-
-                            pulseData.segDatas.Add(strTestData);
                         }
-                    }
 
-                    resultReader = convertMeteorWaveform(pulseDatas);
+                        resultReader = convertMeteorWaveform(pulseDatas);
+                    }
                 }
             }
 

@@ -124,12 +124,13 @@ namespace FENTADOR
             CheckMyUSB();
 
 
-            // Both pipes get the same driver timeout; a failure on either one makes Open return
-            // before IsOpen is set true at the end.
+            // Both pipes get the same driver timeout; a failure on either one clears the IsOpen
+            // that CheckMyUSB set and makes Open return false.
             ftStatus = myUSBDevice.SetPipeTimeout(bWritePipeID, ulTimeout);
             if (ftStatus != FT_STATUS.FT_OK)
             {
                 LogError(ftStatus, "Open()-SetPipeTimeout()");
+                IsOpen = false;
                 return IsOpen;
             }
 
@@ -137,6 +138,7 @@ namespace FENTADOR
             if (ftStatus != FT_STATUS.FT_OK)
             {
                 LogError(ftStatus, "Open()-SetPipeTimeout()");
+                IsOpen = false;
                 return IsOpen;
             }
 
@@ -257,13 +259,18 @@ namespace FENTADOR
             });
 
 
-            // After 5000 ms without the event the write pipe is aborted, and the log compares the
-            // requested size with the byte count seen so far.
+            // After 5000 ms without the event the write pipe is aborted, the log compares the
+            // requested size with the byte count seen so far, and the call reports a timeout.
             if (!Event.WaitOne(timeout))
             {
                 myUSBDevice.AbortPipe(bWritePipeID);
+                ftStatus = FT_STATUS.FT_TIMEOUT;
                 string strMsg = "Transfer Error : " + nSizeBigBuff.ToString() + "Byte  --> " + nTransferedSize.ToString() + "Byte";
                 hEventUSB_Log(strMsg);
+            }
+            else
+            {
+                Event.Close();
             }
 
 
@@ -300,12 +307,17 @@ namespace FENTADOR
                 Event.Set();
             });
 
-            // The read gets 2000 ms; when that runs out the read pipe is aborted, and the result
-            // then follows ftStatus.
+            // The read gets 2000 ms; when that runs out the read pipe is aborted and the read
+            // counts as timed out.
             if(!Event.WaitOne(timeout))
             {
                 myUSBDevice.AbortPipe(bReadPipeID);
+                ftStatus = FT_STATUS.FT_TIMEOUT;
                 bRet = false;
+            }
+            else
+            {
+                Event.Close();
             }
 
             if (ftStatus == FT_STATUS.FT_OK)
@@ -599,8 +611,8 @@ namespace FENTADOR
         {
             try
             {
-                Bitmap bitmap = new Bitmap(filename);
-                return MakePacket( bitmap , bpp);
+                using (Bitmap bitmap = new Bitmap(filename))
+                    return MakePacket( bitmap , bpp);
             }
             catch (ArgumentException)
             {
@@ -824,6 +836,7 @@ namespace FENTADOR
             // Ends direct access to the bitmap buffer; the packet already holds every value it
             // needs.
             NewBitmap.UnlockBits(data);
+            NewBitmap.Dispose();
 
             return outputwf;
         }

@@ -73,6 +73,7 @@ namespace FENTADOR
             clone.ResolutionText = this.ResolutionText;
             clone.Grayscale = this.Grayscale;
             clone.Copy = this.Copy;
+            clone.Order = this.Order;
             clone.OrderString = this.OrderString;
             clone.Index = this.Index;
             clone.BackGround = this.BackGround;

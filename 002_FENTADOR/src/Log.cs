@@ -30,18 +30,20 @@ namespace FENTADOR
             {
                 try
                 {
-                    StreamWriter writer = File.AppendText(strPath);
-                    string strData = "Error Log" + " [Total : " + errorLogList.Count.ToString() + "]";
-                    writer.WriteLine(strData);
-                    strData = "No," + "Date," + "Time," + "Event," + "Printer Status," + "Contents," + "Detail";
-                    writer.WriteLine(strData);
-                    foreach (ErrorLogData data in errorLogList)
+                    using (StreamWriter writer = File.AppendText(strPath))
                     {
-                        strData = data.No + "," + data.Date + "," + data.Time + "," + data.Event + "," + data.Status + "," + data.Contents + "," + data.Detail;
+                        string strData = "Error Log" + " [Total : " + errorLogList.Count.ToString() + "]";
                         writer.WriteLine(strData);
-                    }
+                        strData = "No," + "Date," + "Time," + "Event," + "Printer Status," + "Contents," + "Detail";
+                        writer.WriteLine(strData);
+                        foreach (ErrorLogData data in errorLogList)
+                        {
+                            strData = data.No + "," + data.Date + "," + data.Time + "," + data.Event + "," + data.Status + "," + data.Contents + "," + data.Detail;
+                            writer.WriteLine(strData);
+                        }
 
-                    writer.Close();
+                        writer.Close();
+                    }
                 }
                 catch (IOException e)
                 {

@@ -3,6 +3,7 @@ namespace FENTADOR
 	using System;
 	using System.Linq;
 	using System.Collections.Generic;
+	using System.Globalization;
 	using System.Windows;
 	using System.Xml;
 
@@ -238,10 +239,9 @@ namespace FENTADOR
 						imageInfo.Table = node["job_info"]["table"].InnerText;
 						imageInfo.Mode = node["job_info"]["mode"].InnerText;
 
-						// float.Parse uses the current culture, so the decimal separator in the
-						// file must match it.
-						imageInfo.LeftMargin = float.Parse(node["job_info"]["left_margin"].InnerText);
-						imageInfo.TopMargin = float.Parse(node["job_info"]["top_margin"].InnerText);
+						// The margins are read with a dot decimal separator, whatever the culture.
+						imageInfo.LeftMargin = float.Parse(node["job_info"]["left_margin"].InnerText, CultureInfo.InvariantCulture);
+						imageInfo.TopMargin = float.Parse(node["job_info"]["top_margin"].InnerText, CultureInfo.InvariantCulture);
 						imageInfo.Measure = node["job_info"]["measure"].InnerText;
 
 						imageInfo.LayerC = int.Parse(node["job_info"]["layer_c"].InnerText);

@@ -89,5 +89,30 @@ namespace FENTADOR.Tests
             expected[1] = 0x21222324; expected[321] = 0x25262728;
             Assert.Equal(expected, data);
         }
+
+        [Theory]
+        [InlineData(1, 0x40000000)]
+        [InlineData(2, int.MinValue)]
+        public void PassData2PutsEachOfFourLinesInItsQuarterPlane(int bpp, int value)
+        {
+            // Width 32 at 1 bit or 16 at 2 bits: 4 bytes a row, 40 words a pixel in all, 10 in each quarter
+            // plane. Row r inks the first pixel of its byte r; lines 0-3 land in slot 0 of planes 0-3.
+            int width = 32 / bpp;
+            var rows = new byte[4][];
+            for (int r = 0; r < 4; r++)
+            {
+                rows[r] = new byte[4];
+                rows[r][r] = 0x80;
+            }
+            var parser = new BitmapParser();
+            parser.parseBmp(WriteBmp(width, bpp, 0xFFFFFF, rows));
+
+            int[] data = parser.getPassData2(bpp, 1, 1, 4, 0, 0, true);
+
+            var expected = new int[40 * width];
+            for (int r = 0; r < 4; r++)
+                expected[10 * width * r + 10 * r * 8 / bpp] = value;
+            Assert.Equal(expected, data);
+        }
     }
 }

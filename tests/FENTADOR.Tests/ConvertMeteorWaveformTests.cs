@@ -41,6 +41,30 @@ namespace FENTADOR.Tests
             Assert.Equal(new[] { "wrestvolt=5", "wdropt=10", "wsection=4", "wtime=0,1,2,4", "wvolt=5,5,15,15" }, hwf);
         }
 
+        // A ramp row with a ramp time of 0 is a step: its top point lies at the start time.
+        [Fact]
+        public void RicohRampOfZeroTime_IsAStep()
+        {
+            string[] hwf = Convert(
+                "Ricoh Gen5 v4.0",
+                "MN1, Drop, 1",
+                "0, 0, 20, 2, 1, 0");
+
+            Assert.Equal(new[] { "wrestvolt=0", "wdropt=2", "wsection=2", "wtime=0,0,2", "wvolt=0,20,20" }, hwf);
+        }
+
+        // The file is let go on return and when a row does not parse, so it can be opened alone again.
+        [Fact]
+        public void WaveformFile_IsReleased()
+        {
+            string path = Path.Combine(m_dir, "head.txt");
+            Convert("Ricoh Gen5 v4.0", "MN1, Drop, 1", "5, 0, 5, 1, 1, 0");
+            File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+
+            Assert.Throws<FormatException>(() => Convert("Ricoh Gen5 v4.0", "MN1, Drop, 1", "5, x, 5, 1, 1, 0"));
+            File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+        }
+
         // Header first, then per pulse a GLMask in hex (comment cut) and V1,T,V2,D segments; T=0 is a step.
         [Fact]
         public void A147File_IsConverted()
