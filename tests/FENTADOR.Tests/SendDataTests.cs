@@ -42,9 +42,11 @@ namespace FENTADOR.Tests
         [Fact]
         public void PassFileOfOddLength_IsReadWhole()
         {
-            // "<dir>\job12345678.bmp" has its pass files at "<dir>\job\job_<pass>.dat".
-            string strImage = m_dir + "\\job12345678.bmp";
-            string strPassFile = m_dir + "\\job\\job_1.dat";
+            // "<dir>\job12345678.bmp" has its pass files at "<dir>\job\job_<pass>.dat"; the folder
+            // lies inside m_dir wherever '\' is no separator.
+            string strFolder = Path.Combine(m_dir, "d");
+            string strImage = strFolder + "\\job12345678.bmp";
+            string strPassFile = strFolder + "\\job\\job_1.dat";
             Directory.CreateDirectory(Path.GetDirectoryName(strPassFile));
             File.WriteAllBytes(strPassFile, new byte[] { 1, 0, 0, 0, 2, 0 });
 
