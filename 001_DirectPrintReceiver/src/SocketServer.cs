@@ -157,6 +157,7 @@ namespace DirectPrintReceiver
 
         public void SendMessageAll(string message)  // 보낼 메시지를 만드는 함수 호출 
         {
+            lock (m_listConnectedClients)
             foreach (Socket client in m_listConnectedClients)
             {
                 sendMessage(message, client);
@@ -187,18 +188,22 @@ namespace DirectPrintReceiver
 
         public void sendData(byte[] data)
         {
-            AsyncObject asyncObject = new AsyncObject(1);
-            asyncObject.Buffer = data;
-            asyncObject.WorkingSocket = m_ServerSocket;
+            lock (m_listConnectedClients)
+            foreach (Socket client in m_listConnectedClients)
+            {
+                AsyncObject asyncObject = new AsyncObject(1);
+                asyncObject.Buffer = data;
+                asyncObject.WorkingSocket = client;
 
-            try
-            {
-                m_ServerSocket.BeginSend(asyncObject.Buffer, 0, asyncObject.Buffer.Length, SocketFlags.None, m_fnSendHandler, asyncObject);
-            }
-            catch (Exception ex)
-            {
-                string strException = string.Format("Send Error : {0}", ex.Message);
-                m_mainCallback(strException, 0);
+                try
+                {
+                    client.BeginSend(asyncObject.Buffer, 0, asyncObject.Buffer.Length, SocketFlags.None, m_fnSendHandler, asyncObject);
+                }
+                catch (Exception ex)
+                {
+                    string strException = string.Format("Send Error : {0}", ex.Message);
+                    m_mainCallback(strException, 0);
+                }
             }
         }
 
@@ -206,7 +211,15 @@ namespace DirectPrintReceiver
         {
             Console.WriteLine("Client Connected");
 
-            Socket acceptedClient = m_ServerSocket.EndAccept(ar);
+            Socket acceptedClient;
+            try
+            {
+                acceptedClient = m_ServerSocket.EndAccept(ar);
+            }
+            catch (ObjectDisposedException)
+            {
+                return; // StopServer closed the listening socket
+            }
             m_ServerSocket.BeginAccept(m_fnAcceptHandler, null);
 
             string strIP = acceptedClient.RemoteEndPoint.ToString();
@@ -216,7 +229,7 @@ namespace DirectPrintReceiver
 
             AsyncObject asyncObject = new AsyncObject(4096);
             asyncObject.WorkingSocket = acceptedClient;
-            m_listConnectedClients.Add(acceptedClient);
+            lock (m_listConnectedClients) m_listConnectedClients.Add(acceptedClient);
             acceptedClient.BeginReceive(asyncObject.Buffer, 0, asyncObject.Buffer.Length, SocketFlags.None, m_fnReceiveHandler, asyncObject);
         }
 
@@ -234,6 +247,15 @@ namespace DirectPrintReceiver
             }
             catch
             {
+                nReceived = 0; // a reset connection ends like a closed one
+            }
+
+            if (nReceived == 0) // the client closed the connection
+            {
+                asyncObject.WorkingSocket.Close();
+                lock (m_listConnectedClients) m_listConnectedClients.Remove(asyncObject.WorkingSocket);
+                m_buffer = null; m_nBufferIndex = 0; m_commandTemp = null; // a job cut off here does not run into the next one
+                m_strFileName = ""; m_nFileLength = 0; m_nFileCount = 0; m_strPreviewFileName = "";
                 return;
             }
 
@@ -245,7 +267,7 @@ namespace DirectPrintReceiver
                 int nTempStartIndex = 0;
                 int nTempEndIndex = 0;
 
-                while (nTempStartIndex < (byteRecv.Length - 1))
+                while (nTempStartIndex < byteRecv.Length)
                 {
                     #region COMMAND PROCESSING
                     while ((m_strImageName.Length == 0) ||
@@ -270,7 +292,7 @@ namespace DirectPrintReceiver
                         nTempStartIndex = Array.IndexOf(byteRecv, CMD_START, nTempEndIndex);
                         if (nTempStartIndex < nTempEndIndex)
                         {
-                            nTempStartIndex = nTempEndIndex;
+                            nTempStartIndex = byteRecv.Length; // no command starts in the rest of this read
                             break;
                         }
 
@@ -345,7 +367,7 @@ namespace DirectPrintReceiver
                                     {
                                         m_strFileName = m_strImageName + strCommand.Substring(m_strImageName.LastIndexOf("(")); // job_K.bmp -> job(1)_K.bmp
                                     }
-                                    if (m_strFileName.IndexOf("_Preview") == (m_strFileName.Length - 12))
+                                    if (m_strFileName.Length >= 12 && m_strFileName.IndexOf("_Preview") == (m_strFileName.Length - 12)) // an 11-letter name is no preview
                                     {
                                         m_strPreviewFileName = m_strFileName;
                                     }
@@ -372,7 +394,8 @@ namespace DirectPrintReceiver
                                 else if (m_nTotalFileCount == m_nFileCount)
                                 {
                                     Console.WriteLine("CMD_DATA_END Complete");
-                                    File.Move(m_strImagePath + m_strPreviewFileName, m_strDefaultPath + m_strPreviewFileName);
+                                    if (m_strPreviewFileName.Length > 0)
+                                        File.Move(m_strImagePath + m_strPreviewFileName, m_strDefaultPath + m_strPreviewFileName);
                                 }
                                 else
                                 {
@@ -380,6 +403,7 @@ namespace DirectPrintReceiver
                                     DirectoryInfo directoryInfo2 = new DirectoryInfo(m_strImagePath);
                                     directoryInfo2.Delete(true);
                                 }
+                                lock (m_listConnectedClients)
                                 for (int i = m_listConnectedClients.Count - 1; i >= 0; i--)
                                 {
                                     m_listConnectedClients[i].Close();
@@ -387,6 +411,7 @@ namespace DirectPrintReceiver
                                 }
                                 m_nTotalFileCount = 0;
                                 m_nFileCount = 0;
+                                m_strPreviewFileName = "";
 
                                 m_nExistCount = 0;
 
@@ -441,7 +466,8 @@ namespace DirectPrintReceiver
 
                         if (m_nBufferIndex == m_nFileLength)
                         {
-                            ByteArrayToFile(m_strImagePath + m_strFileName, m_buffer, true);
+                            if (!ByteArrayToFile(m_strImagePath + m_strFileName, m_buffer, true))
+                                m_nFileCount--; // a file not written leaves the job incomplete
 
                             m_buffer = null; m_nBufferIndex = 0;
                             m_strFileName = ""; m_nFileLength = 0;

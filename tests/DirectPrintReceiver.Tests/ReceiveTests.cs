@@ -54,11 +54,12 @@ namespace DirectPrintReceiver.Tests
             return Encoding.ASCII.GetBytes("\u001b" + command + text + "*");
         }
 
-        // A job of three files named after the image; each file holds tag + its sent name.
-        static byte[] Job(string name, string tag)
+        // A job of three files (two without the preview) named after the image; each file holds tag + its sent name.
+        static byte[] Job(string name, string tag, bool preview = true)
         {
-            var job = new List<byte>(Command('I', name).Concat(Command('N', "3")));
-            foreach (string file in new[] { name + ".xml", name + "_K.bmp", name + "_Preview.png" })
+            string[] files = preview ? new[] { name + ".xml", name + "_K.bmp", name + "_Preview.png" } : new[] { name + ".xml", name + "_K.bmp" };
+            var job = new List<byte>(Command('I', name).Concat(Command('N', files.Length.ToString())));
+            foreach (string file in files)
             {
                 byte[] data = Encoding.ASCII.GetBytes(tag + file);
                 job.AddRange(Command('F', file).Concat(Command('L', data.Length.ToString())).Concat(data));
@@ -110,6 +111,78 @@ namespace DirectPrintReceiver.Tests
 
             Assert.Equal("c cut.xml", Read(@"cut\cut.xml"));
             Assert.Equal("c cut_Preview.png", Read("cut_Preview.png"));
+        }
+
+        [Fact]
+        public void ReadEndingInBytesOutsideACommandIsPassed()
+        {
+            byte[] job = Job("trail", "t ");
+            int cut = Array.IndexOf(job, (byte)'N') - 1; // after the 'I' command
+
+            Send(job.Take(cut).Concat(Encoding.ASCII.GetBytes("\r\n")).ToArray(), job.Skip(cut).ToArray());
+
+            Assert.Equal("t trail.xml", Read(@"trail\trail.xml"));
+            Assert.Equal("t trail_Preview.png", Read("trail_Preview.png"));
+        }
+
+        [Fact]
+        public void ReadOfOneByteIsKept()
+        {
+            byte[] job = Job("one", "o ");
+            int last = Encoding.ASCII.GetString(job).IndexOf("o one.xml") + "o one.xml".Length - 1; // the file's last byte
+
+            Send(job.Take(last).ToArray(), job.Skip(last).Take(1).ToArray(), job.Skip(last + 1).ToArray());
+
+            Assert.Equal("o one.xml", Read(@"one\one.xml"));
+            Assert.Equal("o one_Preview.png", Read("one_Preview.png"));
+        }
+
+        [Fact]
+        public void ClosedConnectionIsClosedAndTheNextJobLands()
+        {
+            byte[] job = Job("closed", "x ");
+            using (var client = new TcpClient("127.0.0.1", 9100))
+            {
+                NetworkStream stream = client.GetStream();
+                stream.Write(job, 0, job.Length / 2); // cut off before the second file's bytes
+                Thread.Sleep(200);
+                client.Client.Shutdown(SocketShutdown.Send);
+                Assert.True(client.Client.Poll(10000000, SelectMode.SelectRead));
+                Assert.Equal(0, stream.Read(new byte[1], 0, 1));
+            }
+
+            Send(Job("next", "n "));
+
+            Assert.Equal("n next.xml", Read(@"next\next.xml"));
+            Assert.Equal("n next_K.bmp", Read(@"next\next_K.bmp"));
+            Assert.Equal("n next_Preview.png", Read("next_Preview.png"));
+        }
+
+        [Fact]
+        public void JobWithoutPreviewLandsAfterOneWithIt()
+        {
+            Send(Job("withpreview", "w "));
+            Send(Job("short", "p ", false)); // short_K.bmp has the length of "_Preview.png"
+
+            Assert.Equal("p short.xml", Read(@"short\short.xml"));
+            Assert.Equal("p short_K.bmp", Read(@"short\short_K.bmp"));
+            Assert.Equal("w withpreview_Preview.png", Read("withpreview_Preview.png"));
+        }
+
+        [Fact]
+        public void SendDataReachesTheConnectedClient()
+        {
+            using (var client = new TcpClient("127.0.0.1", 9100))
+            {
+                Thread.Sleep(200);
+                SocketServer.getInstance.sendData(Encoding.ASCII.GetBytes("ok"));
+
+                NetworkStream stream = client.GetStream();
+                stream.ReadTimeout = 10000;
+                byte[] reply = new byte[2];
+                Assert.Equal(2, stream.Read(reply, 0, 2));
+                Assert.Equal("ok", Encoding.ASCII.GetString(reply));
+            }
         }
 
         [Fact]
