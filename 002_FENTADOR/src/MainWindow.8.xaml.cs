@@ -459,7 +459,8 @@ namespace FENTADOR
         /// <summary>
         /// Checks the K, C, M and Y waveform files, then sends each one to the PMB board as a
         /// separate "wset" message per parameter. It ends with "wcal" to WASABI. Returns 3 to 6 for
-        /// a missing K, C, M or Y file, in that order, and 0 once sending has been done.
+        /// a missing K, C, M or Y file, in that order, and 0 once sending has been done or, with
+        /// nothing sent, when a head voltage box is empty or not a number.
         /// </summary>
         private int sendWaveform()
         {
@@ -528,6 +529,14 @@ namespace FENTADOR
                 return 6;
             }
 
+            // An empty or non-numeric head voltage sends nothing.
+            float fVolt;
+            if (!float.TryParse(tb_head_voltage_k.Text, out fVolt) || !float.TryParse(tb_head_voltage_c.Text, out fVolt) ||
+                !float.TryParse(tb_head_voltage_m.Text, out fVolt) || !float.TryParse(tb_head_voltage_y.Text, out fVolt))
+            {
+                return 0;
+            }
+
             // Index i is also sent as "wrow": K=0, C=1, M=2, Y=3, so the slot order decides the
             // row.
             for (int i = 0; i < 4; i++)
@@ -539,8 +548,6 @@ namespace FENTADOR
                     case 0:
                         strPath = m_setting.LastOpenWaveformK;
                         cWaveform = readWaveformFile(strPath);
-                        // float.Parse throws on an empty or non-numeric voltage box, which aborts
-                        // the send part way.
                         nCalVolt = float.Parse(tb_head_voltage_k.Text);
                         bDropOnly = false;
                         break;
@@ -651,7 +658,8 @@ namespace FENTADOR
 
         /// <summary>
         /// Reads one waveform into strings. .hwf files are read directly; any other extension goes
-        /// through the Meteor converter first. Returns null only if the file does not exist.
+        /// through the Meteor converter first. Returns null if the file does not exist or the
+        /// converter knows no format in it.
         /// </summary>
         private Waveform readWaveformFile(string strFileName)
         {
@@ -672,6 +680,11 @@ namespace FENTADOR
                 {
                     ConvertMeteorWaveform convert = new ConvertMeteorWaveform();
                     file = convert.readMeteorWaveformFile(strFileName);
+                    // An empty file or one of no known format gives no reader.
+                    if (file == null)
+                    {
+                        return null;
+                    }
                 }
 
                 int counter = 0;
