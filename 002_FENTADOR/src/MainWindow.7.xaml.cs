@@ -388,9 +388,8 @@ namespace FENTADOR
                 btn_motion_axisb_arrowUp.IsEnabled = false;
                 btn_motion_axisb_arrowDown.IsEnabled = false;
                 btn_motion_axisb_repeat.IsEnabled = false;
-                // In this branch the table in and out buttons are still set to true.
-                btn_table_in.IsEnabled = true;
-                btn_table_out.IsEnabled = true;
+                btn_table_in.IsEnabled = false;
+                btn_table_out.IsEnabled = false;
             }
         }
 
