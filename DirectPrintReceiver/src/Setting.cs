@@ -16,7 +16,7 @@ namespace DirectPrintReceiver
                 {
                     instance = new Setting();
                 }
-                return instance; // must return the instance!
+                return instance;
             }
         }
 

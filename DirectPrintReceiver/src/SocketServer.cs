@@ -57,7 +57,7 @@ namespace DirectPrintReceiver
                 {
                     instance = new SocketServer();
                 }
-                return instance; // must return the instance!
+                return instance;
             }
         }
 
@@ -301,16 +301,16 @@ namespace DirectPrintReceiver
                         {
                             Console.WriteLine("Command Cut1");
 
-                            int nTemp1 = byteRecv.Length - nTempStartIndex;
-                            m_commandTemp = new byte[nTemp1];
-                            Array.Copy(byteRecv, nTempStartIndex, m_commandTemp, 0, nTemp1);
+                            int nCutLength = byteRecv.Length - nTempStartIndex;
+                            m_commandTemp = new byte[nCutLength];
+                            Array.Copy(byteRecv, nTempStartIndex, m_commandTemp, 0, nCutLength);
                             nTempStartIndex = byteRecv.Length; // the next read completes it
                             break;
                         }
 
-                        int nTemp2 = nTempEndIndex - nTempStartIndex;
-                        byte[] byteCmd = new byte[nTemp2];
-                        Array.Copy(byteRecv, nTempStartIndex, byteCmd, 0, nTemp2);
+                        int nCommandLength = nTempEndIndex - nTempStartIndex;
+                        byte[] byteCmd = new byte[nCommandLength];
+                        Array.Copy(byteRecv, nTempStartIndex, byteCmd, 0, nCommandLength);
                         byte byteCommand = byteCmd[1];
                         string strCommand = Encoding.UTF8.GetString(byteCmd);
                         strCommand = strCommand.Substring(2, strCommand.Length - 2);
@@ -523,10 +523,10 @@ namespace DirectPrintReceiver
         {
             AsyncObject asyncObject = (AsyncObject)ar.AsyncState;
 
-            int nReceived;
+            int nSent;
             try
             {
-                nReceived = asyncObject.WorkingSocket.EndSend(ar);
+                nSent = asyncObject.WorkingSocket.EndSend(ar);
             }
             catch(Exception ex)
             {
@@ -535,10 +535,10 @@ namespace DirectPrintReceiver
                 return;
             }
 
-            if (nReceived > 0)
+            if (nSent > 0)
             {
-                byte[] byteRet = new byte[nReceived];
-                Array.Copy(asyncObject.Buffer, byteRet, nReceived);
+                byte[] byteRet = new byte[nSent];
+                Array.Copy(asyncObject.Buffer, byteRet, nSent);
 
                 string strData = Encoding.UTF8.GetString(asyncObject.Buffer);
             }
