@@ -6,7 +6,7 @@ using Xunit;
 namespace FENTADOR.Tests
 {
     // A head maker's waveform file turned into the .hwf keys MainWindow sends to the PMB
-    // (MainWindow.8 readWaveformFile reads the returned stream line by line).
+    // (MainWindow.readWaveformFile reads the returned stream line by line).
     public class ConvertMeteorWaveformTests : IDisposable
     {
         readonly string m_dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());

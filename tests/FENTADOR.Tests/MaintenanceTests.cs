@@ -6,8 +6,8 @@ using Xunit;
 
 namespace FENTADOR.Tests
 {
-    // The maintenance file, saved and loaded at a path the user picks (MainWindow.6) and reloaded at
-    // start-up from Setting last_maintenance (MainWindow.2).
+    // The maintenance file, saved and loaded at a path the user picks (MainWindow.JobsAndMaintenance)
+    // and reloaded at start-up from Setting last_maintenance (MainWindow.Startup).
     public class MaintenanceTests : IDisposable
     {
         readonly string m_dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
