@@ -26,9 +26,9 @@ namespace FENTADOR
             m_nPercentage = nPercentage;
 
             double dValue = this.Height / 100.0f * nPercentage;
-            percenatage.Height = dValue;
+            percentageBar.Height = dValue;
 
-            percenatage.Fill = new SolidColorBrush(color);
+            percentageBar.Fill = new SolidColorBrush(color);
         }
     }
 }

@@ -225,31 +225,31 @@ namespace FENTADOR
                                                             name = info.Name;
                                                         }
 
-                                                        int xsolution = 0;
-                                                        int ysolution = 0;
+                                                        int xResolution = 0;
+                                                        int yResolution = 0;
                                                         // Prefers the C DPI pair and falls back to the W
                                                         // pair only when both C values are zero; if neither
                                                         // pair is complete the text reads "0 X 0".
                                                         if (xmlinfo.XCDpi != 0 && xmlinfo.YCDpi != 0)
                                                         {
-                                                            xsolution = xmlinfo.XCDpi;
-                                                            ysolution = xmlinfo.YCDpi;
+                                                            xResolution = xmlinfo.XCDpi;
+                                                            yResolution = xmlinfo.YCDpi;
                                                         }
                                                         else if (xmlinfo.XWDpi != 0 && xmlinfo.YWDpi != 0)
                                                         {
-                                                            xsolution = xmlinfo.XWDpi;
-                                                            ysolution = xmlinfo.YWDpi;
+                                                            xResolution = xmlinfo.XWDpi;
+                                                            yResolution = xmlinfo.YWDpi;
                                                         }
 
-                                                        string resolutionText = xsolution.ToString() + " X " + ysolution.ToString();
+                                                        string resolutionText = xResolution.ToString() + " X " + yResolution.ToString();
                                                         // Resolution index is 4 times the X step plus the Y
                                                         // step: X 600 or 1200, Y 600 to 2400 in steps of
                                                         // 600, e.g. 1200 x 1800 gives 6. Any other pair
                                                         // stays 0, the same as 600 x 600.
                                                         int resolution = 0;
-                                                        if (xsolution == 600)
+                                                        if (xResolution == 600)
                                                         {
-                                                            switch (ysolution)
+                                                            switch (yResolution)
                                                             {
                                                                 case 600:
                                                                     resolution = 0;
@@ -265,9 +265,9 @@ namespace FENTADOR
                                                                     break;
                                                             }
                                                         }
-                                                        else if (xsolution == 1200)
+                                                        else if (xResolution == 1200)
                                                         {
-                                                            switch (ysolution)
+                                                            switch (yResolution)
                                                             {
                                                                 case 600:
                                                                     resolution = 4;

@@ -150,7 +150,7 @@ namespace FENTADOR
 
         public bool Close()
         {
-            bool bRxet = false;
+            bool bRet = false;
 
             // Cached state is cleared before the handle is closed, so GetUSBVersion reports zero
             // even if the driver close fails; the result is true only when the driver reports
@@ -164,11 +164,11 @@ namespace FENTADOR
             if (ftStatus != FT_STATUS.FT_OK)
             {
                 LogError(ftStatus, "Close()-Close()");
-                return bRxet;
+                return bRet;
             }
 
-            bRxet = true;
-            return bRxet;
+            bRet = true;
+            return bRet;
         }
         public bool CheckMyUSB()
         {
@@ -230,7 +230,7 @@ namespace FENTADOR
         }
         public FT_STATUS SendData(byte[] bigbuff , uint nSizeBigBuff)
         {
-            UInt32 nTransferedSize = 0x00;
+            UInt32 nTransferredSize = 0x00;
             uint nSizeOfTrans = 0x00;
 
             // With no open device it only logs and returns FT_OK without writing anything.
@@ -251,10 +251,10 @@ namespace FENTADOR
                 nSizeOfTrans = nSizeBigBuff;
 
             // WritePipe blocks, so it runs on a pool task while this thread waits on the event;
-            // the task writes ftStatus and nTransferedSize, which are read after the wait.
+            // the task writes ftStatus and nTransferredSize, which are read after the wait.
             Task.Run(() =>
             {
-                ftStatus = myUSBDevice.WritePipe(bWritePipeID, bigbuff, nSizeOfTrans, ref nTransferedSize);
+                ftStatus = myUSBDevice.WritePipe(bWritePipeID, bigbuff, nSizeOfTrans, ref nTransferredSize);
                 Event.Set();
             });
 
@@ -265,7 +265,7 @@ namespace FENTADOR
             {
                 myUSBDevice.AbortPipe(bWritePipeID);
                 ftStatus = FT_STATUS.FT_TIMEOUT;
-                string strMsg = "Transfer Error : " + nSizeBigBuff.ToString() + "Byte  --> " + nTransferedSize.ToString() + "Byte";
+                string strMsg = "Transfer Error : " + nSizeBigBuff.ToString() + "Byte  --> " + nTransferredSize.ToString() + "Byte";
                 hEventUSB_Log(strMsg);
             }
             else
@@ -285,7 +285,7 @@ namespace FENTADOR
         public bool GetData(ref byte[] bigbuff, uint nSizeBigBuff)
         {
             Boolean bRet = false ;
-            UInt32 nRecievedSize = 0x00;
+            UInt32 nReceivedSize = 0x00;
             // Reads into a newly allocated array, and the caller's reference is always replaced
             // with it, even on failure, so the caller's original array is never filled in place.
             byte[] readBytes = new byte[nSizeBigBuff];
@@ -303,7 +303,7 @@ namespace FENTADOR
             {
                 // Buffered data on the read pipe is flushed before the read starts.
                 myUSBDevice.FlushPipe(bReadPipeID);
-                ftStatus = myUSBDevice.ReadPipe(bReadPipeID, readBytes, nSizeBigBuff, ref nRecievedSize);
+                ftStatus = myUSBDevice.ReadPipe(bReadPipeID, readBytes, nSizeBigBuff, ref nReceivedSize);
                 Event.Set();
             });
 

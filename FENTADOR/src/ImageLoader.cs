@@ -166,7 +166,7 @@ namespace FENTADOR
 
 				// Polls every 50 ms so that this pass's data is not handed over while the
 				// processor is still writing.
-				while (m_printJobProcessor.getDataWritingstatus())
+				while (m_printJobProcessor.getDataWritingStatus())
 				{
 					Thread.Sleep(50);
 				}

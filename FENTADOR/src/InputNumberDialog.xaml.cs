@@ -268,7 +268,7 @@ namespace FENTADOR
             label_number.Content = m_dNumber;
         }
 
-        private void btn_oK_Click(object sender, System.Windows.RoutedEventArgs e)
+        private void btn_ok_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             onOk();
         }

@@ -186,9 +186,9 @@ namespace FENTADOR
             // The press only sends a move when nothing else is pending. The release sends stop
             // unconditionally, so a stop can go out without a move before it. MoveZ2 stays set
             // until a reply or other code clears it, because no timeout is armed here.
-            if (m_waitingPesponseStatus == WaitingStatus.None)
+            if (m_waitingResponseStatus == WaitingStatus.None)
             {
-                m_waitingPesponseStatus = WaitingStatus.MoveZ2;
+                m_waitingResponseStatus = WaitingStatus.MoveZ2;
                 m_socketServer.makeMessage("0", "WASABI", "0", "move", new List<string>() { "z2=up" });
             }
         }
@@ -203,9 +203,9 @@ namespace FENTADOR
         /// </summary>
         private void Btn_motion_b2_down_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (m_waitingPesponseStatus == WaitingStatus.None)
+            if (m_waitingResponseStatus == WaitingStatus.None)
             {
-                m_waitingPesponseStatus = WaitingStatus.MoveZ2;
+                m_waitingResponseStatus = WaitingStatus.MoveZ2;
                 m_socketServer.makeMessage("0", "WASABI", "0", "move", new List<string>() { "z2=down" });
             }
         }
@@ -222,9 +222,9 @@ namespace FENTADOR
         {
             // The status is set directly rather than through setWaitingStatus, so no timeout timer
             // is armed for this move.
-            if (m_waitingPesponseStatus == WaitingStatus.None)
+            if (m_waitingResponseStatus == WaitingStatus.None)
             {
-                m_waitingPesponseStatus = WaitingStatus.MoveZ1;
+                m_waitingResponseStatus = WaitingStatus.MoveZ1;
                 m_socketServer.makeMessage("0", "WASABI", "0", "move", new List<string>() { "z=up" });
             }
         }
@@ -239,9 +239,9 @@ namespace FENTADOR
         /// </summary>
         private void Btn_motion_b1_down_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (m_waitingPesponseStatus == WaitingStatus.None)
+            if (m_waitingResponseStatus == WaitingStatus.None)
             {
-                m_waitingPesponseStatus = WaitingStatus.MoveZ1;
+                m_waitingResponseStatus = WaitingStatus.MoveZ1;
                 m_socketServer.makeMessage("0", "WASABI", "0", "move", new List<string>() { "z=down" });
             }
         }
@@ -292,7 +292,7 @@ namespace FENTADOR
         {
             // A second click while any reply is pending is ignored, so homing cannot be queued
             // behind another command.
-            if (m_waitingPesponseStatus == WaitingStatus.None)
+            if (m_waitingResponseStatus == WaitingStatus.None)
             {
                 // Homing gets a 30 s timeout instead of the 10 s default, because all axes are
                 // homed in one command.
@@ -323,7 +323,7 @@ namespace FENTADOR
         {
             if (isEnable)
             {
-                btn_motion_asisx_home.IsEnabled = true;
+                btn_motion_axisx_home.IsEnabled = true;
                 btn_motion_axisx_arrowLeft.IsEnabled = true;
                 btn_motion_axisx_arrowRight.IsEnabled = true;
                 btn_motion_axisx_repeat.IsEnabled = true;
@@ -332,7 +332,7 @@ namespace FENTADOR
             }
             else
             {
-                btn_motion_asisx_home.IsEnabled = false;
+                btn_motion_axisx_home.IsEnabled = false;
                 btn_motion_axisx_arrowLeft.IsEnabled = false;
                 btn_motion_axisx_arrowRight.IsEnabled = false;
                 btn_motion_axisx_repeat.IsEnabled = false;
@@ -349,7 +349,7 @@ namespace FENTADOR
         {
             if (isEnable)
             {
-                btn_motion_asisy_home.IsEnabled = true;
+                btn_motion_axisy_home.IsEnabled = true;
                 btn_motion_axisy_arrowUp.IsEnabled = true;
                 btn_motion_axisy_arrowDown.IsEnabled = true;
                 btn_motion_axisy_repeat.IsEnabled = true;
@@ -358,7 +358,7 @@ namespace FENTADOR
             }
             else
             {
-                btn_motion_asisy_home.IsEnabled = false;
+                btn_motion_axisy_home.IsEnabled = false;
                 btn_motion_axisy_arrowUp.IsEnabled = false;
                 btn_motion_axisy_arrowDown.IsEnabled = false;
                 btn_motion_axisy_repeat.IsEnabled = false;
@@ -375,7 +375,7 @@ namespace FENTADOR
         {
             if (isEnable)
             {
-                btn_motion_asisb_home.IsEnabled = true;
+                btn_motion_axisb_home.IsEnabled = true;
                 btn_motion_axisb_arrowUp.IsEnabled = true;
                 btn_motion_axisb_arrowDown.IsEnabled = true;
                 btn_motion_axisb_repeat.IsEnabled = true;
@@ -384,7 +384,7 @@ namespace FENTADOR
             }
             else
             {
-                btn_motion_asisb_home.IsEnabled = false;
+                btn_motion_axisb_home.IsEnabled = false;
                 btn_motion_axisb_arrowUp.IsEnabled = false;
                 btn_motion_axisb_arrowDown.IsEnabled = false;
                 btn_motion_axisb_repeat.IsEnabled = false;
@@ -399,11 +399,11 @@ namespace FENTADOR
         /// </summary>
         private void getAllServo(object stateInfo)
         {
-            if (m_waitingPesponseStatus == WaitingStatus.MoveZ1 ||
-                    m_waitingPesponseStatus == WaitingStatus.MoveZ2 ||
-                    m_waitingPesponseStatus == WaitingStatus.MoveX ||
-                    m_waitingPesponseStatus == WaitingStatus.MoveY ||
-                    m_waitingPesponseStatus == WaitingStatus.MoveB)
+            if (m_waitingResponseStatus == WaitingStatus.MoveZ1 ||
+                    m_waitingResponseStatus == WaitingStatus.MoveZ2 ||
+                    m_waitingResponseStatus == WaitingStatus.MoveX ||
+                    m_waitingResponseStatus == WaitingStatus.MoveY ||
+                    m_waitingResponseStatus == WaitingStatus.MoveB)
             {
                 return;
             }
@@ -451,7 +451,7 @@ namespace FENTADOR
         /// </summary>
         private void setWaitingStatus(WaitingStatus waitingStatus, int nTimeOut = 10000)
         {
-            m_waitingPesponseStatus = waitingStatus;
+            m_waitingResponseStatus = waitingStatus;
             if (waitingStatus == WaitingStatus.None)
             {
                 if (m_timeoutTimer != null)
@@ -476,7 +476,7 @@ namespace FENTADOR
 
         public int getWaitingStatus()
         {
-            return (int)m_waitingPesponseStatus;
+            return (int)m_waitingResponseStatus;
         }
 
         /// <summary>
@@ -512,7 +512,7 @@ namespace FENTADOR
         /// </summary>
         private void checkTimeOut(object stateInfo)
         {
-            if (m_waitingPesponseStatus != WaitingStatus.None)
+            if (m_waitingResponseStatus != WaitingStatus.None)
             {
                 this.Dispatcher.Invoke((Action)(() =>
                 {
@@ -522,13 +522,13 @@ namespace FENTADOR
                     }
                 }));
                 // This only works for Cleaning for now.
-                if (m_waitingPesponseStatus == WaitingStatus.Cleaning)
+                if (m_waitingResponseStatus == WaitingStatus.Cleaning)
                 {
                     messagePopup("Cleaning Failed", "Cleaning did not end normally.");
                 }
                 // Without this reset, every handler that checks for None stays blocked after a
                 // lost reply.
-                m_waitingPesponseStatus = WaitingStatus.None;
+                m_waitingResponseStatus = WaitingStatus.None;
             }
         }
         #endregion
@@ -900,7 +900,7 @@ namespace FENTADOR
         /// </summary>
         private void btn_maintenance_spit_Click(object sender, RoutedEventArgs e)
         {
-            if (m_waitingPesponseStatus == WaitingStatus.None)
+            if (m_waitingResponseStatus == WaitingStatus.None)
             {
                 // An empty or non-numeric entry spits nothing; the spinner and the wait status are
                 // not set, so nothing is left waiting.

@@ -285,7 +285,7 @@ namespace FENTADOR
                                                     image = new BitmapImage(uri);
                                                     // Homing an axis is only offered while its servo
                                                     // reports on.
-                                                    btn_motion_asisx_home.IsEnabled = true;
+                                                    btn_motion_axisx_home.IsEnabled = true;
                                                 }
                                                 else if (strValue.CompareTo(ParsingData.VALUE_OFF) == 0)
                                                 {
@@ -293,7 +293,7 @@ namespace FENTADOR
 
                                                     Uri uri = new Uri("Resources/off.png", UriKind.Relative);
                                                     image = new BitmapImage(uri);
-                                                    btn_motion_asisx_home.IsEnabled = false;
+                                                    btn_motion_axisx_home.IsEnabled = false;
                                                 }
 
                                                 image_x_servo_connect.Source = image;
@@ -307,7 +307,7 @@ namespace FENTADOR
 
                                                     Uri uri = new Uri("Resources/on.png", UriKind.Relative);
                                                     image = new BitmapImage(uri);
-                                                    btn_motion_asisy_home.IsEnabled = true;
+                                                    btn_motion_axisy_home.IsEnabled = true;
                                                 }
                                                 else if (strValue.CompareTo(ParsingData.VALUE_OFF) == 0)
                                                 {
@@ -315,7 +315,7 @@ namespace FENTADOR
 
                                                     Uri uri = new Uri("Resources/off.png", UriKind.Relative);
                                                     image = new BitmapImage(uri);
-                                                    btn_motion_asisy_home.IsEnabled = false;
+                                                    btn_motion_axisy_home.IsEnabled = false;
                                                 }
 
                                                 image_y_servo_connect.Source = image;
@@ -680,20 +680,20 @@ namespace FENTADOR
 
                                 // Any "get" reply clears a pending servo wait, whichever field it
                                 // carries.
-                                switch (m_waitingPesponseStatus)
+                                switch (m_waitingResponseStatus)
                                 {
                                     case WaitingStatus.None:
                                         break;
 
                                     case WaitingStatus.GetServoAll:
-                                        m_waitingPesponseStatus = WaitingStatus.None;
+                                        m_waitingResponseStatus = WaitingStatus.None;
                                         break;
 
                                     case WaitingStatus.ServoX:
                                     case WaitingStatus.ServoY:
                                     case WaitingStatus.ServoB:
                                     case WaitingStatus.ServoAll:
-                                        m_waitingPesponseStatus = WaitingStatus.None;
+                                        m_waitingResponseStatus = WaitingStatus.None;
                                         break;
 
                                     default:
@@ -752,7 +752,7 @@ namespace FENTADOR
 
                                 // A move reply also moves on whatever sequence is waiting on it: a
                                 // cleaning step, a repeat test or a homing wait.
-                                switch (m_waitingPesponseStatus)
+                                switch (m_waitingResponseStatus)
                                 {
                                     case WaitingStatus.MoveX:
                                         Console.WriteLine("WaitingStatus.MoveX");
@@ -883,7 +883,7 @@ namespace FENTADOR
                                         {
                                             // When not repeating, B clears the wait field directly
                                             // instead of calling setWaitingStatus, as X and Y do.
-                                            m_waitingPesponseStatus = WaitingStatus.None;
+                                            m_waitingResponseStatus = WaitingStatus.None;
                                         }
                                         break;
 
@@ -944,7 +944,7 @@ namespace FENTADOR
                                         }
                                         else
                                         {
-                                            m_waitingPesponseStatus = WaitingStatus.None;
+                                            m_waitingResponseStatus = WaitingStatus.None;
                                         }
                                         break;
 
@@ -963,7 +963,7 @@ namespace FENTADOR
                                         }
                                         else
                                         {
-                                            m_waitingPesponseStatus = WaitingStatus.None;
+                                            m_waitingResponseStatus = WaitingStatus.None;
                                         }
                                         break;
 
@@ -973,7 +973,7 @@ namespace FENTADOR
                                     case WaitingStatus.HomingAll:
                                         // The wait is cleared before the UI work, so a new command
                                         // can be armed while the spinner is still closing.
-                                        m_waitingPesponseStatus = WaitingStatus.None;
+                                        m_waitingResponseStatus = WaitingStatus.None;
 
                                         this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                         {
@@ -1039,7 +1039,7 @@ namespace FENTADOR
 
                             case ParsingData.CMD_STOP:
                                 Console.WriteLine("ParsingData.CMD_STOP");
-                                m_waitingPesponseStatus = WaitingStatus.None;
+                                m_waitingResponseStatus = WaitingStatus.None;
                                 break;
 
                             case ParsingData.CMD_SET:
@@ -1050,7 +1050,7 @@ namespace FENTADOR
                                 {
                                     m_isUsbResetComplete = true;
                                 }
-                                switch (m_waitingPesponseStatus)
+                                switch (m_waitingResponseStatus)
                                 {
                                     case WaitingStatus.SetX:
                                         Console.WriteLine("WaitingStatus.SetX");
@@ -1124,7 +1124,7 @@ namespace FENTADOR
                                         // repeat run is never cut off by the 10 s timer.
                                         if (m_isAxisYRepeat)
                                         {
-                                            m_waitingPesponseStatus = WaitingStatus.MoveY;
+                                            m_waitingResponseStatus = WaitingStatus.MoveY;
                                             m_timeoutTimer.Change(-1, -1);
                                         }
                                         else
@@ -1151,7 +1151,7 @@ namespace FENTADOR
                                         Console.WriteLine("WaitingStatus.SetY2");
                                         if (m_isAxisBRepeat)
                                         {
-                                            m_waitingPesponseStatus = WaitingStatus.MoveB;
+                                            m_waitingResponseStatus = WaitingStatus.MoveB;
                                             m_timeoutTimer.Change(-1, -1);
                                         }
                                         else
@@ -1179,7 +1179,7 @@ namespace FENTADOR
                                     case WaitingStatus.ServoB:
                                     case WaitingStatus.ServoAll:
                                         Console.WriteLine("WaitingStatus.ServoX/Y1/Y2/All");
-                                        m_waitingPesponseStatus = WaitingStatus.None;
+                                        m_waitingResponseStatus = WaitingStatus.None;
                                         break;
 
                                     // The spitting set reply ends the wait and hides the spinner.
@@ -1202,9 +1202,9 @@ namespace FENTADOR
                             case ParsingData.CMD_CLEAN:
                                 // Only a clean reply that arrives while Cleaning is pending closes
                                 // the spinner. A late reply after the wait has ended is ignored.
-                                if (m_waitingPesponseStatus == WaitingStatus.Cleaning)
+                                if (m_waitingResponseStatus == WaitingStatus.Cleaning)
                                 {
-                                    m_waitingPesponseStatus = WaitingStatus.None;
+                                    m_waitingResponseStatus = WaitingStatus.None;
 
                                     this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                     {

@@ -369,7 +369,7 @@ namespace FENTADOR
                 // Cleaning is sent only when no other command is awaiting a reply. Otherwise the
                 // click does nothing and shows no message. The 60-second wait is longer than the
                 // 10 seconds used for moves.
-                if (m_waitingPesponseStatus == WaitingStatus.None)
+                if (m_waitingResponseStatus == WaitingStatus.None)
                 {
                     toggleLoadingSpinner(true, "Cleaning...");
 
@@ -470,56 +470,56 @@ namespace FENTADOR
             }
         }
 
-        private void Btn_motion_asisb_home_Click(object sender, RoutedEventArgs e)
+        private void Btn_motion_axisb_home_Click(object sender, RoutedEventArgs e)
         {
             // All axis moves are refused while another command is awaiting a reply, so only one
             // motion request is in flight at a time.
-            if (m_waitingPesponseStatus == WaitingStatus.None)
+            if (m_waitingResponseStatus == WaitingStatus.None)
             {
                 setWaitingStatus(WaitingStatus.HomingB, 10000);
                 m_socketServer.makeMessage("0", "WASABI", "0", "move", new List<string> { "b=homing" });
             }
         }
 
-        private void Btn_motion_asisb_end_Click(object sender, RoutedEventArgs e)
+        private void Btn_motion_axisb_end_Click(object sender, RoutedEventArgs e)
         {
-            if (m_waitingPesponseStatus == WaitingStatus.None)
+            if (m_waitingResponseStatus == WaitingStatus.None)
             {
                 setWaitingStatus(WaitingStatus.MoveB, 10000);
                 m_socketServer.makeMessage("0", "WASABI", "0", "move", new List<string> { "b=end" });
             }
         }
 
-        private void Btn_motion_asisy_home_Click(object sender, RoutedEventArgs e)
+        private void Btn_motion_axisy_home_Click(object sender, RoutedEventArgs e)
         {
-            if (m_waitingPesponseStatus == WaitingStatus.None)
+            if (m_waitingResponseStatus == WaitingStatus.None)
             {
                 setWaitingStatus(WaitingStatus.HomingY, 10000);
                 m_socketServer.makeMessage("0", "WASABI", "0", "move", new List<string> { "y=homing" });
             }
         }
 
-        private void Btn_motion_asisy_end_Click(object sender, RoutedEventArgs e)
+        private void Btn_motion_axisy_end_Click(object sender, RoutedEventArgs e)
         {
-            if (m_waitingPesponseStatus == WaitingStatus.None)
+            if (m_waitingResponseStatus == WaitingStatus.None)
             {
                 setWaitingStatus(WaitingStatus.MoveY, 10000);
                 m_socketServer.makeMessage("0", "WASABI", "0", "move", new List<string> { "y=end" });
             }
         }
 
-        private void Btn_motion_asisx_home_Click(object sender, RoutedEventArgs e)
+        private void Btn_motion_axisx_home_Click(object sender, RoutedEventArgs e)
         {
-            if (m_waitingPesponseStatus == WaitingStatus.None)
+            if (m_waitingResponseStatus == WaitingStatus.None)
             {
                 setWaitingStatus(WaitingStatus.HomingX, 10000);
                 m_socketServer.makeMessage("0", "WASABI", "0", "move", new List<string> { "x=homing" });
             }
         }
 
-        private void Btn_motion_asisx_end_Click(object sender, RoutedEventArgs e)
+        private void Btn_motion_axisx_end_Click(object sender, RoutedEventArgs e)
         {
-            if (m_waitingPesponseStatus == WaitingStatus.None)
+            if (m_waitingResponseStatus == WaitingStatus.None)
             {
                 setWaitingStatus(WaitingStatus.MoveX, 10000);
                 m_socketServer.makeMessage("0", "WASABI", "0", "move", new List<string> { "x=end" });
@@ -537,7 +537,7 @@ namespace FENTADOR
         {
             // A toggle is ignored while any command is pending. The icons and flags change before
             // the machine replies.
-            if (m_waitingPesponseStatus == WaitingStatus.None)
+            if (m_waitingResponseStatus == WaitingStatus.None)
             {
                 // "All off" is chosen only when both X and Y are on. Any mixed state turns
                 // everything on.
@@ -560,11 +560,11 @@ namespace FENTADOR
                     // Homing stays disabled while servos are off.
                     btn_homecheck_all.IsEnabled = false;
 
-                    btn_motion_asisx_home.IsEnabled = false;
+                    btn_motion_axisx_home.IsEnabled = false;
 
-                    btn_motion_asisy_home.IsEnabled = false;
+                    btn_motion_axisy_home.IsEnabled = false;
 
-                    btn_motion_asisb_home.IsEnabled = false;
+                    btn_motion_axisb_home.IsEnabled = false;
                 }
                 else
                 {
@@ -592,18 +592,18 @@ namespace FENTADOR
 
                     btn_homecheck_all.IsEnabled = true;
 
-                    btn_motion_asisx_home.IsEnabled = true;
+                    btn_motion_axisx_home.IsEnabled = true;
 
-                    btn_motion_asisy_home.IsEnabled = true;
+                    btn_motion_axisy_home.IsEnabled = true;
 
-                    btn_motion_asisb_home.IsEnabled = true;
+                    btn_motion_axisb_home.IsEnabled = true;
                 }
             }
         }
 
         private void Btn_x_servo_connect_Click(object sender, RoutedEventArgs e)
         {
-            if (m_waitingPesponseStatus == WaitingStatus.None)
+            if (m_waitingResponseStatus == WaitingStatus.None)
             {
                 if (m_isXservoOn)
                 {
@@ -618,7 +618,7 @@ namespace FENTADOR
                     image_all_servo_connect.Source = serverImage;
 
                     btn_homecheck_all.IsEnabled = false;
-                    btn_motion_asisx_home.IsEnabled = false;
+                    btn_motion_axisx_home.IsEnabled = false;
 
                     setWaitingStatus(WaitingStatus.ServoX, 10000);
                     m_socketServer.makeMessage("0", "WASABI", "0", "set", new List<string> { "x_servo=off" });
@@ -631,7 +631,7 @@ namespace FENTADOR
                     BitmapImage serverImage = new BitmapImage(serverUri);
 
                     image_x_servo_connect.Source = serverImage;
-                    btn_motion_asisx_home.IsEnabled = true;
+                    btn_motion_axisx_home.IsEnabled = true;
 
                     // The all-servo icon and home check are re-enabled only when the other axis is
                     // also on.
@@ -650,7 +650,7 @@ namespace FENTADOR
 
         private void Btn_y_servo_connect_Click(object sender, RoutedEventArgs e)
         {
-            if (m_waitingPesponseStatus == WaitingStatus.None)
+            if (m_waitingResponseStatus == WaitingStatus.None)
             {
                 if (m_isYservoOn)
                 {
@@ -663,7 +663,7 @@ namespace FENTADOR
                     image_all_servo_connect.Source = serverImage;
 
                     btn_homecheck_all.IsEnabled = false;
-                    btn_motion_asisy_home.IsEnabled = false;
+                    btn_motion_axisy_home.IsEnabled = false;
 
                     setWaitingStatus(WaitingStatus.ServoY, 10000);
                     m_socketServer.makeMessage("0", "WASABI", "0", "set", new List<string> { "y_servo=off" });
@@ -676,7 +676,7 @@ namespace FENTADOR
                     BitmapImage serverImage = new BitmapImage(serverUri);
 
                     image_y_servo_connect.Source = serverImage;
-                    btn_motion_asisy_home.IsEnabled = true;
+                    btn_motion_axisy_home.IsEnabled = true;
 
                     if (m_isXservoOn && m_isYservoOn)
                     {
@@ -693,7 +693,7 @@ namespace FENTADOR
 
         private void Btn_b_servo_connect_Click(object sender, RoutedEventArgs e)
         {
-            if (m_waitingPesponseStatus == WaitingStatus.None)
+            if (m_waitingResponseStatus == WaitingStatus.None)
             {
             }
         }

@@ -329,7 +329,7 @@ namespace FENTADOR
 
             btn_x_servo_connect = Clicked<Button>("btn_x_servo_connect", Btn_x_servo_connect_Click);
             image_x_servo_connect = Named<Image>("image_x_servo_connect");
-            btn_motion_asisx_home = Clicked<Button>("btn_motion_asisx_home", Btn_motion_asisx_home_Click);
+            btn_motion_axisx_home = Clicked<Button>("btn_motion_axisx_home", Btn_motion_axisx_home_Click);
             btn_motion_axisx_arrowLeft = Clicked<Button>("btn_motion_axisx_arrowLeft", btn_motion_axisx_arrowLeft_Click);
             btn_motion_axisx_arrowRight = Clicked<Button>("btn_motion_axisx_arrowRight", btn_motion_axisx_arrowRight_Click);
             btn_motion_axisx_repeat = Clicked<Button>("btn_motion_axisx_repeat", btn_motion_axisx_repeat_Click);
@@ -347,7 +347,7 @@ namespace FENTADOR
 
             btn_y_servo_connect = Clicked<Button>("btn_y_servo_connect", Btn_y_servo_connect_Click);
             image_y_servo_connect = Named<Image>("image_y_servo_connect");
-            btn_motion_asisy_home = Clicked<Button>("btn_motion_asisy_home", Btn_motion_asisy_home_Click);
+            btn_motion_axisy_home = Clicked<Button>("btn_motion_axisy_home", Btn_motion_axisy_home_Click);
             btn_motion_y_up = Pressed("btn_motion_y_up", Btn_motion_b2_up_PreviewMouseDown, Btn_motion_b2_up_PreviewMouseUp);
             image_motion_y_up = Named<Image>("image_motion_y_up");
             btn_motion_y_down = Pressed("btn_motion_y_down", Btn_motion_b2_down_PreviewMouseDown, Btn_motion_b2_down_PreviewMouseUp);
@@ -371,7 +371,7 @@ namespace FENTADOR
 
             btn_b_servo_connect = Clicked<Button>("btn_b_servo_connect", Btn_b_servo_connect_Click);
             image_b_servo_connect = Named<Image>("image_b_servo_connect");
-            btn_motion_asisb_home = Clicked<Button>("btn_motion_asisb_home", Btn_motion_asisb_home_Click);
+            btn_motion_axisb_home = Clicked<Button>("btn_motion_axisb_home", Btn_motion_axisb_home_Click);
             btn_motion_b_up = Pressed("btn_motion_b_up", Btn_motion_b1_up_PreviewMouseDown, Btn_motion_b1_up_PreviewMouseUp);
             image_motion_b_up = Named<Image>("image_motion_b_up");
             btn_motion_b_down = Pressed("btn_motion_b_down", Btn_motion_b1_down_PreviewMouseDown, Btn_motion_b1_down_PreviewMouseUp);
@@ -571,17 +571,17 @@ namespace FENTADOR
 
             // The motion tab's own tabs: one per axis and one for the print test.
             tabcontrol_motion.Items.Add(new TabItem { Header = "X", Content = Column(
-                btn_x_servo_connect, image_x_servo_connect, btn_motion_asisx_home, Clicked<Button>("btn_motion_asisx_end", Btn_motion_asisx_end_Click),
+                btn_x_servo_connect, image_x_servo_connect, btn_motion_axisx_home, Clicked<Button>("btn_motion_axisx_end", Btn_motion_axisx_end_Click),
                 btn_motion_axisx_arrowLeft, btn_motion_axisx_arrowRight, btn_motion_axisx_repeat, image_motion_axisx_repeat,
                 textbox_axisxVelocity, textbox_axisxAccDec, textbox_axisxStart, textbox_axisxEnd) });
             tabcontrol_motion.Items.Add(new TabItem { Header = "Y", Content = Column(
-                btn_y_servo_connect, image_y_servo_connect, btn_motion_asisy_home, Clicked<Button>("btn_motion_asisy_end", Btn_motion_asisy_end_Click),
+                btn_y_servo_connect, image_y_servo_connect, btn_motion_axisy_home, Clicked<Button>("btn_motion_axisy_end", Btn_motion_axisy_end_Click),
                 btn_motion_y_up, image_motion_y_up, btn_motion_y_down, image_motion_y_down,
                 btn_motion_y_up_tic, image_motion_y_up_tic, btn_motion_y_down_tic, image_motion_y_down_tic,
                 textbox_axisyVelocity, textbox_axisyAccDec, textbox_axisyStart, textbox_axisyEnd,
                 btn_motion_axisy_arrowUp, btn_motion_axisy_repeat, image_motion_axisy_repeat, btn_motion_axisy_arrowDown) });
             tabcontrol_motion.Items.Add(new TabItem { Header = "B", Content = Column(
-                btn_b_servo_connect, image_b_servo_connect, btn_motion_asisb_home, Clicked<Button>("btn_motion_asisb_end", Btn_motion_asisb_end_Click),
+                btn_b_servo_connect, image_b_servo_connect, btn_motion_axisb_home, Clicked<Button>("btn_motion_axisb_end", Btn_motion_axisb_end_Click),
                 btn_motion_b_up, image_motion_b_up, btn_motion_b_down, image_motion_b_down,
                 btn_motion_b_up_tic, image_motion_b_up_tic, btn_motion_b_down_tic, image_motion_b_down_tic,
                 textbox_axisbVelocity, textbox_axisbAccDec, textbox_axisbStart, textbox_axisbEnd,

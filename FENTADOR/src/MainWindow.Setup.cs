@@ -264,7 +264,7 @@ namespace FENTADOR
         /// </summary>
         private void btn_wiper_in_Click(object sender, RoutedEventArgs e)
         {
-            if (m_waitingPesponseStatus == WaitingStatus.None)
+            if (m_waitingResponseStatus == WaitingStatus.None)
             {
                 List<string> strArray = new List<string>();
                 strArray.Add("wiper=home");
@@ -274,10 +274,10 @@ namespace FENTADOR
 
         private void btn_wiper_out_Click(object sender, RoutedEventArgs e)
         {
-            if (m_waitingPesponseStatus == WaitingStatus.None)
+            if (m_waitingResponseStatus == WaitingStatus.None)
             {
                 // This inner test repeats the outer one and is always true once reached.
-                if (m_waitingPesponseStatus == WaitingStatus.None)
+                if (m_waitingResponseStatus == WaitingStatus.None)
                 {
                     List<string> strArray = new List<string>();
                     strArray.Add("wiper=end");
@@ -288,7 +288,7 @@ namespace FENTADOR
 
         private void btn_table_in_Click(object sender, RoutedEventArgs e)
         {
-            if (m_waitingPesponseStatus == WaitingStatus.None)
+            if (m_waitingResponseStatus == WaitingStatus.None)
             {
                 m_printJobProcessor.tableIn();
             }
@@ -296,7 +296,7 @@ namespace FENTADOR
 
         private void btn_table_out_Click(object sender, RoutedEventArgs e)
         {
-            if (m_waitingPesponseStatus == WaitingStatus.None)
+            if (m_waitingResponseStatus == WaitingStatus.None)
             {
                 m_printJobProcessor.tableOut();
             }

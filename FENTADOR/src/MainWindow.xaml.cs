@@ -41,14 +41,14 @@ namespace FENTADOR
         const int ERROR_SERVO_NONE = 0;
         const int ERROR_SERVO_OUTOFTIME = 100;
         const int ERROR_SERVO_BUSY = 101;
-        const int ERROR_SERVO_DISTANCE_BELOW_ZEOR = 102;
-        const int ERROR_SERVO_OUTOFVELECITY = 103;
+        const int ERROR_SERVO_DISTANCE_BELOW_ZERO = 102;
+        const int ERROR_SERVO_OUTOFVELOCITY = 103;
         const int ERROR_SERVO_PARAMETER_VALUE_ZERO = 104;
         const int ERROR_SERVO_X_NOT_READY = 105;
         const int ERROR_SERVO_Y_NOT_READY = 106;
-        const int ERROR_SERVO_DISTANCE_ALMOST_ZEOR = 108;
-        const int ERROR_SERVO_ACC_ALMOST_ZEOR = 109;
-        const int ERROR_SERVO_UNKOWN_XY_MOVE_MODE = 110;
+        const int ERROR_SERVO_DISTANCE_ALMOST_ZERO = 108;
+        const int ERROR_SERVO_ACC_ALMOST_ZERO = 109;
+        const int ERROR_SERVO_UNKNOWN_XY_MOVE_MODE = 110;
         const int ERROR_SERVO_X_HOME_LIMIT_TOUCHED = 120;
         const int ERROR_SERVO_Y_HOME_LIMIT_TOUCHED = 121;
         const int ERROR_SERVO_X_END_LIMIT_TOUCHED = 123;
@@ -84,12 +84,12 @@ namespace FENTADOR
         const int ERROR_SERVO_Y_HOME_CHECK = 302;
         const int ERROR_SERVO_XY_HOME_CHECK = 303;
         const int ERROR_SERVO_POWER_OFF = 310;
-        const int ERROR_ETH_PARSING_UNKOWN_DEVICE_NAME = 501;
-        const int ERROR_ETH_PARSING_UNKOWN_COMMAND = 502;
-        const int ERROR_ETH_PARSING_UNKOWN_PARAMETER = 503;
+        const int ERROR_ETH_PARSING_UNKNOWN_DEVICE_NAME = 501;
+        const int ERROR_ETH_PARSING_UNKNOWN_COMMAND = 502;
+        const int ERROR_ETH_PARSING_UNKNOWN_PARAMETER = 503;
         const int ERROR_ETH_PARSING_NON_DATA_PACKET = 504;
         const int ERROR_ETH_PARSING_VALUE_OUT_OF_RANGE = 505;
-        const int ERROR_WATE_INK_TANK_FULL = 600;
+        const int ERROR_WASTE_INK_TANK_FULL = 600;
         #endregion
 
         #endregion
@@ -102,7 +102,7 @@ namespace FENTADOR
         MachineInfo m_machineInfo = null;
         FileInfo[] m_folderList;
         System.Collections.Generic.List<ImageData> m_ImageList = null;
-        WaitingStatus m_waitingPesponseStatus;
+        WaitingStatus m_waitingResponseStatus;
         SocketServer m_socketServer = null;
         PrintJobProcessor m_printJobProcessor = null;
         XmlParser m_xmlParser = null;
@@ -348,7 +348,7 @@ namespace FENTADOR
         internal System.Windows.Controls.Label labelEncoderY2;
         internal System.Windows.Controls.Button btn_x_servo_connect;
         internal System.Windows.Controls.Image image_x_servo_connect;
-        internal System.Windows.Controls.Button btn_motion_asisx_home;
+        internal System.Windows.Controls.Button btn_motion_axisx_home;
         internal System.Windows.Controls.Button btn_motion_axisx_arrowLeft;
         internal System.Windows.Controls.Button btn_motion_axisx_arrowRight;
         internal System.Windows.Controls.Button btn_motion_axisx_repeat;
@@ -359,7 +359,7 @@ namespace FENTADOR
         internal System.Windows.Controls.TextBox textbox_axisxEnd;
         internal System.Windows.Controls.Button btn_y_servo_connect;
         internal System.Windows.Controls.Image image_y_servo_connect;
-        internal System.Windows.Controls.Button btn_motion_asisy_home;
+        internal System.Windows.Controls.Button btn_motion_axisy_home;
         internal System.Windows.Controls.Button btn_motion_y_up;
         internal System.Windows.Controls.Image image_motion_y_up;
         internal System.Windows.Controls.Button btn_motion_y_down;
@@ -378,7 +378,7 @@ namespace FENTADOR
         internal System.Windows.Controls.Button btn_motion_axisy_arrowDown;
         internal System.Windows.Controls.Button btn_b_servo_connect;
         internal System.Windows.Controls.Image image_b_servo_connect;
-        internal System.Windows.Controls.Button btn_motion_asisb_home;
+        internal System.Windows.Controls.Button btn_motion_axisb_home;
         internal System.Windows.Controls.Button btn_motion_b_up;
         internal System.Windows.Controls.Image image_motion_b_up;
         internal System.Windows.Controls.Button btn_motion_b_down;

@@ -352,7 +352,7 @@ namespace FENTADOR
         public const string ERROR_SERVO_OUTOFTIME = "100";
         public const string ERROR_SERVO_BUSY = "101";
         public const string ERROR_SERVO_DISTANCE_BELOW_ZERO = "102";
-        public const string ERROR_SERVO_OUTOFVELECITY = "103";
+        public const string ERROR_SERVO_OUTOFVELOCITY = "103";
         public const string ERROR_SERVO_PARAMETER_VALUE_ZERO = "104";
 
         /// <summary>
@@ -367,9 +367,9 @@ namespace FENTADOR
         /// <summary>
         /// Parse error codes in the 200 range, reported back as strings like the servo codes.
         /// </summary>
-        public const string ERROR_ETH_PARSING_UNKOWN_DEVICE_NAME = "201";
-        public const string ERROR_ETH_PARSING_UNKOWN_COMMAND = "202";
-        public const string ERROR_ETH_PARSING_UNKOWN_PARAMETER = "203";
+        public const string ERROR_ETH_PARSING_UNKNOWN_DEVICE_NAME = "201";
+        public const string ERROR_ETH_PARSING_UNKNOWN_COMMAND = "202";
+        public const string ERROR_ETH_PARSING_UNKNOWN_PARAMETER = "203";
         public const string ERROR_ETH_PARSING_NON_DATA_PACKET = "204";
 
         /// <summary>

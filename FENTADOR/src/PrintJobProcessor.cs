@@ -52,7 +52,7 @@ namespace FENTADOR
 
         public const double CARRIAGE_WIDTH = 27.093;
         public const double CARRIAGE_HEIGHT = 95.0;
-        public const double CARRIAGE_X_SAFTEY_AREA = 0.0;
+        public const double CARRIAGE_X_SAFETY_AREA = 0.0;
 
         public const double HEAD_HEIGHT = 65.75;
         public const double HEAD_DISTANCE = 60.0;
@@ -61,7 +61,7 @@ namespace FENTADOR
         public const double HEAD_MARGIN_X_WHITE = 60.6;
         public const double HEAD_MARGIN_Y_WHITE = 185.19;
         public const double HEAD_WHITE_COLOR_DISTANCE = 135.44;
-        public const double HEAD_WHITE_BOTTOM_MARGiN = 36.06;
+        public const double HEAD_WHITE_BOTTOM_MARGIN = 36.06;
 
         public const double ROW_DISTANCE = 2.2856;
         public const double SWATH_DISTANCE = 6.0948;
@@ -244,10 +244,10 @@ namespace FENTADOR
         // Print directions (m_nDirection) and word indices of the config block.
         private enum ConfigIndex
         {
-            PRINT_DIRRECTION_BI_FORWARD = 0,
-            PRINT_DIRRECTION_BI_REVERSE = 1,
-            PRINT_DIRRECTION_UNI_FORWARD_BOTTOM = 2,
-            PRINT_DIRRECTION_UNI_REVERSE_BOTTOM = 3,
+            PRINT_DIRECTION_BI_FORWARD = 0,
+            PRINT_DIRECTION_BI_REVERSE = 1,
+            PRINT_DIRECTION_UNI_FORWARD_BOTTOM = 2,
+            PRINT_DIRECTION_UNI_REVERSE_BOTTOM = 3,
             SPIT_COUNT = 93,
             SPIT_FREQUENCY = 94,
             SPIT_INTERVAL_TIME = 95,
@@ -932,7 +932,7 @@ namespace FENTADOR
         {
             lock (m_lockObject)
             {
-                setDataWritingstatus(true);
+                setDataWritingStatus(true);
 
                 System.Console.WriteLine("imageLoaderDataCallback - nChannel = " + nChannel);
                 System.Console.WriteLine("imageLoaderDataCallback - nPassCount = " + nPassCount);
@@ -1043,16 +1043,16 @@ namespace FENTADOR
                     }
                 }
 
-                setDataWritingstatus(false);
+                setDataWritingStatus(false);
             }
         }
 
-        public bool getDataWritingstatus()
+        public bool getDataWritingStatus()
         {
             return this.m_isDataWriting;
         }
 
-        public void setDataWritingstatus(bool isWriting)
+        public void setDataWritingStatus(bool isWriting)
         {
             this.m_isDataWriting = isWriting;
         }
@@ -1366,16 +1366,16 @@ namespace FENTADOR
                 uValue |= (uint)MCB_CONFIG.TB2;
             }
 
-            if (nDirection == (int)ConfigIndex.PRINT_DIRRECTION_BI_FORWARD) {
+            if (nDirection == (int)ConfigIndex.PRINT_DIRECTION_BI_FORWARD) {
                 uValue |= (uint)MCB_CONFIG.BI_FORWARD;
             }
-            else if (nDirection == (int)ConfigIndex.PRINT_DIRRECTION_BI_REVERSE) {
+            else if (nDirection == (int)ConfigIndex.PRINT_DIRECTION_BI_REVERSE) {
                 uValue |= (uint)MCB_CONFIG.BI_REVERSE;
             }
-            else if (nDirection == (int)ConfigIndex.PRINT_DIRRECTION_UNI_FORWARD_BOTTOM) {
+            else if (nDirection == (int)ConfigIndex.PRINT_DIRECTION_UNI_FORWARD_BOTTOM) {
                 uValue |= (uint)MCB_CONFIG.UNI_FORWARD;
             }
-            else if (nDirection == (int)ConfigIndex.PRINT_DIRRECTION_UNI_REVERSE_BOTTOM) {
+            else if (nDirection == (int)ConfigIndex.PRINT_DIRECTION_UNI_REVERSE_BOTTOM) {
                 uValue |= (uint)MCB_CONFIG.UNI_REVERSE;
             }
 
@@ -1892,8 +1892,8 @@ namespace FENTADOR
             // m_dXPos는 프린터 0점 기준
             // TABLE1_X_START(테이블 물리적 좌표) + m_dMarginLeft(마진을 더해줘야 실제 테이블 시작 위치가 됨)
             // X = 이미지 넓이 왼쪽 감속 끝 부분
-            dTable1Xstart = TABLE1_X_START + m_dMarginLeft - dCarriageArea - dXacc - m_dSafetyArea - CARRIAGE_X_SAFTEY_AREA + m_machineInfo.getLeftOffset() + dXmargin;
-            dTable1Xend = TABLE1_X_START + m_dMarginLeft + m_dWidth + dXacc + m_dSafetyArea + CARRIAGE_X_SAFTEY_AREA + m_machineInfo.getLeftOffset() + dXmargin;
+            dTable1Xstart = TABLE1_X_START + m_dMarginLeft - dCarriageArea - dXacc - m_dSafetyArea - CARRIAGE_X_SAFETY_AREA + m_machineInfo.getLeftOffset() + dXmargin;
+            dTable1Xend = TABLE1_X_START + m_dMarginLeft + m_dWidth + dXacc + m_dSafetyArea + CARRIAGE_X_SAFETY_AREA + m_machineInfo.getLeftOffset() + dXmargin;
 
             Console.WriteLine("dTable1Xstart = " + dTable1Xstart);
             Console.WriteLine("TABLE1_X_START = " + TABLE1_X_START);
@@ -1906,20 +1906,20 @@ namespace FENTADOR
             {
                 switch (m_nDirection)
                 {
-                    case (int)ConfigIndex.PRINT_DIRRECTION_BI_FORWARD:
-                    case (int)ConfigIndex.PRINT_DIRRECTION_BI_REVERSE:
+                    case (int)ConfigIndex.PRINT_DIRECTION_BI_FORWARD:
+                    case (int)ConfigIndex.PRINT_DIRECTION_BI_REVERSE:
                         {
                             dYdelayStart = 20.0;
                             dYdelayEnd = 280.0;
                         }
                         break;
-                    case (int)ConfigIndex.PRINT_DIRRECTION_UNI_FORWARD_BOTTOM:
+                    case (int)ConfigIndex.PRINT_DIRECTION_UNI_FORWARD_BOTTOM:
                         {
                             dYdelayStart = 20.0;
                             dYdelayEnd = dTable1Xend;
                         }
                         break;
-                    case (int)ConfigIndex.PRINT_DIRRECTION_UNI_REVERSE_BOTTOM:
+                    case (int)ConfigIndex.PRINT_DIRECTION_UNI_REVERSE_BOTTOM:
                         {
                             dYdelayStart = dTable1Xstart;
                             dYdelayEnd = 280.0;
@@ -3075,7 +3075,7 @@ namespace FENTADOR
 		/// and 135.44 / 0.0211667 = 6398 lines.
 		/// </summary>
 		private int getExtendLine() {
-			int nBlanckLine = 0;
+			int nBlankLine = 0;
 			int nozzlesPerPass = NOZZLES / m_nPass;
 
 			if ((m_nPass * nozzlesPerPass) + 1 > 320)
@@ -3101,8 +3101,8 @@ namespace FENTADOR
 					break;
 			}
 			double dYFeeding = Math.Round(((dUsedNozzle * dDotDistanceY) + dFeedingAdjust) * 10000) / 10000;
-			nBlanckLine = (int)(HEAD_WHITE_COLOR_DISTANCE / dYFeeding);
-			double dFeedingGap = nBlanckLine * dFeedingAdjust;
+			nBlankLine = (int)(HEAD_WHITE_COLOR_DISTANCE / dYFeeding);
+			double dFeedingGap = nBlankLine * dFeedingAdjust;
 			// Divides by m_dDotDistanceY, while the feed above uses YCDpi. The two agree only when
 			// the current Y resolution came from YCDpi.
 			int result = (int)((HEAD_WHITE_COLOR_DISTANCE + dFeedingGap) / m_dDotDistanceY);

@@ -38,12 +38,12 @@ namespace FENTADOR
             }
         }
 
-        private bool g_Connected;
+        private bool m_isConnected;
         public bool Connected
         {
             get
             {
-                return g_Connected;
+                return m_isConnected;
             }
         }
 
@@ -51,12 +51,12 @@ namespace FENTADOR
         {
             StopClient();
             m_ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.IP);
-            g_Connected = true;
+            m_isConnected = true;
             try {
                 m_ClientSocket.BeginConnect(hostName, hostPort, m_fnConnectCallback, m_ClientSocket);
             } catch(Exception e)
             {
-                g_Connected = false;
+                m_isConnected = false;
                 m_ClientSocket.Close();
                 string strMessage = string.Format("Connect Error : {0}", e.Message);
                 m_callback(strMessage);
@@ -65,7 +65,7 @@ namespace FENTADOR
 
         public void StopClient()
         {
-            g_Connected = false;
+            m_isConnected = false;
             m_nStatus = 0;
             if (m_ClientSocket != null)
                 m_ClientSocket.Close();
@@ -76,14 +76,14 @@ namespace FENTADOR
             return m_nStatus;
         }
 
-        public delegate void onMassage(string strMessage);
-        private onMassage m_callback;
+        public delegate void onMessage(string strMessage);
+        private onMessage m_callback;
         private AsyncCallback m_fnReceiveHandler;
         private AsyncCallback m_fnSendHandler;
         private AsyncCallback m_fnConnectCallback;
         private AsyncCallback m_fnDisconnectCallback;
 
-        public void setCallback(onMassage _callMessageMethod)
+        public void setCallback(onMessage _callMessageMethod)
         {
             m_callback = _callMessageMethod;
         }
@@ -133,7 +133,7 @@ namespace FENTADOR
             catch (Exception e)
             {
                 received = 0;
-                if (g_Connected && obj.WorkingSocket == m_ClientSocket)
+                if (m_isConnected && obj.WorkingSocket == m_ClientSocket)
                     m_callback(string.Format("Receive Error : {0}", e.Message));
             }
             if (received > 0)
@@ -195,7 +195,7 @@ namespace FENTADOR
             }
             catch (Exception e)
             {
-                if (g_Connected && socket == m_ClientSocket)
+                if (m_isConnected && socket == m_ClientSocket)
                 {
                     StopClient();
                     string strMessage = string.Format("Connect Error : {0}", e.Message);
@@ -203,7 +203,7 @@ namespace FENTADOR
                 }
                 return;
             }
-            if (g_Connected && socket == m_ClientSocket)
+            if (m_isConnected && socket == m_ClientSocket)
             {
                 m_nStatus = 1;
                 

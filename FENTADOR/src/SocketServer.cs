@@ -23,7 +23,7 @@ namespace FENTADOR
         const string IP_LOCAL = "127.0.0.1";
         private bool m_isWasabiTimeSet = false;
         private bool m_isMcbTimeSet = false;
-        private bool m_isIsbTimeSet = false;
+        private bool m_isPmbTimeSet = false;
 
         private Socket m_ServerSocket = null;
         private int m_nStatus = 0;
@@ -371,9 +371,9 @@ namespace FENTADOR
             {
                 m_isMcbTimeSet = true;
             }
-            else if (strBoardName.CompareTo("PMB") == 0 && !m_isIsbTimeSet)
+            else if (strBoardName.CompareTo("PMB") == 0 && !m_isPmbTimeSet)
             {
-                m_isIsbTimeSet = true;
+                m_isPmbTimeSet = true;
             } else if (strBoardName.CompareTo("Waveform") == 0)
             {
                 Thread.Sleep(100);

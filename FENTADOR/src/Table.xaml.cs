@@ -42,10 +42,10 @@ namespace FENTADOR
 
             int nGridWidthCount = (int)(m_dWidth / m_dGridSize);
             int nGridHeightCount = (int)(m_dHeight / m_dGridSize);
-            double canevasWidth = this.ActualWidth;
-            double canevasHeight = this.ActualHeight;
-            double ratioX = canevasWidth / m_dWidth;
-            double ratioY = canevasHeight / m_dHeight;
+            double canvasWidth = this.ActualWidth;
+            double canvasHeight = this.ActualHeight;
+            double ratioX = canvasWidth / m_dWidth;
+            double ratioY = canvasHeight / m_dHeight;
             double dWidth = m_dGridSize * ratioX;
             double dHeight = m_dGridSize * ratioY;
             Console.WriteLine("nGridWidthCount = " + nGridWidthCount.ToString() + ", nGridHeightCount = " + nGridHeightCount.ToString());
@@ -54,19 +54,19 @@ namespace FENTADOR
             addLabel(canvasTable, -25, -20, 30, 10, "0");
             double dX = 0;
             int nCount = 0;
-            while (dX < canevasWidth)
+            while (dX < canvasWidth)
             {
                 nCount++;
                 dX += dWidth;
                 double pos = dX;
                 double dX1 = dX;
                 double dY1 = 0;
-                double dY2 = canevasHeight;
-                if (dX < canevasWidth)
+                double dY2 = canvasHeight;
+                if (dX < canvasWidth)
                 {
                     drawLine(canvasTable, pos, dX1, dY1, dY2, Colors.Black, 0.5);
                 }
-                if(dX <= canevasWidth)
+                if(dX <= canvasWidth)
                 {
                     if (nCount%5==0)
                     {
@@ -83,20 +83,20 @@ namespace FENTADOR
             }
             double dY = 0;
             int nCount2 = 0;
-            while (dY < canevasHeight)
+            while (dY < canvasHeight)
             {
                 nCount2++;
                 dY += dHeight;
                 double pos = dY;
                 double dX1 = 0;
-                double dX2 = canevasWidth;
+                double dX2 = canvasWidth;
                 double dY1 = dY;
                 double dY2 = dY;
-                if (dY < canevasHeight)
+                if (dY < canvasHeight)
                 {
                     drawLine(canvasTable, dX1, dX2, dY1, dY2, Colors.Black, 0.5);
                 }
-                if (dY <= canevasHeight)
+                if (dY <= canvasHeight)
                 {
                     if (nCount2 % 5 == 0)
                     {
