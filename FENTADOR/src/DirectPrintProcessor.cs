@@ -303,8 +303,8 @@ namespace FENTADOR
                                                         }
                                                         else if (xmlinfo.Measure.CompareTo("inch") == 0)
                                                         {
-                                                            leftMargin = (int)(xmlinfo.LeftMargin * 25.4);
-                                                            topMargin = (int)(xmlinfo.TopMargin * 25.4);
+                                                            leftMargin = (int)(xmlinfo.LeftMargin * PrintJobProcessor.INCH);
+                                                            topMargin = (int)(xmlinfo.TopMargin * PrintJobProcessor.INCH);
                                                         }
 
                                                         // Invoked on the timer thread, so the callback has

@@ -411,8 +411,8 @@ namespace FENTADOR
             FT_60XCONFIGURATION USBChipConfig = new FT_60XCONFIGURATION();
 
             // Set Vendor and Product ID
-            USBChipConfig.VendorID = 0x0403;
-            USBChipConfig.ProductID = 0x601F;
+            USBChipConfig.VendorID = nVendorID;
+            USBChipConfig.ProductID = nProductID;
 
             // USB Power
             USBChipConfig.PowerAttributes = 0xE0;

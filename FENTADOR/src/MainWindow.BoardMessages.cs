@@ -664,15 +664,15 @@ namespace FENTADOR
                                             }
                                         }
 
-                                        // The software version is a fixed string in this file. The
+                                        // The software version is the constant SW_VERSION. The
                                         // firmware version and serial come from m_machineInfo, so
                                         // any field this reply did not carry shows its earlier
                                         // value.
-                                        addSystemLog("SW Ver. : " + "1.6.1a");
+                                        addSystemLog("SW Ver. : " + SW_VERSION);
                                         addSystemLog("FW Ver. : " + m_machineInfo.getVersion());
                                         addSystemLog("Serial : " + m_machineInfo.getSerial());
 
-                                        label_sw_version.Content = "SW Ver. : " + "1.6.1a";
+                                        label_sw_version.Content = "SW Ver. : " + SW_VERSION;
                                         label_fw_version.Content = "FW Ver. : " + m_machineInfo.getVersion();
                                         label_serial.Content = "Serial : " + m_machineInfo.getSerial();
                                     }));
@@ -787,9 +787,9 @@ namespace FENTADOR
                                                 if (m_nAxisXDest == 0)
                                                 {
                                                     // The pause between legs sleeps this receive thread
-                                                    // for ERROR_SERVO_OUTOFTIME, so no other message is
+                                                    // for 100 ms, so no other message is
                                                     // handled while it waits.
-                                                    Thread.Sleep(ERROR_SERVO_OUTOFTIME);
+                                                    Thread.Sleep(100);
 
                                                     m_nAxisXDest = 1;
 
@@ -806,7 +806,7 @@ namespace FENTADOR
                                                 }
                                                 else if (m_nAxisXDest == 1)
                                                 {
-                                                    Thread.Sleep(ERROR_SERVO_OUTOFTIME);
+                                                    Thread.Sleep(100);
 
                                                     m_nAxisXDest = 0;
 

@@ -163,14 +163,14 @@ namespace FENTADOR
                 labelLeftMarginMeasure.Content = "Inch";
                 labelTopMarginMeasure.Content = "Inch";
                 // There are 25.4 mm per inch. For example, 50 mm shows as "1.97".
-                string inchMarginLeft = string.Format("{0:f2}", (float)m_nMarginLeft / 25.4);
-                string inchMarginTop = string.Format("{0:f2}", (float)m_nMarginTop / 25.4);
+                string inchMarginLeft = string.Format("{0:f2}", m_nMarginLeft / PrintJobProcessor.INCH);
+                string inchMarginTop = string.Format("{0:f2}", m_nMarginTop / PrintJobProcessor.INCH);
                 labelLeftMargin.Content = inchMarginLeft;
                 labelTopMargin.Content = inchMarginTop;
                 labelWidthMeasure.Content = "Inch";
                 labelHeightMeasure.Content = "Inch";
-                labelWidth.Content = string.Format("{0:f2}", (float)m_nImageWidth / 25.4);
-                labelHeight.Content = string.Format("{0:f2}", (float)m_nImageHeight / 25.4);
+                labelWidth.Content = string.Format("{0:f2}", m_nImageWidth / PrintJobProcessor.INCH);
+                labelHeight.Content = string.Format("{0:f2}", m_nImageHeight / PrintJobProcessor.INCH);
             }
 
             setTableGrid();
@@ -370,8 +370,8 @@ namespace FENTADOR
         private void getImageSize(ImageInfo info, out int nWidth, out int nHeight)
         {
             bool isColorDpi = info.XCDpi != 0 && info.YCDpi != 0;
-            nWidth = (int)(info.Xpixel * 25.4 / (isColorDpi ? info.XCDpi : info.XWDpi));
-            nHeight = (int)(info.Ypixel * 25.4 / (isColorDpi ? info.YCDpi : info.YWDpi));
+            nWidth = (int)(info.Xpixel * PrintJobProcessor.INCH / (isColorDpi ? info.XCDpi : info.XWDpi));
+            nHeight = (int)(info.Ypixel * PrintJobProcessor.INCH / (isColorDpi ? info.YCDpi : info.YWDpi));
         }
 
         private void btn_add_joblist_Click(object sender, RoutedEventArgs e)

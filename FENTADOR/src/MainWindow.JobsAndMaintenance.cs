@@ -142,11 +142,10 @@ namespace FENTADOR
                             if (nValue2 != 0)
                             {
                                 // nValue1 is scaled against nValue2 and subtracted from
-                                // ERROR_SERVO_OUTOFTIME, so the bar fills as nValue1 falls toward
+                                // 100, so the bar fills as nValue1 falls toward
                                 // zero. Integer division truncates before the subtraction. The
                                 // nValue2 check above guards the division.
-                                int temp = nValue1 * ERROR_SERVO_OUTOFTIME / nValue2;
-                                int progress = ERROR_SERVO_OUTOFTIME - temp;
+                                int progress = 100 - nValue1 * 100 / nValue2;
 
                                 // Only table "1" has a progress bar. Passes on other tables are
                                 // only logged.
@@ -232,7 +231,7 @@ namespace FENTADOR
                             // Here nValue2 is used directly as the remaining amount, with no
                             // scaling as in "pass". nValue1 selects the table, and only table 1 is
                             // drawn.
-                            int progress = ERROR_SERVO_OUTOFTIME - nValue2;
+                            int progress = 100 - nValue2;
                             if (nValue1 == 1)
                             {
                                 double height = table1ImageBorder.Height * progress / 100;
@@ -296,9 +295,9 @@ namespace FENTADOR
                                 {
                                     Console.WriteLine("Send - " + nValue2.ToString() + "%");
                                     // Maps nValue2 onto a 500-pixel-wide bar, with
-                                    // ERROR_SERVO_OUTOFTIME as the full-scale value. The label
+                                    // 100 as the full-scale value. The label
                                     // shows nValue2 unscaled.
-                                    progressbar.Width = 500 * nValue2 / ERROR_SERVO_OUTOFTIME;
+                                    progressbar.Width = 500 * nValue2 / 100;
                                     label_progress.Content = nValue2.ToString() + "%";
                                 }
                             }
@@ -387,10 +386,9 @@ namespace FENTADOR
 
         private void Btn_maintenance_carriage_home_Click(object sender, RoutedEventArgs e)
         {
-            // m_nCleaning records which target is meant (1 for carriage home, 2 for purge
-            // position). X speed is set first, so the move presumably follows when the SetX reply
-            // arrives.
-            m_nCleaning = 1;
+            // m_nCleaning records which target is meant (carriage home or purge position). X speed
+            // is set first, and the SetX reply then sends the move.
+            m_nCleaning = CLEANING_PROC_MOVE_WIPER_CAP_DOWN;
             setWaitingStatus(WaitingStatus.SetX, 10000);
             // The same text box supplies both x_acc and x_dec.
             m_socketServer.makeMessage("0", "WASABI", "0", "set", new List<string> { "x_acc=" + textbox_axisxAccDec.Text.ToString(), "x_dec=" + textbox_axisxAccDec.Text.ToString(), "x_vel=" + textbox_axisxVelocity.Text.ToString() });
@@ -398,7 +396,7 @@ namespace FENTADOR
 
         private void Btn_maintenance_purge_position_Click(object sender, RoutedEventArgs e)
         {
-            m_nCleaning = 2;
+            m_nCleaning = CLEANING_PROC_MOVE_WIPER_END;
             setWaitingStatus(WaitingStatus.SetX, 10000);
             m_socketServer.makeMessage("0", "WASABI", "0", "set", new List<string> { "x_acc=" + textbox_axisxAccDec.Text.ToString(), "x_dec=" + textbox_axisxAccDec.Text.ToString(), "x_vel=" + textbox_axisxVelocity.Text.ToString() });
         }
@@ -793,8 +791,8 @@ namespace FENTADOR
 
         private void Btn_joblist_delete_Click(object sender, RoutedEventArgs e)
         {
-            // Deleting is allowed only when the processor status is 0 or loading is complete.
-            if ((int)m_printJobProcessor.getStatus() == 0 || m_printJobProcessor.getStatus() == PrintJobProcessor.PRINT_STATUS.PRINT_STATUS_LOAD_IMAGE_COMPLETE)
+            // Deleting is allowed only when the processor is stopped or loading is complete.
+            if (m_printJobProcessor.getStatus() == PrintJobProcessor.PRINT_STATUS.PRINT_STATUS_STOP || m_printJobProcessor.getStatus() == PrintJobProcessor.PRINT_STATUS.PRINT_STATUS_LOAD_IMAGE_COMPLETE)
             {
                 var btn = sender as Button;
                 ImageData itemData = btn.DataContext as ImageData;

@@ -906,7 +906,7 @@ namespace FENTADOR
         /// </summary>
         private double inchToMm(double dInch)
         {
-            double dMm = Math.Truncate(dInch * 25.4);
+            double dMm = Math.Truncate(dInch * PrintJobProcessor.INCH);
 
             return dMm;
         }
@@ -917,7 +917,7 @@ namespace FENTADOR
         /// </summary>
         private double mmToInch(double dMm)
         {
-            double dInch = Math.Truncate(dMm/ 25.4 * 100)/100;
+            double dInch = Math.Truncate(dMm / PrintJobProcessor.INCH * 100)/100;
 
             return dInch;
         }
@@ -967,7 +967,7 @@ namespace FENTADOR
                 }
                 else
                 {
-                    string strValue = String.Format("{0:f2}", m_nMarginTop/25.4);
+                    string strValue = String.Format("{0:f2}", m_nMarginTop / PrintJobProcessor.INCH);
                     labelTopMargin.Content = strValue;
                 }
             }
@@ -1001,7 +1001,7 @@ namespace FENTADOR
                 }
                 else
                 {
-                    string strValue = String.Format("{0:f2}", m_nMarginLeft/25.4);
+                    string strValue = String.Format("{0:f2}", m_nMarginLeft / PrintJobProcessor.INCH);
                     labelLeftMargin.Content = strValue;
                 }
             }

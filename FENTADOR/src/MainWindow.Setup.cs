@@ -97,13 +97,13 @@ namespace FENTADOR
         /// </summary>
         private void btn_order_name_Click(object sender, RoutedEventArgs e)
         {
-            if(m_nOrder==0)
+            if(m_nOrder == ORDER_NAME_ASC)
             {
-                m_nOrder = 1;
+                m_nOrder = ORDER_NAME_DESC;
             }
             else
             {
-                m_nOrder = 0;
+                m_nOrder = ORDER_NAME_ASC;
             }
             setOrderText(m_nOrder);
             // The list is rebuilt with argument 0 after every order change so it shows the new
@@ -113,13 +113,13 @@ namespace FENTADOR
 
         private void btn_order_resolution_Click(object sender, RoutedEventArgs e)
         {
-            if (m_nOrder == 2)
+            if (m_nOrder == ORDER_RESOLUTION_ASC)
             {
-                m_nOrder = 3;
+                m_nOrder = ORDER_RESOLUTION_DESC;
             }
             else
             {
-                m_nOrder = 2;
+                m_nOrder = ORDER_RESOLUTION_ASC;
             }
             setOrderText(m_nOrder);
             setFolderList(0);
@@ -127,13 +127,13 @@ namespace FENTADOR
 
         private void btn_order_date_Click(object sender, RoutedEventArgs e)
         {
-            if (m_nOrder == 4)
+            if (m_nOrder == ORDER_DATE_ASC)
             {
-                m_nOrder = 5;
+                m_nOrder = ORDER_DATE_DESC;
             }
             else
             {
-                m_nOrder = 4;
+                m_nOrder = ORDER_DATE_ASC;
             }
             setOrderText(m_nOrder);
             setFolderList(0);
@@ -147,32 +147,32 @@ namespace FENTADOR
         {
             switch (nOrder)
             {
-                case 0:
+                case ORDER_NAME_ASC:
                     btn_order_name.Content = "File Name ▲";
                     btn_order_resolution.Content = "Resolution";
                     btn_order_date.Content = "Date";
                     break;
-                case 1:
+                case ORDER_NAME_DESC:
                     btn_order_name.Content = "File Name ▼";
                     btn_order_resolution.Content = "Resolution";
                     btn_order_date.Content = "Date";
                     break;
-                case 2:
+                case ORDER_RESOLUTION_ASC:
                     btn_order_name.Content = "File Name";
                     btn_order_resolution.Content = "Resolution ▲";
                     btn_order_date.Content = "Date";
                     break;
-                case 3:
+                case ORDER_RESOLUTION_DESC:
                     btn_order_name.Content = "File Name";
                     btn_order_resolution.Content = "Resolution ▼";
                     btn_order_date.Content = "Date";
                     break;
-                case 4:
+                case ORDER_DATE_ASC:
                     btn_order_name.Content = "File Name";
                     btn_order_resolution.Content = "Resolution";
                     btn_order_date.Content = "Date ▲";
                     break;
-                case 5:
+                case ORDER_DATE_DESC:
                     btn_order_name.Content = "File Name";
                     btn_order_resolution.Content = "Resolution";
                     btn_order_date.Content = "Date ▼";

@@ -81,7 +81,7 @@ namespace FENTADOR
         private int m_nWaveformProgress = 0;
         private int m_nWaveformRow = 4;
         private bool m_isWaveformComplete = false;
-        private int m_nOrder = 5;
+        private int m_nOrder = ORDER_DATE_DESC;
         private bool m_isNoImage = false;
         private bool m_isSuction = false;
         private bool m_isUsbResetComplete = false;
@@ -147,7 +147,7 @@ namespace FENTADOR
             // The controls named here exist only once the window has loaded, so filling them from
             // settings is done in Loaded, not in the constructor.
             Loaded += delegate {
-                label_sw_version.Content = "SW Ver. : 1.6.1a";
+                label_sw_version.Content = "SW Ver. : " + SW_VERSION;
                 textbox_maintenance_filepath.Text = m_setting.LastMaintenance;
                 tb_setup_waveform_k.Text = m_setting.LastOpenWaveformK;
                 tb_setup_waveform_c.Text = m_setting.LastOpenWaveformC;
@@ -174,7 +174,7 @@ namespace FENTADOR
                 // The board IO poll starts 500 ms after the servo poll, so the two 1 second timers
                 // fire half a period apart.
                 m_isbTimer = new Timer(getBoardIO, null, 500, 1000);
-                m_statusTimer = new Timer(setStatusIndicator, null, 0, ERROR_SERVO_OUTOFTIME);
+                m_statusTimer = new Timer(setStatusIndicator, null, 0, 100);
                 m_setting.SlowMode = false;
                 setOrderText(m_nOrder);
 
@@ -304,7 +304,7 @@ namespace FENTADOR
 
             label_init_text.Content = "Wabit Connection Checking";
             // Polls the link flag up to 20 times. The lamp blinks yellow-green and gray between
-            // polls, so the total wait is 40 Delay calls of the same constant.
+            // polls, so the total wait is 40 Delay calls of 250 ms.
             for (; m_timer < 20; m_timer++)
             {
                 ellipse_wasabi_connection.Fill = new SolidColorBrush(Colors.YellowGreen);
@@ -314,9 +314,9 @@ namespace FENTADOR
                 {
                     break;  // for문을 빠져나감.
                 }
-                Delay(ERROR_AUTOSCAN_TABLE_HEIGHT);
+                Delay(250);
                 ellipse_wasabi_connection.Fill = new SolidColorBrush(Colors.Gray);
-                Delay(ERROR_AUTOSCAN_TABLE_HEIGHT);
+                Delay(250);
             }
 
             if (!m_socketServer.wasabi_connection)
@@ -341,9 +341,9 @@ namespace FENTADOR
                     {
                         break;  // for문을 빠져나감.
                     }
-                    Delay(ERROR_AUTOSCAN_TABLE_HEIGHT);
+                    Delay(250);
                     ellipse_usb_connection.Fill = new SolidColorBrush(Colors.Gray);
-                    Delay(ERROR_AUTOSCAN_TABLE_HEIGHT);
+                    Delay(250);
 
                 }
 
@@ -401,9 +401,9 @@ namespace FENTADOR
                                     Console.WriteLine("Servo On OK");
                                     break;  // for문을 빠져나감.
                                 }
-                                Delay(ERROR_AUTOSCAN_TABLE_HEIGHT);
+                                Delay(250);
                                 ellipse_servo.Fill = new SolidColorBrush(Colors.Gray);
-                                Delay(ERROR_AUTOSCAN_TABLE_HEIGHT);
+                                Delay(250);
 
                             }
 
@@ -460,9 +460,9 @@ namespace FENTADOR
                                     m_isHomeCheckFailed = false;
                                     break;  // for문을 빠져나감.
                                 }
-                                Delay(ERROR_AUTOSCAN_TABLE_HEIGHT);
+                                Delay(250);
                                 ellipse_home_check.Fill = new SolidColorBrush(Colors.Gray);
-                                Delay(ERROR_AUTOSCAN_TABLE_HEIGHT);
+                                Delay(250);
 
                             }
 

@@ -416,7 +416,7 @@ namespace FENTADOR
 
             // 딱 맞춰 True 일때 생기던 소숫점 오차 때문에, 혹시나해서 MaxNozzle 보다 제작사 스펙상 딱 맞춰 True가 되면 1개 뺌
             // ex. 12pass 프린팅 하다가 2pass 더해질 경우
-            if ((m_nPass * nozzlesPerPass) + 1 > 320)
+            if ((m_nPass * nozzlesPerPass) + 1 > NOZZLES)
                 --nozzlesPerPass;
 
             m_dUsedNozzle = (m_nPass * nozzlesPerPass) + 1; // 320, 319, 318, 320 @over50mm, 320 @under50mm
@@ -451,7 +451,7 @@ namespace FENTADOR
             // 그에 따라 용량 2배
             dWidthValue = dWidthValue * 2;
 
-            double dHeightValue = 320.0;
+            double dHeightValue = NOZZLES;
             double dWholePlane = dWidthValue * dHeightValue / 8.0;
             dWholePlane = dWholePlane * 8;
             // Stops at the first missing or wrong-size file. With m_isReset it runs on and deletes
@@ -1127,7 +1127,7 @@ namespace FENTADOR
                 }
 
                 dAccSize += dSize;
-                int nProgress = (int)((dAccSize * (int)HeadIndex.HEAD_END * Y_VEL_FAST) / dTotalSize);
+                int nProgress = (int)((dAccSize * 4 * 100.0) / dTotalSize);
 
                 m_callback("send", "", (int)dAccSize, nProgress);
             }
@@ -1490,7 +1490,7 @@ namespace FENTADOR
 
                 // 딱 맞춰 True 일때 생기던 소숫점 오차 때문에, 혹시나해서 MaxNozzle 보다 제작사 스펙상 딱 맞춰 True가 되면 1개 뺌
                 // ex. 12pass 프린팅 하다가 2pass 더해질 경우
-                if ((m_nPass * nozzlesPerPass) + 1 > 320)
+                if ((m_nPass * nozzlesPerPass) + 1 > NOZZLES)
                     --nozzlesPerPass;
 
                 m_dUsedNozzle = (m_nPass * nozzlesPerPass) + 1;        // 320, 319, 318, 320 @over50mm, 320 @under50mm
@@ -1538,13 +1538,13 @@ namespace FENTADOR
                 switch (imageData.PrintDirection)
                 {
                     case "Bi":
-                        m_nDirection = 0;
+                        m_nDirection = (int)ConfigIndex.PRINT_DIRECTION_BI_FORWARD;
                         break;
                     case "Uni F":
-                        m_nDirection = 2;
+                        m_nDirection = (int)ConfigIndex.PRINT_DIRECTION_UNI_FORWARD_BOTTOM;
                         break;
                     case "Uni R":
-                        m_nDirection = 3;
+                        m_nDirection = (int)ConfigIndex.PRINT_DIRECTION_UNI_REVERSE_BOTTOM;
                         break;
                     default:
                         break;
@@ -1947,16 +1947,16 @@ namespace FENTADOR
 				string strPrintMode = "";
 
 				switch (m_nDirection) {
-					case 0:
+					case (int)ConfigIndex.PRINT_DIRECTION_BI_FORWARD:
 						strPrintMode = "bi_forward";
 						break;
-					case 1:
+					case (int)ConfigIndex.PRINT_DIRECTION_BI_REVERSE:
 						strPrintMode = "bi_reverse";
 						break;
-					case 2:
+					case (int)ConfigIndex.PRINT_DIRECTION_UNI_FORWARD_BOTTOM:
 						strPrintMode = "uni_forward";
 						break;
-					case 3:
+					case (int)ConfigIndex.PRINT_DIRECTION_UNI_REVERSE_BOTTOM:
 						strPrintMode = "uni_reverse";
 						break;
 					default:
@@ -2480,7 +2480,7 @@ namespace FENTADOR
                 {
                     System.Console.WriteLine("Wait");
 
-                    if (nCheckCount > HEAD_DPI)
+                    if (nCheckCount > 300)
                     {
                         isResult = false;
                         break;
@@ -3078,7 +3078,7 @@ namespace FENTADOR
 			int nBlankLine = 0;
 			int nozzlesPerPass = NOZZLES / m_nPass;
 
-			if ((m_nPass * nozzlesPerPass) + 1 > 320)
+			if ((m_nPass * nozzlesPerPass) + 1 > NOZZLES)
 				--nozzlesPerPass;
 			double dUsedNozzle = (m_nPass * nozzlesPerPass) + 1;      // 320, 319, 318, 320 @over50mm, 320 @under50mm
 
