@@ -184,11 +184,11 @@ namespace FENTADOR
             FT_DEVICE_DESCRIPTOR USBDescriptor = myUSBDevice.DeviceDescriptor;
 
             String    strMyUSBSN = myUSBDevice.SerialNumber;
-            String    temp = String.Format("{0:X4}", USBDescriptor.bcdUSB);
+            String    strBcdUSB = String.Format("{0:X4}", USBDescriptor.bcdUSB);
             // bcdUSB holds the version as binary-coded decimal, so its four hex digits are read
             // back as a decimal number: 0x0310 gives "0310", then 310, then 3.10 after the
             // division by 100.
-            int           nUSBVersion = Convert.ToInt32(temp);
+            int           nUSBVersion = Convert.ToInt32(strBcdUSB);
 
             fMyUSBVersion = nUSBVersion/100.0f;
 
@@ -465,117 +465,117 @@ namespace FENTADOR
         /// </summary>
         private void LogError(FT_STATUS ftStatus, string strMethod)
         {
-            string s1 = String.Format("Error[{0}] :", ftStatus);
-            string s2 = "";
+            string strStatus = String.Format("Error[{0}] :", ftStatus);
+            string strDescription = "";
 
             switch (ftStatus)
             {
                 case FT_STATUS.FT_OK:
-                    s2 = "Status OK";
+                    strDescription = "Status OK";
                     break;
                 case FT_STATUS.FT_INVALID_HANDLE:
-                    s2 = "The device handle is invalid";
+                    strDescription = "The device handle is invalid";
                     break;
                 case FT_STATUS.FT_DEVICE_NOT_FOUND:
-                    s2 = "Device not found";
+                    strDescription = "Device not found";
                     break;
                 case FT_STATUS.FT_DEVICE_NOT_OPENED:
-                    s2 = "Device is not open";
+                    strDescription = "Device is not open";
                     break;
                 case FT_STATUS.FT_IO_ERROR:
-                    s2 = "IO error";
+                    strDescription = "IO error";
                     break;
                 case FT_STATUS.FT_INSUFFICIENT_RESOURCES:
-                    s2 = "Insufficient resources";
+                    strDescription = "Insufficient resources";
                     break;
                 case FT_STATUS.FT_INVALID_PARAMETER:
-                    s2 = "A parameter was invalid";
+                    strDescription = "A parameter was invalid";
                     break;
                 case FT_STATUS.FT_INVALID_BAUD_RATE:
-                    s2 = "The requested baud rate is invalid";
+                    strDescription = "The requested baud rate is invalid";
                     break;
                 case FT_STATUS.FT_DEVICE_NOT_OPENED_FOR_ERASE:
-                    s2 = "Device not opened for erase";
+                    strDescription = "Device not opened for erase";
                     break;
                 case FT_STATUS.FT_DEVICE_NOT_OPENED_FOR_WRITE:
-                    s2 = "Device not opened for write";
+                    strDescription = "Device not opened for write";
                     break;
                 case FT_STATUS.FT_FAILED_TO_WRITE_DEVICE:
-                    s2 = "Failed to write to device";
+                    strDescription = "Failed to write to device";
                     break;
                 case FT_STATUS.FT_EEPROM_READ_FAILED:
-                    s2 = "Failed to read the device EEPROM";
+                    strDescription = "Failed to read the device EEPROM";
                     break;
                 case FT_STATUS.FT_EEPROM_WRITE_FAILED:
-                    s2 = "Failed to write the device EEPROM";
+                    strDescription = "Failed to write the device EEPROM";
                     break;
                 case FT_STATUS.FT_EEPROM_ERASE_FAILED:
-                    s2 = "Failed to erase the device EEPROM";
+                    strDescription = "Failed to erase the device EEPROM";
                     break;
                 case FT_STATUS.FT_EEPROM_NOT_PRESENT:
-                    s2 = "An EEPROM is not fitted to the device";
+                    strDescription = "An EEPROM is not fitted to the device";
                     break;
                 case FT_STATUS.FT_EEPROM_NOT_PROGRAMMED:
-                    s2 = "Device EEPROM is blank";
+                    strDescription = "Device EEPROM is blank";
                     break;
                 case FT_STATUS.FT_INVALID_ARGS:
-                    s2 = "Invalid arguments";
+                    strDescription = "Invalid arguments";
                     break;
                 case FT_STATUS.FT_NOT_SUPPORTED:
-                    s2 = "Functionality not supported";
+                    strDescription = "Functionality not supported";
                     break;
                 case FT_STATUS.FT_NO_MORE_ITEMS:
-                    s2 = "No more items";
+                    strDescription = "No more items";
                     break;
                 case FT_STATUS.FT_TIMEOUT:
-                    s2 = "Timed out";
+                    strDescription = "Timed out";
                     break;
                 case FT_STATUS.FT_OPERATION_ABORTED:
-                    s2 = "Operation aborted";
+                    strDescription = "Operation aborted";
                     break;
                 case FT_STATUS.FT_RESERVED_PIPE:
-                    s2 = "Reserved pipe";
+                    strDescription = "Reserved pipe";
                     break;
                 case FT_STATUS.FT_INVALID_CONTROL_REQUEST_DIRECTION:
-                    s2 = "Invalid control request direction";
+                    strDescription = "Invalid control request direction";
                     break;
                 case FT_STATUS.FT_INVALID_CONTROL_REQUEST_TYPE:
-                    s2 = "Invalid control request type";
+                    strDescription = "Invalid control request type";
                     break;
                 case FT_STATUS.FT_IO_PENDING:
-                    s2 = "IO pending";
+                    strDescription = "IO pending";
                     break;
                 case FT_STATUS.FT_IO_INCOMPLETE:
-                    s2 = "IO incomplete";
+                    strDescription = "IO incomplete";
                     break;
                 case FT_STATUS.FT_HANDLE_EOF:
-                    s2 = "End of file";
+                    strDescription = "End of file";
                     break;
                 case FT_STATUS.FT_BUSY:
-                    s2 = "Busy";
+                    strDescription = "Busy";
                     break;
                 case FT_STATUS.FT_NO_SYSTEM_RESOURCES:
-                    s2 = "No system resources";
+                    strDescription = "No system resources";
                     break;
                 case FT_STATUS.FT_DEVICE_LIST_NOT_READY:
-                    s2 = "Device not ready";
+                    strDescription = "Device not ready";
                     break;
                 case FT_STATUS.FT_DEVICE_NOT_CONNECTED:
-                    s2 = "Device not connected";
+                    strDescription = "Device not connected";
                     break;
                 case FT_STATUS.FT_INCORRECT_DEVICE_PATH:
-                    s2 = "Incorrect device path";
+                    strDescription = "Incorrect device path";
                     break;
                 default:
                     // For a status with no case, the caller's label is replaced as well, so the
                     // line keeps only the status name and the generic text.
-                    s2 = "An other error has occurred";
+                    strDescription = "An other error has occurred";
                     strMethod = "Can't find matched method any more...";
                     break;
 
             }
-            hEventUSB_Log(s1 + " " + s2 + " " + strMethod);
-            Console.WriteLine(s1 + " " + s2 + " " + strMethod);
+            hEventUSB_Log(strStatus + " " + strDescription + " " + strMethod);
+            Console.WriteLine(strStatus + " " + strDescription + " " + strMethod);
         }
         /// <summary>
         /// Accepts only 1, 2 or 4 bits per pixel and returns null for any other value; a null from
@@ -590,16 +590,16 @@ namespace FENTADOR
                 return null;
             }
 
-            int[] inputwf = MakeBitmap( strFilename ,  nBpp);
+            int[] imagePacket = MakeBitmap( strFilename ,  nBpp);
 
             string strMsg;
-            if (inputwf == null)
+            if (imagePacket == null)
                 strMsg = "Error, unable to open input file: " + strFilename;
             else
                 strMsg = "Opened bitmap 1 OK";
 
             hEventUSB_Log(strMsg);
-            return inputwf;
+            return imagePacket;
         }
 
 
@@ -651,8 +651,8 @@ namespace FENTADOR
             byte cur;
             byte m;
             // Header length in ints: twelve 32-bit words, so pixel data starts at index 12.
-            int offset = 12 * 4 / 4;
-            int bpp = (int)trueBpp;
+            int nHeaderWords = 12 * 4 / 4;
+            int bpp = trueBpp;
 
             w = bitmap.Width;
             h = bitmap.Height;
@@ -661,31 +661,31 @@ namespace FENTADOR
             // width 100 at 4 bpp needs 400 bits, (400 + 31) >> 5 = 13 words per row, and 50 rows
             // give 650 words plus the 12 header words.
             p = ((w * bpp + 31) >> 5) * h;
-            int[] outputwf = new int[p + offset];
+            int[] packet = new int[p + nHeaderWords];
 
-            if (outputwf == null)
+            if (packet == null)
                 return null;
 
             // The pixel loops only OR bits into words, so every data word must start at zero.
-            for (int i = 0; i < outputwf.Length; ++i)
-                outputwf[i] = 0;
+            for (int i = 0; i < packet.Length; ++i)
+                packet[i] = 0;
             // These slots carry the values of the class fields named beside them, written as
             // literals because this method is static.
-            outputwf[0 ] = 0x00000002;  // Host Packet (STX)
-            outputwf[1 ] = unchecked((int)0xFFFFFFFF);  // CMD (RDS)
-            outputwf[2 ] = 0x41893471;  // USB_ACCESS_CODE_B
-            outputwf[3 ] = 0x5348494E;  // USB_ACCESS_CODE_C
-            outputwf[4 ] = 0x27931847;  // USB_ACCESS_CODE_D
-            outputwf[5 ] = 0x4C454520;  // USB_ACCESS_CODE_E
-            outputwf[6 ] = 0x4859502E;  // USB_ACCESS_CODE_F
-            outputwf[7 ] = 0x76312E30;  // USB_ACCESS_CODE_G
-            outputwf[8 ] = 0x00000000;  // Select(3 bit) or Init (1 bit) Mode St   Mode Sel 3  Mode Sel 2;
-            outputwf[9 ] = 0x00000032;  // Mode Sel 1   Mode Sel 0   nAAMin   nAAMax 
-            outputwf[10] = 0x44415441;  // CMD_IMGDATA
-            outputwf[11] = 0x00000000;  // Command is Packet Count
+            packet[0 ] = 0x00000002;  // Host Packet (STX)
+            packet[1 ] = unchecked((int)0xFFFFFFFF);  // CMD (RDS)
+            packet[2 ] = 0x41893471;  // USB_ACCESS_CODE_B
+            packet[3 ] = 0x5348494E;  // USB_ACCESS_CODE_C
+            packet[4 ] = 0x27931847;  // USB_ACCESS_CODE_D
+            packet[5 ] = 0x4C454520;  // USB_ACCESS_CODE_E
+            packet[6 ] = 0x4859502E;  // USB_ACCESS_CODE_F
+            packet[7 ] = 0x76312E30;  // USB_ACCESS_CODE_G
+            packet[8 ] = 0x00000000;  // Select(3 bit) or Init (1 bit) Mode St   Mode Sel 3  Mode Sel 2;
+            packet[9 ] = 0x00000032;  // Mode Sel 1   Mode Sel 0   nAAMin   nAAMax 
+            packet[10] = 0x44415441;  // CMD_IMGDATA
+            packet[11] = 0x00000000;  // Command is Packet Count
 
 
-            int nOffset = offset;
+            int nOffset = nHeaderWords;
 
             Rectangle dstFormat = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
 
@@ -713,9 +713,9 @@ namespace FENTADOR
             // starts at Stride * y + 4 * x.
             BitmapData data = NewBitmap.LockBits(rect, ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
-            int info = data.Stride * data.Height;
-            byte[] image = new byte[info];
-            Marshal.Copy(data.Scan0, image, 0, info);
+            int nImageBytes = data.Stride * data.Height;
+            byte[] image = new byte[nImageBytes];
+            Marshal.Copy(data.Scan0, image, 0, nImageBytes);
 
             // Each nibble holds four pixels, one bit each, taken from the top bit of the inverted
             // grey, so a pixel with grey below 128 gives 1: greys 0, 200, 100, 255 invert to 255,
@@ -755,7 +755,7 @@ namespace FENTADOR
                         // with the first pixel at bit 3 and the last at bit 0.
                         cur = (byte)((cur & 0x08) | (temp & 0x04) | (temp1 & 0x02)  | (temp2 & 0x01)) ;
 
-                        outputwf[nOffset] |= (cur << shift);
+                        packet[nOffset] |= (cur << shift);
                         // Moves to the next word after the eighth nibble or after the row's last
                         // group, so every row starts on a fresh word, which matches the row
                         // rounding used for the array size.
@@ -792,7 +792,7 @@ namespace FENTADOR
 
                         cur = (byte)((cur & 0xc) | (temp & 0x3)) ;
 
-                        outputwf[nOffset] |= (cur << shift);
+                        packet[nOffset] |= (cur << shift);
                         // Same word advance as the 1 bpp loop, with the last group of a row
                         // starting at w - 2.
                         if (x >= (w- 2) || (column & 7) == 7)
@@ -824,7 +824,7 @@ namespace FENTADOR
                             cur = (byte)(cur >> 1);
                         cur &= m;
 
-                        outputwf[nOffset] |= (cur << shift);
+                        packet[nOffset] |= (cur << shift);
                         // The word advances after every eighth pixel or at the row's last pixel.
                         if (x >= (w-1) || (column & 7) == 7)
                         {
@@ -838,7 +838,7 @@ namespace FENTADOR
             NewBitmap.UnlockBits(data);
             NewBitmap.Dispose();
 
-            return outputwf;
+            return packet;
         }
     }
 }

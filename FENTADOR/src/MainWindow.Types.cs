@@ -27,7 +27,7 @@ namespace FENTADOR
     public delegate void EventHandler_USB_Com(Byte[] data, int nLen);
     public delegate void EventHandler_USB_Log(string format, params object[] values);
 
-    public delegate void OnDataSet(int nChannel, int nPass, byte[] row1, string strFileName);
+    public delegate void OnDataSet(int nChannel, int nPass, byte[] channelPassData, string strFileName);
     public partial class MainWindow : Window, IStyleConnector
     {
         [DebuggerNonUserCode]

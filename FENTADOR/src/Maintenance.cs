@@ -50,56 +50,56 @@ namespace FENTADOR
 
 
             // The quotient is rounded to a whole number before dividing by 1000: 12700 / 300 =
-            // 42.33, which rounds to 42, so FeedRate600 = 0.042.
-            double FeedRate600 = (Math.Round(12700.0 / 300)) / 1000;
+            // 42.33, which rounds to 42, so dDotPitch600 = 0.042.
+            double dDotPitch600 = (Math.Round(12700.0 / 300)) / 1000;
 
             // The casts truncate toward zero. H2 = (int)(6.0948 / 0.042) = (int)145.11 = 145, and
             // H3 = (int)(60 / 0.042) = (int)1428.57 = 1428.
-            int T60060H2 = (int)((6.0948 / FeedRate600));
-            int T60060H3 = (int)((60.0 / FeedRate600));
+            int nOffsetH2_600 = (int)((6.0948 / dDotPitch600));
+            int nOffsetH3_600 = (int)((60.0 / dDotPitch600));
             // The fraction is added before truncating: (int)(1428 + 145.11) = 1573. Because of
             // this, H4 can come out one higher than H3 + H2 when the fractional parts carry.
-            int T60060H4 = (int)(T60060H3 + (6.0948 / FeedRate600));
+            int nOffsetH4_600 = (int)(nOffsetH3_600 + (6.0948 / dDotPitch600));
 
-            // 12700 / 600 = 21.17, which rounds to 21, so FeedRate1200 = 0.021. That is half the
+            // 12700 / 600 = 21.17, which rounds to 21, so dDotPitch1200 = 0.021. That is half the
             // 600 value, so the 1200 offsets come out about twice as large.
-            double FeedRate1200 = (Math.Round(12700.0 / 600)) / 1000;
+            double dDotPitch1200 = (Math.Round(12700.0 / 600)) / 1000;
 
-            int T120060H2 = (int)((6.0948 / FeedRate1200));
-            int T120060H3 = (int)((60.0 / FeedRate1200));
+            int nOffsetH2_1200 = (int)((6.0948 / dDotPitch1200));
+            int nOffsetH3_1200 = (int)((60.0 / dDotPitch1200));
             // With 0.021: H2 = (int)290.23 = 290, H3 = (int)2857.14 = 2857, and H4 = (int)(2857 +
             // 290.23) = 3147.
-            int T120060H4 = (int)(T120060H3 + (6.0948 / FeedRate1200));
+            int nOffsetH4_1200 = (int)(nOffsetH3_1200 + (6.0948 / dDotPitch1200));
 
-            HeadOffsetParameters headOffsetParameters = new HeadOffsetParameters();
+            HeadOffsetParameters defaultParameters = new HeadOffsetParameters();
 
             // Head 1 is the zero reference. Heads 2 to 4 are positioned relative to it.
-            headOffsetParameters.XoffsetH1_600_forward_dot = 0;
-            headOffsetParameters.XoffsetH2_600_forward_dot = T60060H2;
-            headOffsetParameters.XoffsetH3_600_forward_dot = T60060H3;
-            headOffsetParameters.XoffsetH4_600_forward_dot = T60060H4;
+            defaultParameters.XoffsetH1_600_forward_dot = 0;
+            defaultParameters.XoffsetH2_600_forward_dot = nOffsetH2_600;
+            defaultParameters.XoffsetH3_600_forward_dot = nOffsetH3_600;
+            defaultParameters.XoffsetH4_600_forward_dot = nOffsetH4_600;
 
 
-            headOffsetParameters.XoffsetH1_1200_forward_dot = 0;
-            headOffsetParameters.XoffsetH2_1200_forward_dot = T120060H2;
-            headOffsetParameters.XoffsetH3_1200_forward_dot = T120060H3;
-            headOffsetParameters.XoffsetH4_1200_forward_dot = T120060H4;
+            defaultParameters.XoffsetH1_1200_forward_dot = 0;
+            defaultParameters.XoffsetH2_1200_forward_dot = nOffsetH2_1200;
+            defaultParameters.XoffsetH3_1200_forward_dot = nOffsetH3_1200;
+            defaultParameters.XoffsetH4_1200_forward_dot = nOffsetH4_1200;
 
 
             // Reverse defaults are identical to forward ones, so any difference between the two
             // directions comes only from later calibration.
-            headOffsetParameters.XoffsetH1_600_reverse_dot = 0;
-            headOffsetParameters.XoffsetH2_600_reverse_dot = T60060H2;
-            headOffsetParameters.XoffsetH3_600_reverse_dot = T60060H3;
-            headOffsetParameters.XoffsetH4_600_reverse_dot = T60060H4;
+            defaultParameters.XoffsetH1_600_reverse_dot = 0;
+            defaultParameters.XoffsetH2_600_reverse_dot = nOffsetH2_600;
+            defaultParameters.XoffsetH3_600_reverse_dot = nOffsetH3_600;
+            defaultParameters.XoffsetH4_600_reverse_dot = nOffsetH4_600;
 
 
-            headOffsetParameters.XoffsetH1_1200_reverse_dot = 0;
-            headOffsetParameters.XoffsetH2_1200_reverse_dot = T120060H2;
-            headOffsetParameters.XoffsetH3_1200_reverse_dot = T120060H3;
-            headOffsetParameters.XoffsetH4_1200_reverse_dot = T120060H4;
+            defaultParameters.XoffsetH1_1200_reverse_dot = 0;
+            defaultParameters.XoffsetH2_1200_reverse_dot = nOffsetH2_1200;
+            defaultParameters.XoffsetH3_1200_reverse_dot = nOffsetH3_1200;
+            defaultParameters.XoffsetH4_1200_reverse_dot = nOffsetH4_1200;
 
-            return headOffsetParameters;
+            return defaultParameters;
         }
 
 

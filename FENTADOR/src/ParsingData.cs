@@ -499,17 +499,17 @@ namespace FENTADOR
             // Both '#' pieces are taken before the header is split on ',', because the header
             // split below replaces the shared token list; reading strData afterwards would return
             // a header token instead.
-            string strTemp = strtok(strMessage, '#');                    //#0,Console,[0],Server,[0], set_device,pWeaver=PMB.0
-            if (strTemp.Length == 0)
+            string strHeader = strtok(strMessage, '#');                    //#0,Console,[0],Server,[0], set_device,pWeaver=PMB.0
+            if (strHeader.Length == 0)
             {
                 // A leading '#' is the line's prefix character, so the header is the next piece.
-                strTemp = "#" + strtok(null, '#');
+                strHeader = "#" + strtok(null, '#');
             }
             string strData = strtok(null, '#');
 
             // When the line holds no '#' (besides a leading one), the header piece is the whole
             // line, so equality with the input is the "no separator" test.
-            if (strTemp.CompareTo(strMessage) == 0)
+            if (strHeader.CompareTo(strMessage) == 0)
             {
                 bResult = false;
             }
@@ -517,9 +517,9 @@ namespace FENTADOR
             {
                 // The header text is the first '#' piece, or the second one after a leading '#'; it
                 // starts with the prefix character and then the device name.
-                string sTemp = strtok(strTemp, ',');
+                string strToken = strtok(strHeader, ',');
 
-                while (sTemp != null)
+                while (strToken != null)
                 {
                     switch (nTokenCount)
                     {
@@ -528,29 +528,29 @@ namespace FENTADOR
                             // device name is expected to carry one leading prefix character. An
                             // empty first field makes Substring(1) throw
                             // ArgumentOutOfRangeException.
-                            m_strRxDeviceName = sTemp.Substring(1);
+                            m_strRxDeviceName = strToken.Substring(1);
                             // Only the first field gates the parse; a name other than "Wasabi"
                             // stops the loop at once and the remaining header fields keep whatever
                             // values the previous message left.
                             bResult = CheckDeviceName(m_strRxDeviceName);
                             break;
                         case 1:
-                            m_strRxDeviceNum = sTemp;
+                            m_strRxDeviceNum = strToken;
                             break;
                         case 2:
-                            m_strRxSenderName = sTemp;
+                            m_strRxSenderName = strToken;
                             break;
                         case 3:
-                            m_strRxSenderNum = sTemp;
+                            m_strRxSenderNum = strToken;
                             break;
                         case 4:
-                            m_strRxReceiverName = sTemp;
+                            m_strRxReceiverName = strToken;
                             break;
                         case 5:
-                            m_strRxReceiverNum = sTemp;
+                            m_strRxReceiverNum = strToken;
                             break;
                         case 6:
-                            m_strRxDeviceCMD = sTemp;
+                            m_strRxDeviceCMD = strToken;
                             break;
                         default:
                             // More than seven header fields is treated as malformed; the fields
@@ -568,7 +568,7 @@ namespace FENTADOR
                         return bResult;
                     }
 
-                    sTemp = strtok(null, ',');
+                    strToken = strtok(null, ',');
                     nTokenCount++;
                 }
 
@@ -576,12 +576,12 @@ namespace FENTADOR
                 // strtok(null, ',') then reads whatever pieces are still pending in the shared
                 // list (here the header tokens are used up, so it returns null and the data array
                 // ends up empty).
-                sTemp = strtok(strData, ',');
+                strToken = strtok(strData, ',');
 
-                while (sTemp != null)
+                while (strToken != null)
                 {
-                    m_dataArray[nDataAddress] = sTemp;
-                    sTemp = strtok(null, ',');
+                    m_dataArray[nDataAddress] = strToken;
+                    strToken = strtok(null, ',');
                     // nTokenCount keeps counting past the header here but nothing reads it after
                     // this loop.
                     nTokenCount++;
@@ -656,18 +656,18 @@ namespace FENTADOR
         /// name is not a known move axis, false when all are known or the list is empty, so true
         /// here means "found an unknown parameter", the inverse of parsingCommand's convention.
         /// </summary>
-        private bool parsingMove(string[] m_dataArray)
+        private bool parsingMove(string[] dataArray)
         {
             bool bResult = false;
 
-            if (m_dataArray.Count() > 0)
+            if (dataArray.Count() > 0)
             {
-                for (int i = 0; i < m_dataArray.Length; i++)
+                for (int i = 0; i < dataArray.Length; i++)
                 {
                     // Each entry is split on '=' then the value on '.', which replaces the shared
                     // token list. strValue is null for an entry without '=', and the CompareTo
                     // calls below then throw NullReferenceException.
-                    string strParameter = strtok(m_dataArray[i], '=');
+                    string strParameter = strtok(dataArray[i], '=');
                     string strValue = strtok(null, '=');
                     // Integer-versus-float is decided by whether splitting on '.' changes the
                     // value: "10" stays "10" (integer), "2.5" becomes "2" (float). The
@@ -728,15 +728,15 @@ namespace FENTADOR
         /// Same scheme as parsingMove but with a smaller set: the relative (_r) axis names are not
         /// accepted for stop and count as unknown.
         /// </summary>
-        private bool parsingStop(string[] m_dataArray)
+        private bool parsingStop(string[] dataArray)
         {
             bool bResult = false;
 
-            if (m_dataArray.Count() > 0)
+            if (dataArray.Count() > 0)
             {
-                for (int i = 0; i < m_dataArray.Length; i++)
+                for (int i = 0; i < dataArray.Length; i++)
                 {
-                    string strParameter = strtok(m_dataArray[i], '=');
+                    string strParameter = strtok(dataArray[i], '=');
                     string strValue = strtok(null, '=');
                     string strValueParse = strtok(strValue, '.');
 
@@ -783,15 +783,15 @@ namespace FENTADOR
         /// first unknown name and keeps scanning, false for an empty array. A parameter must be
         /// added to this switch or every set message containing it is rejected.
         /// </summary>
-        private bool parsingSet(string[] m_dataArray)
+        private bool parsingSet(string[] dataArray)
         {
             bool bResult = false;
 
-            if (m_dataArray.Count() > 0)
+            if (dataArray.Count() > 0)
             {
-                for (int i = 0; i < m_dataArray.Length; i++)
+                for (int i = 0; i < dataArray.Length; i++)
                 {
-                    string strParameter = strtok(m_dataArray[i], '=');
+                    string strParameter = strtok(dataArray[i], '=');
                     string strValue = strtok(null, '=');
                     string strValueParse = strtok(strValue, '.');
 
@@ -907,15 +907,15 @@ namespace FENTADOR
         /// Same accepted names as parsingSet except output and pass_num are replaced by sensor, so
         /// reading and writing are checked against different lists.
         /// </summary>
-        private bool parsingGet(string[] m_dataArray)
+        private bool parsingGet(string[] dataArray)
         {
             bool bResult = false;
 
-            if (m_dataArray.Count() > 0)
+            if (dataArray.Count() > 0)
             {
-                for (int i = 0; i < m_dataArray.Length; i++)
+                for (int i = 0; i < dataArray.Length; i++)
                 {
-                    string strParameter = strtok(m_dataArray[i], '=');
+                    string strParameter = strtok(dataArray[i], '=');
                     string strValue = strtok(null, '=');
                     string strValueParse = strtok(strValue, '.');
 
@@ -1032,15 +1032,15 @@ namespace FENTADOR
         /// has no keyword classification, so a name without '=' does not throw here;
         /// strtok(null,'.') just yields null.
         /// </summary>
-        private bool parsingPrint(string[] m_dataArray)
+        private bool parsingPrint(string[] dataArray)
         {
             bool bResult = false;
 
-            if (m_dataArray.Count() > 0)
+            if (dataArray.Count() > 0)
             {
-                for (int i = 0; i < m_dataArray.Length; i++)
+                for (int i = 0; i < dataArray.Length; i++)
                 {
-                    string strParameter = strtok(m_dataArray[i], '=');
+                    string strParameter = strtok(dataArray[i], '=');
                     string strValue = strtok(null, '=');
                     string strValueParse = strtok(strValue, '.');
 
@@ -1066,15 +1066,15 @@ namespace FENTADOR
         /// Checks a return message's parameters against the same list parsingGet accepts, since a
         /// return answers a get; keep the two lists in step.
         /// </summary>
-        private bool responseReturn(string[] m_dataArray)
+        private bool responseReturn(string[] dataArray)
         {
             bool bResult = false;
 
-            if (m_dataArray.Count() > 0)
+            if (dataArray.Count() > 0)
             {
-                for (int i = 0; i < m_dataArray.Length; i++)
+                for (int i = 0; i < dataArray.Length; i++)
                 {
-                    string strParameter = strtok(m_dataArray[i], '=');
+                    string strParameter = strtok(dataArray[i], '=');
                     string strValue = strtok(null, '=');
                     string strValueParse = strtok(strValue, '.');
 
@@ -1211,13 +1211,13 @@ namespace FENTADOR
         /// a list on ',') replaces the pending list and the outer loop loses its tokens. Calling
         /// with null before any string was ever given throws, because the field is still null.
         /// </summary>
-        public string strtok(string strString, char strDelimiter)
+        public string strtok(string strString, char chDelimiter)
         {
             string strRet = null;
 
             if (strString != null)
             {
-                m_strtokArray = strString.Split(strDelimiter);
+                m_strtokArray = strString.Split(chDelimiter);
             }
             // An empty stored array means the sequence is exhausted and null is returned, which is
             // what ends the while loops in parsingCommand.

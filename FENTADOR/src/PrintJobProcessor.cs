@@ -791,12 +791,12 @@ namespace FENTADOR
             configArray[nDataIndex++] = (uint)nPassNum;
 
             // 2Bit Grayscale (0 or 3 Droplet 2 Level) use 3, 1 Bit Grayscale (1 Droplet 1 Level) user 1
-            uint GrayScale = (uint)m_currentImageData.ImageInformation.BitPerPixel;
-            if (GrayScale == 2)
+            uint uGrayScale = (uint)m_currentImageData.ImageInformation.BitPerPixel;
+            if (uGrayScale == 2)
             {
-                GrayScale = 3;
+                uGrayScale = 3;
             }
-            configArray[nDataIndex++] = GrayScale;
+            configArray[nDataIndex++] = uGrayScale;
 
             // The -250 cancels the 250-dot default added to the forward rows. The reverse start is
             // shifted by the padded width so firing starts from the far edge. printJob sends the
@@ -928,7 +928,7 @@ namespace FENTADOR
 		/// When every channel has delivered, the rows are appended to strFileName in channel order
 		/// and the loaders are released into the next pass.
 		/// </summary>
-		private void imageLoaderCallback(int nChannel, int nPassCount, byte[] row1, string strFileName)
+		private void imageLoaderCallback(int nChannel, int nPassCount, byte[] channelPassData, string strFileName)
         {
             lock (m_lockObject)
             {
@@ -937,7 +937,7 @@ namespace FENTADOR
                 System.Console.WriteLine("imageLoaderDataCallback - nChannel = " + nChannel);
                 System.Console.WriteLine("imageLoaderDataCallback - nPassCount = " + nPassCount);
 
-                byte[] echoByteData = null;
+                byte[] emptyRowData = null;
 
                 m_listImageParsed[nChannel] = true;
 
@@ -946,21 +946,21 @@ namespace FENTADOR
                     m_imageDataArray = new byte[(int)HeadIndex.HEAD_END][];
                 }
 
-                m_nRowLength = row1.Length;
+                m_nRowLength = channelPassData.Length;
 
                 switch (nChannel)
                 {
                     case 0:
-                        m_imageDataArray[0] = row1;
+                        m_imageDataArray[0] = channelPassData;
                         break;
                     case 1:
-                        m_imageDataArray[1] = row1;
+                        m_imageDataArray[1] = channelPassData;
                         break;
                     case 2:
-                        m_imageDataArray[2] = row1;
+                        m_imageDataArray[2] = channelPassData;
                         break;
                     case 3:
-                        m_imageDataArray[3] = row1;
+                        m_imageDataArray[3] = channelPassData;
                         break;
                 }
 
@@ -996,16 +996,16 @@ namespace FENTADOR
                             // A channel with no data still takes up its slot in the file as a
                             // zero-filled row of the last received length. This keeps every
                             // channel at a fixed offset.
-                            if (echoByteData == null)
+                            if (emptyRowData == null)
                             {
-                                echoByteData = new byte[m_nRowLength];
+                                emptyRowData = new byte[m_nRowLength];
                             }
-                            ByteArrayToFile(strFileName, echoByteData, true);
+                            ByteArrayToFile(strFileName, emptyRowData, true);
                         }
                     }
 
                     m_imageDataArray = null;
-                    echoByteData = null;
+                    emptyRowData = null;
 
                     GC.Collect();
 
@@ -1077,14 +1077,14 @@ namespace FENTADOR
             double dTotalSize = 0;
 
             m_nStartPass = 0;
-            int PassCount = m_nPassNum;
-            if (PassCount > 16)
+            int nSendPassCount = m_nPassNum;
+            if (nSendPassCount > 16)
             {
-                PassCount = 16;
-                m_nStartPass = PassCount + 1;
+                nSendPassCount = 16;
+                m_nStartPass = nSendPassCount + 1;
             }
 
-            for (int nPass = 1; nPass <= PassCount; nPass++)
+            for (int nPass = 1; nPass <= nSendPassCount; nPass++)
             {
                 string sourceFile = m_currentImageData.Image;
                 string tmpSourceFile = sourceFile.Substring(0, sourceFile.LastIndexOf("."));
@@ -1113,7 +1113,7 @@ namespace FENTADOR
             double dAccSize = 0;
 
 
-            for (int nPass = 1; nPass <= PassCount; nPass++)
+            for (int nPass = 1; nPass <= nSendPassCount; nPass++)
             {
                 double dSize = sendPassData(nPass);
                 // sendPassData returns -1 for a missing file and -ERROR_SEND for a failed send.
@@ -1145,10 +1145,10 @@ namespace FENTADOR
         {
             double dDataSize = 0;
 
-            int nDataType = 0;
+            int nHeadNumber = 0;
             if (strColor.Contains("W"))
             {
-                nDataType = 1;
+                nHeadNumber = 1;
             }
 
             string sourceFile = m_currentImageData.Image;
@@ -1191,30 +1191,30 @@ namespace FENTADOR
                 numBytesToRead = imageDataArray.Length;
 
                 // Any 1 to 3 trailing bytes fill the last uint, zero-padded.
-                uint[] configArray = new uint[(imageDataArray.Length + 3) / 4];
+                uint[] imageWords = new uint[(imageDataArray.Length + 3) / 4];
 
-                Buffer.BlockCopy(imageDataArray, 0, configArray, 0, imageDataArray.Length);
+                Buffer.BlockCopy(imageDataArray, 0, imageWords, 0, imageDataArray.Length);
 
                 int index = 0;
                 // 0x00fffff4 words is 0x1000000 minus the 12-word header. Each chunk therefore
                 // fits exactly one packet in sendData.
-                int size = 0x00fffff4;
+                int nMaxChunkWords = 0x00fffff4;
 
-                while (index < configArray.Length)
+                while (index < imageWords.Length)
                 {
-                    int size2 = size;
+                    int nChunkWords = nMaxChunkWords;
 
-                    if (index + size > configArray.Length)
+                    if (index + nMaxChunkWords > imageWords.Length)
                     {
-                        size2 = configArray.Length - index;
+                        nChunkWords = imageWords.Length - index;
                     }
 
-                    uint[] buf = new uint[size2];
-                    Array.Copy(configArray, index, buf, 0, size2);
+                    uint[] buf = new uint[nChunkWords];
+                    Array.Copy(imageWords, index, buf, 0, nChunkWords);
 
-                    index += size2;
+                    index += nChunkWords;
 
-                    FTDI.FT_STATUS ftStatus = sendData(0, buf, SendDataMode.IMAGE, (uint)nDataType);
+                    FTDI.FT_STATUS ftStatus = sendData(0, buf, SendDataMode.IMAGE, (uint)nHeadNumber);
 
                     if (ftStatus != FTDI.FT_STATUS.FT_OK)
                     {
@@ -1232,10 +1232,10 @@ namespace FENTADOR
 
                     // The head number passed to sendData rises by one per chunk. It starts at 1
                     // for white channels and 0 otherwise.
-                    nDataType++;
-                    dDataSize += size2;
+                    nHeadNumber++;
+                    dDataSize += nChunkWords;
 
-                    System.Console.WriteLine("nIndex = " + index + ", nSize = " + size2 + ", imageDataArray.Length = " + configArray.Length);
+                    System.Console.WriteLine("nIndex = " + index + ", nSize = " + nChunkWords + ", imageDataArray.Length = " + imageWords.Length);
                 }
                 fileStream.Close();
                 GC.Collect();
@@ -1294,26 +1294,26 @@ namespace FENTADOR
                 }
                 numBytesToRead = imageDataArray.Length;
 
-                uint[] configArray = new uint[(imageDataArray.Length + 3) / 4];
+                uint[] imageWords = new uint[(imageDataArray.Length + 3) / 4];
 
-                Buffer.BlockCopy(imageDataArray, 0, configArray, 0, imageDataArray.Length);
+                Buffer.BlockCopy(imageDataArray, 0, imageWords, 0, imageDataArray.Length);
 
                 int index = 0;
-                int size = 0x00fffff4;
+                int nMaxChunkWords = 0x00fffff4;
 
-                while (index < configArray.Length)
+                while (index < imageWords.Length)
                 {
-                    int size2 = size;
+                    int nChunkWords = nMaxChunkWords;
 
-                    if (index + size > configArray.Length)
+                    if (index + nMaxChunkWords > imageWords.Length)
                     {
-                        size2 = configArray.Length - index;
+                        nChunkWords = imageWords.Length - index;
                     }
 
-                    uint[] buf = new uint[size2];
-                    Array.Copy(configArray, index, buf, 0, size2);
+                    uint[] buf = new uint[nChunkWords];
+                    Array.Copy(imageWords, index, buf, 0, nChunkWords);
 
-                    index += size2;
+                    index += nChunkWords;
 
                     FTDI.FT_STATUS ftStatus = sendData(0, buf, SendDataMode.IMAGE, 0);
 
@@ -1331,9 +1331,9 @@ namespace FENTADOR
                         }
                     }
 
-                    dDataSize += size2;
+                    dDataSize += nChunkWords;
 
-                    System.Console.WriteLine("nIndex = " + index + ", nSize = " + size2 + ", imageDataArray.Length = " + configArray.Length);
+                    System.Console.WriteLine("nIndex = " + index + ", nSize = " + nChunkWords + ", imageDataArray.Length = " + imageWords.Length);
                 }
                 fileStream.Close();
                 GC.Collect();
@@ -1939,7 +1939,7 @@ namespace FENTADOR
             
             // Data Send 3 times
             int nTryCount = 3;
-            bool tcp = false;
+            bool isSuccess = false;
 
 			if (m_setting.motionEnable) {
 				dYline += m_dMarginTop;
@@ -2071,18 +2071,18 @@ namespace FENTADOR
                     rowDistance += 500;
 
                     int nWidthDummy = (int)Math.Ceiling(m_currentImageData.ImageInformation.Xpixel / 32.0) * 32;
-                    int nSPos1 = (int)(dStartPos / dUnitStepResol + nForwardOffset) - 250;
-                    int nSPos2 = (int)((dStartPos + m_fBiOffset) / dUnitStepResol + nWidthDummy + nReverseOffset);
+                    int nForwardStartPos = (int)(dStartPos / dUnitStepResol + nForwardOffset) - 250;
+                    int nReverseStartPos = (int)((dStartPos + m_fBiOffset) / dUnitStepResol + nWidthDummy + nReverseOffset);
 
-                    tcp = m_socketServer.makeMessage("0", "WASABI", "0", "set", 
+                    isSuccess = m_socketServer.makeMessage("0", "WASABI", "0", "set", 
                         new List<string>() { "xrowdis=" + rowDistance, 
                                     "xdotnum=" + nWidthDummy, 
                                     "ydotnum=" + m_nPassNum * NOZZLES, 
-                                    "fspos=" + nSPos1, 
-                                    "rspos=" + nSPos2,                              
+                                    "fspos=" + nForwardStartPos, 
+                                    "rspos=" + nReverseStartPos,                              
                                     "xdpi=" + m_dResolutionX, 
                                     "bi_offset=" + 0 });
-                    if (!tcp)
+                    if (!isSuccess)
                     {
                         nTryCount--;
 
@@ -2099,8 +2099,8 @@ namespace FENTADOR
                             return ERROR_MCB;
                         }
                     }
-                    tcp = waitingResponse(PRINT_STATUS.PRINT_STATUS_SET1);
-                    if (!tcp)
+                    isSuccess = waitingResponse(PRINT_STATUS.PRINT_STATUS_SET1);
+                    if (!isSuccess)
                     {
                         nTryCount--;
 
@@ -2117,13 +2117,13 @@ namespace FENTADOR
                         }
                     }
 
-                    tcp = m_socketServer.makeMessage("0", "WASABI", "0", "set",
+                    isSuccess = m_socketServer.makeMessage("0", "WASABI", "0", "set",
                         new List<string>() { "spit_zone_1=" + (uint)(SPIT_ZONE_A / dUnitStepResol), 
                                     "spit_zone_2=" + (uint)(SPIT_ZONE_B / dUnitStepResol), 
                                     "spit_zone_3=" + (uint)(SPIT_ZONE_C / dUnitStepResol), 
                                     "spit_zone_4=" + (uint)(SPIT_ZONE_D / dUnitStepResol) });
 
-                    if (!tcp)
+                    if (!isSuccess)
                     {
                         nTryCount--;
 
@@ -2140,8 +2140,8 @@ namespace FENTADOR
                             return ERROR_MCB;
                         }
                     }
-                    tcp = waitingResponse(PRINT_STATUS.PRINT_STATUS_SET2);
-                    if (!tcp)
+                    isSuccess = waitingResponse(PRINT_STATUS.PRINT_STATUS_SET2);
+                    if (!isSuccess)
                     {
                         nTryCount--;
 
@@ -2161,9 +2161,9 @@ namespace FENTADOR
                     string offsetStr = dataArray[0] + "_" + dataArray[1] + "_" + dataArray[2] + "_" + dataArray[3]
                         + "_" + dataArray[40] + "_" + dataArray[41] + "_" + dataArray[42] + "_" + dataArray[43];
 
-                    tcp = m_socketServer.makeMessage("0", "WASABI", "0", "set", new List<string>() { "head=" + (int)HEADS.HEAD, "row_num=" + (int)HeadIndex.HEAD_END, "offset=" + offsetStr });
+                    isSuccess = m_socketServer.makeMessage("0", "WASABI", "0", "set", new List<string>() { "head=" + (int)HEADS.HEAD, "row_num=" + (int)HeadIndex.HEAD_END, "offset=" + offsetStr });
 
-                    if (!tcp)
+                    if (!isSuccess)
                     {
                         nTryCount--;
 
@@ -2180,8 +2180,8 @@ namespace FENTADOR
                             return ERROR_MCB;
                         }
                     }
-                    tcp = waitingResponse(PRINT_STATUS.PRINT_STATUS_SET3);
-                    if (!tcp)
+                    isSuccess = waitingResponse(PRINT_STATUS.PRINT_STATUS_SET3);
+                    if (!isSuccess)
                     {
                         nTryCount--;
 
@@ -2198,7 +2198,7 @@ namespace FENTADOR
                         }
                     }
 
-                    tcp = m_socketServer.makeMessage("0", "WASABI", "0", "set",
+                    isSuccess = m_socketServer.makeMessage("0", "WASABI", "0", "set",
                         new List<string>() { "x_acc=" + dXacc,
                                  "x_dec=" + dXacc,
                                  "x_vel=" + dXvel,
@@ -2206,7 +2206,7 @@ namespace FENTADOR
                                  "y_dec=" + dYacc,
                                  "y_vel=" + dYvel });
 
-                    if (!tcp)
+                    if (!isSuccess)
                     {
                         nTryCount--;
 
@@ -2231,8 +2231,8 @@ namespace FENTADOR
                     m_callback("job_log", "[MCB] Send : Yacc : " + dYacc, 0, 0);
                     m_callback("job_log", "[MCB] Send : Yvel : " + dYvel, 0, 0);
 
-                    tcp = waitingResponse(PRINT_STATUS.PRINT_STATUS_SET4);
-                    if (!tcp)
+                    isSuccess = waitingResponse(PRINT_STATUS.PRINT_STATUS_SET4);
+                    if (!isSuccess)
                     {
                         nTryCount--;
 
@@ -2249,7 +2249,7 @@ namespace FENTADOR
                         }
                     }
 
-                    tcp = m_socketServer.makeMessage("0", "WASABI", "0", "set",
+                    isSuccess = m_socketServer.makeMessage("0", "WASABI", "0", "set",
                         new List<string>() {
                             "x_start=" + dYdelayStart,
                             "x_end=" + dYdelayEnd,
@@ -2263,7 +2263,7 @@ namespace FENTADOR
                             "layer_mode=" + strLayerMode,
                             "job_num=000000"});
 
-                    if (!tcp)
+                    if (!isSuccess)
                     {
                         nTryCount--;
 
@@ -2290,8 +2290,8 @@ namespace FENTADOR
                     m_callback("job_log", "[MCB] Send : RemainCopy : " + nRemainCopy, 0, 0);
 
 
-                    tcp = waitingResponse(PRINT_STATUS.PRINT_STATUS_SET5);
-                    if (!tcp)
+                    isSuccess = waitingResponse(PRINT_STATUS.PRINT_STATUS_SET5);
+                    if (!isSuccess)
                     {
                         nTryCount--;
 
@@ -2318,11 +2318,11 @@ namespace FENTADOR
                         strTempFileName = strTempFileName.Substring(0, 50) + "...";
                     }
 
-                    tcp = m_socketServer.makeMessage("0", "WASABI", "0", "set", 
+                    isSuccess = m_socketServer.makeMessage("0", "WASABI", "0", "set", 
                         new List<string>() { 
                                     "filename=" + strTempFileName});
 
-                    if (!tcp)
+                    if (!isSuccess)
                     {
                         nTryCount--;
 
@@ -2340,8 +2340,8 @@ namespace FENTADOR
                         }
                     }
 
-                    tcp = waitingResponse(PRINT_STATUS.PRINT_STATUS_SET_FILENAME);
-                    if (!tcp)
+                    isSuccess = waitingResponse(PRINT_STATUS.PRINT_STATUS_SET_FILENAME);
+                    if (!isSuccess)
                     {
                         nTryCount--;
 
@@ -2371,8 +2371,8 @@ namespace FENTADOR
 					}
 
 					m_printStatus = PRINT_STATUS.PRINT_STATUS_PRINTING_START;
-                    tcp = m_socketServer.makeMessage("0", "WASABI", "0", "print", new List<string>() { "print=start" });
-                    if (!tcp)
+                    isSuccess = m_socketServer.makeMessage("0", "WASABI", "0", "print", new List<string>() { "print=start" });
+                    if (!isSuccess)
                     {
                         nTryCount--;
 
@@ -2390,9 +2390,9 @@ namespace FENTADOR
                         }
                     }
 
-                    tcp = waitingResponse(PRINT_STATUS.PRINT_STATUS_PRINTING);
+                    isSuccess = waitingResponse(PRINT_STATUS.PRINT_STATUS_PRINTING);
 
-                    if (!tcp)
+                    if (!isSuccess)
                     {
                         nTryCount--;
 
@@ -2432,8 +2432,8 @@ namespace FENTADOR
                     nTryCount = 0;
                 }
 
-                tcp = waitingResponse(PRINT_STATUS.PRINT_STATUS_PRINTING_END);
-                if (!tcp)
+                isSuccess = waitingResponse(PRINT_STATUS.PRINT_STATUS_PRINTING_END);
+                if (!isSuccess)
                 {
                     return ERROR_TIMEOUT;
                 }
@@ -2517,8 +2517,8 @@ namespace FENTADOR
             {
                 string strParamValue;
 
-                string strParam = parsingData.getSenderName();
-                string strValue = parsingData.getDeviceCMD();
+                string strSenderName = parsingData.getSenderName();
+                string strDeviceCmd = parsingData.getDeviceCMD();
                 string[] dataArray = parsingData.getDataArray();
 
                 if (dataArray != null && dataArray.Length != 0)
@@ -2531,9 +2531,9 @@ namespace FENTADOR
                     string strEthernetLedStateId = parsingData.strtok(strEthernetLedState, '=');
                     string strEthernetLedStateData = parsingData.strtok(null, '=');
 
-                    if (strParam.CompareTo(ParsingData.BOARD_NAME_WASABI) == 0)
+                    if (strSenderName.CompareTo(ParsingData.BOARD_NAME_WASABI) == 0)
                     {
-                        switch (strValue)
+                        switch (strDeviceCmd)
                         {
                             case ParsingData.CMD_MOVE:
                                 if (m_printStatus == PRINT_STATUS.PRINT_STATUS_FINISH)
@@ -2923,7 +2923,7 @@ namespace FENTADOR
                 watch.Start();
 
                 int HEADSIZE = 12;
-                int MAXPACKETHEADSIZE = 0x1000000 - HEADSIZE;
+                int nMaxPayloadSize = 0x1000000 - HEADSIZE;
                 int index = 0;
                 while (index < dataArray.Length)
                 {
@@ -2940,10 +2940,10 @@ namespace FENTADOR
                     packetHeader[9] = uDataCodeId;							// 데이터타입(이미지 or config or waveform...)
                     packetHeader[11] = nHeadNumber;							// 헤드번호(-1: all)
 
-                    if (dataArray.Length - index > MAXPACKETHEADSIZE)
+                    if (dataArray.Length - index > nMaxPayloadSize)
                     {
-                        Array.Resize(ref packetHeader, MAXPACKETHEADSIZE + HEADSIZE);
-                        Array.Copy(dataArray, index, packetHeader, HEADSIZE, MAXPACKETHEADSIZE);
+                        Array.Resize(ref packetHeader, nMaxPayloadSize + HEADSIZE);
+                        Array.Copy(dataArray, index, packetHeader, HEADSIZE, nMaxPayloadSize);
                     }
                     else
                     {
@@ -2953,7 +2953,7 @@ namespace FENTADOR
 
                     // Always advances by the full maximum, which overshoots on the last packet and
                     // ends the loop.
-                    index += MAXPACKETHEADSIZE;
+                    index += nMaxPayloadSize;
 
                     uint dataCount = (uint)(packetHeader.Length * 4);
                     int fpgaPackageSize = packetHeader.Length - HEADSIZE;
@@ -3001,7 +3001,7 @@ namespace FENTADOR
         /// equal to 1, and returns -1 as soon as any field equals 3. A failed read returns 0.
         /// </summary>
         public int getMemory() {
-            int nUsed = 0;
+            int nFreeCount = 0;
 
             byte[] readBufArray = new byte[8];
             Array.Clear(readBufArray, 0, readBufArray.Length);
@@ -3023,22 +3023,22 @@ namespace FENTADOR
                         switch (dwCheck)
                         {
                             case 1:
-                                nUsed++;
+                                nFreeCount++;
                                 break;
                             case 0:
                                 break;
                             case 2:
                                 break;
                             case 3:
-                                nUsed = -1;
-                                Console.WriteLine("getMemory() error - " + nUsed);
-                                return nUsed;
+                                nFreeCount = -1;
+                                Console.WriteLine("getMemory() error - " + nFreeCount);
+                                return nFreeCount;
                         }
                         tmpByte = (byte)(tmpByte >> 2);
                     }
                 }
             }
-            return nUsed;
+            return nFreeCount;
         }
 
         public uint[] getData() {

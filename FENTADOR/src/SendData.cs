@@ -90,9 +90,9 @@ namespace FENTADOR
             return m_isSendEnable;
         }
         
-        public void setStopSend(Boolean isEnable)
+        public void setStopSend(Boolean isStop)
         {
-            m_isStopSend = isEnable;
+            m_isStopSend = isStop;
         }
 
         public Boolean getStopSend()
@@ -302,7 +302,7 @@ namespace FENTADOR
         /// </summary>
         private double sendImageData(String strColor, int nPass)
         {
-            double resultIndex = 0;
+            double dSentWords = 0;
 
             int nRepeat = 0;
 
@@ -393,7 +393,7 @@ namespace FENTADOR
                     else
                     {
                         nRepeat++;
-                        resultIndex += nTSize;
+                        dSentWords += nTSize;
                     }
 
                     System.Console.WriteLine("nIndex = " + nIndex + ", nSize = " + nTSize + ", imageDataArray.Length = " + imageDataArray.Length);
@@ -413,7 +413,7 @@ namespace FENTADOR
             }
 
             // Gives the number of uints sent, or -1 if the file is missing or a chunk fails.
-            return resultIndex;
+            return dSentWords;
         }
 
         /// <summary>
@@ -484,7 +484,7 @@ namespace FENTADOR
         /// </summary>
         private double sendData(UInt32[] imageDataArray)
         {
-            double resultIndex = 0;
+            double dSentWords = 0;
 
             int nIndex = 0;
 
@@ -520,7 +520,7 @@ namespace FENTADOR
                 }
                 else
                 {
-                    resultIndex += nTSize;
+                    dSentWords += nTSize;
                 }
 
                 System.Console.WriteLine("nIndex = " + nIndex + ", nSize = " + nTSize + ", imageDataArray.Length = " + imageDataArray.Length);
@@ -531,7 +531,7 @@ namespace FENTADOR
             imageDataArray = null;
             GC.Collect();
 
-            return resultIndex;
+            return dSentWords;
         }
 
         /// <summary>
@@ -540,7 +540,7 @@ namespace FENTADOR
         /// </summary>
         private double sendPassData(int nPass)
         {
-            double resultIndex = 0;
+            double dSentWords = 0;
 
             String strFilePath = m_currentImageData.Image;
             String strDir = strFilePath.Substring(0, strFilePath.LastIndexOf("."));
@@ -617,7 +617,7 @@ namespace FENTADOR
                     }
                     else
                     {
-                        resultIndex += nTSize;
+                        dSentWords += nTSize;
                     }
 
                     System.Console.WriteLine("nIndex = " + nIndex + ", nSize = " + nTSize + ", imageDataArray.Length = " + imageDataArray.Length);
@@ -636,7 +636,7 @@ namespace FENTADOR
                 return -1;
             }
 
-            return resultIndex;
+            return dSentWords;
         }
 
         /// <summary>
