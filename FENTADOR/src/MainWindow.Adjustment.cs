@@ -923,7 +923,7 @@ namespace FENTADOR
             }
         }
 
-        private void btn_maintenance_spit_Click2(object sender, RoutedEventArgs e)
+        private void btn_maintenance_spit_off_Click(object sender, RoutedEventArgs e)
         {
             m_socketServer.makeMessage("0", "WASABI", "0", "set", new List<string>() { "spit=off" });
         }

@@ -731,11 +731,11 @@ namespace FENTADOR
                                         }
                                         else if (strParam.CompareTo("xe") == 0)
                                         {
-                                            uint[] setData = m_printJobProcessor.getData();
+                                            uint[] readData = m_printJobProcessor.getData();
                                             // Element 261 of the print job processor's data is
                                             // logged as the print board's encoder count, next to
                                             // the servo's count, so the two can be compared.
-                                            uint encoder = setData[261];
+                                            uint encoder = readData[261];
                                             String strLog = "position : " + m_dXPos + " || Encoder(Servo) : " + strValue + " || Encoder(PMB) : " + encoder;
                                             addJobLog(strLog);
                                         }
@@ -799,7 +799,7 @@ namespace FENTADOR
                                                         // end. The leg toward the start sends its move
                                                         // without calling setWaitingStatus.
                                                         setWaitingStatus(WaitingStatus.MoveX, 10000);
-                                                        m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_X + "=" + textbox_axisxEnd.Text.ToString() });
+                                                        m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_X + "=" + textbox_axisxEnd.Text });
 
                                                         Console.WriteLine("To End");
                                                     }));
@@ -812,7 +812,7 @@ namespace FENTADOR
 
                                                     this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                                     {
-                                                        m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_X + "=" + textbox_axisxStart.Text.ToString() });
+                                                        m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_X + "=" + textbox_axisxStart.Text });
 
                                                         Console.WriteLine("To Start");
                                                     }));
@@ -837,7 +837,7 @@ namespace FENTADOR
 
                                                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                                 {
-                                                    m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_Y + "=" + textbox_axisyEnd.Text.ToString() });
+                                                    m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_Y + "=" + textbox_axisyEnd.Text });
                                                 }));
                                             }
                                             else if (m_nAxisYDest == 1)
@@ -846,7 +846,7 @@ namespace FENTADOR
 
                                                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                                 {
-                                                    m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_Y + "=" + textbox_axisyStart.Text.ToString() });
+                                                    m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_Y + "=" + textbox_axisyStart.Text });
                                                 }));
                                             }
                                         }
@@ -866,7 +866,7 @@ namespace FENTADOR
 
                                                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                                 {
-                                                    m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_B + "=" + textbox_axisbEnd.Text.ToString() });
+                                                    m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_B + "=" + textbox_axisbEnd.Text });
                                                 }));
                                             }
                                             else if (m_nAxisBDest == 1)
@@ -875,7 +875,7 @@ namespace FENTADOR
 
                                                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                                 {
-                                                    m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_B + "=" + textbox_axisbStart.Text.ToString() });
+                                                    m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_B + "=" + textbox_axisbStart.Text });
                                                 }));
                                             }
                                         }
@@ -908,7 +908,7 @@ namespace FENTADOR
 
                                                 setWaitingStatus(WaitingStatus.SetX, 10000);
 
-                                                m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_SET, new List<String>() { ParsingData.PARAMETER_X_ACC + "=" + textbox_axisxAccDec.Text.ToString(), ParsingData.PARAMETER_X_DEC + "=" + textbox_axisxAccDec.Text.ToString(), ParsingData.PARAMETER_X_VEL + "=" + textbox_axisxVelocity.Text.ToString() });
+                                                m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_SET, new List<String>() { ParsingData.PARAMETER_X_ACC + "=" + textbox_axisxAccDec.Text, ParsingData.PARAMETER_X_DEC + "=" + textbox_axisxAccDec.Text, ParsingData.PARAMETER_X_VEL + "=" + textbox_axisxVelocity.Text });
 
                                             }));
                                         }
@@ -1107,11 +1107,11 @@ namespace FENTADOR
                                                 // endpoint m_nAxisXDest currently names.
                                                 if (m_nAxisXDest == 0)
                                                 {
-                                                    m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_X + "=" + textbox_axisxStart.Text.ToString() });
+                                                    m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_X + "=" + textbox_axisxStart.Text });
                                                 }
                                                 else if (m_nAxisXDest == 1)
                                                 {
-                                                    m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_X + "=" + textbox_axisxEnd.Text.ToString() });
+                                                    m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_X + "=" + textbox_axisxEnd.Text });
                                                 }
                                             }));
                                         }
@@ -1135,14 +1135,14 @@ namespace FENTADOR
                                         {
                                             this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                             {
-                                                m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_Y + "=" + textbox_axisyStart.Text.ToString() });
+                                                m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_Y + "=" + textbox_axisyStart.Text });
                                             }));
                                         }
                                         else if (m_nAxisYDest == 1)
                                         {
                                             this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                             {
-                                                m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_Y + "=" + textbox_axisyEnd.Text.ToString() });
+                                                m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_Y + "=" + textbox_axisyEnd.Text });
                                             }));
                                         }
                                         break;
@@ -1162,14 +1162,14 @@ namespace FENTADOR
                                         {
                                             this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                             {
-                                                m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_B + "=" + textbox_axisbStart.Text.ToString() });
+                                                m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_B + "=" + textbox_axisbStart.Text });
                                             }));
                                         }
                                         else if (m_nAxisBDest == 1)
                                         {
                                             this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                                             {
-                                                m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_B + "=" + textbox_axisbEnd.Text.ToString() });
+                                                m_socketServer.makeMessage(ParsingData.DEVICE_ADDRESS, ParsingData.BOARD_NAME_WASABI, ParsingData.DEVICE_ADDRESS, ParsingData.CMD_MOVE, new List<String>() { ParsingData.PARAMETER_B + "=" + textbox_axisbEnd.Text });
                                             }));
                                         }
                                         break;

@@ -21,7 +21,7 @@ namespace FENTADOR
     {
         private void pwbox_advanced_pw_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Return && e.Key == Key.Return)
+            if (e.Key == Key.Return)
             {
                 this.btn_advanced_pw_ok_Click(sender, e);
             }
@@ -29,13 +29,13 @@ namespace FENTADOR
 
         private void combobox_maintenance_unit_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            ComboBox obj = sender as ComboBox;
-            Console.WriteLine("comboBox.SelectedIndex = " + obj.SelectedIndex.ToString());
-            if (obj.SelectedIndex == 0)
+            ComboBox comboBox = sender as ComboBox;
+            Console.WriteLine("comboBox.SelectedIndex = " + comboBox.SelectedIndex.ToString());
+            if (comboBox.SelectedIndex == 0)
             {
                 m_setting.Measure = 0;
             }
-            else if (obj.SelectedIndex == 1)
+            else if (comboBox.SelectedIndex == 1)
             {
                 m_setting.Measure = 1;
             }
@@ -50,7 +50,7 @@ namespace FENTADOR
             if (e.ClickCount == 2)
             {
                 // The image is centred by integer division, which truncates. For a 300 table and a
-                // 101 image, the margin is 99 / 2 = 49. The margin goes negative if the image is
+                // 101 image, the margin is 199 / 2 = 99. The margin goes negative if the image is
                 // larger than the table.
                 int width = m_nTableWidth - m_nImageWidth;
                 int height = m_nTableHeight - m_nImageHeight;

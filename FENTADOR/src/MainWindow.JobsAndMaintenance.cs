@@ -391,14 +391,14 @@ namespace FENTADOR
             m_nCleaning = CLEANING_PROC_MOVE_WIPER_CAP_DOWN;
             setWaitingStatus(WaitingStatus.SetX, 10000);
             // The same text box supplies both x_acc and x_dec.
-            m_socketServer.makeMessage("0", "WASABI", "0", "set", new List<string> { "x_acc=" + textbox_axisxAccDec.Text.ToString(), "x_dec=" + textbox_axisxAccDec.Text.ToString(), "x_vel=" + textbox_axisxVelocity.Text.ToString() });
+            m_socketServer.makeMessage("0", "WASABI", "0", "set", new List<string> { "x_acc=" + textbox_axisxAccDec.Text, "x_dec=" + textbox_axisxAccDec.Text, "x_vel=" + textbox_axisxVelocity.Text });
         }
 
         private void Btn_maintenance_purge_position_Click(object sender, RoutedEventArgs e)
         {
             m_nCleaning = CLEANING_PROC_MOVE_WIPER_END;
             setWaitingStatus(WaitingStatus.SetX, 10000);
-            m_socketServer.makeMessage("0", "WASABI", "0", "set", new List<string> { "x_acc=" + textbox_axisxAccDec.Text.ToString(), "x_dec=" + textbox_axisxAccDec.Text.ToString(), "x_vel=" + textbox_axisxVelocity.Text.ToString() });
+            m_socketServer.makeMessage("0", "WASABI", "0", "set", new List<string> { "x_acc=" + textbox_axisxAccDec.Text, "x_dec=" + textbox_axisxAccDec.Text, "x_vel=" + textbox_axisxVelocity.Text });
         }
 
         private void Btn_maintenance_wiper_home_Click(object sender, RoutedEventArgs e)
@@ -544,13 +544,13 @@ namespace FENTADOR
                     m_isXservoOn = false;
                     m_isYservoOn = false;
 
-                    Uri serverUri = new Uri("Resources/off.png", UriKind.Relative);
-                    BitmapImage serverImage = new BitmapImage(serverUri);
+                    Uri servoUri = new Uri("Resources/off.png", UriKind.Relative);
+                    BitmapImage servoImage = new BitmapImage(servoUri);
 
-                    image_all_servo_connect.Source = serverImage;
-                    image_x_servo_connect.Source = serverImage;
-                    image_y_servo_connect.Source = serverImage;
-                    image_b_servo_connect.Source = serverImage;
+                    image_all_servo_connect.Source = servoImage;
+                    image_x_servo_connect.Source = servoImage;
+                    image_y_servo_connect.Source = servoImage;
+                    image_b_servo_connect.Source = servoImage;
 
                     setWaitingStatus(WaitingStatus.ServoAll, 10000);
                     m_socketServer.makeMessage("0", "WASABI", "0", "set", new List<string> { "all_servo=off" });
@@ -569,13 +569,13 @@ namespace FENTADOR
                     m_isXservoOn = true;
                     m_isYservoOn = true;
 
-                    Uri serverUri = new Uri("Resources/on.png", UriKind.Relative);
-                    BitmapImage serverImage = new BitmapImage(serverUri);
+                    Uri servoUri = new Uri("Resources/on.png", UriKind.Relative);
+                    BitmapImage servoImage = new BitmapImage(servoUri);
 
-                    image_all_servo_connect.Source = serverImage;
-                    image_x_servo_connect.Source = serverImage;
-                    image_y_servo_connect.Source = serverImage;
-                    image_b_servo_connect.Source = serverImage;
+                    image_all_servo_connect.Source = servoImage;
+                    image_x_servo_connect.Source = servoImage;
+                    image_y_servo_connect.Source = servoImage;
+                    image_b_servo_connect.Source = servoImage;
 
                     setWaitingStatus(WaitingStatus.ServoAll, 10000);
                     // Turning servos on also sends the current home offsets for each axis and the
@@ -607,13 +607,13 @@ namespace FENTADOR
                 {
                     m_isXservoOn = false;
 
-                    Uri serverUri = new Uri("Resources/off.png", UriKind.Relative);
-                    BitmapImage serverImage = new BitmapImage(serverUri);
+                    Uri servoUri = new Uri("Resources/off.png", UriKind.Relative);
+                    BitmapImage servoImage = new BitmapImage(servoUri);
 
-                    image_x_servo_connect.Source = serverImage;
+                    image_x_servo_connect.Source = servoImage;
                     // Turning off one axis also shows the all-servo icon as off, because "all on"
                     // needs both axes.
-                    image_all_servo_connect.Source = serverImage;
+                    image_all_servo_connect.Source = servoImage;
 
                     btn_homecheck_all.IsEnabled = false;
                     btn_motion_axisx_home.IsEnabled = false;
@@ -625,17 +625,17 @@ namespace FENTADOR
                 {
                     m_isXservoOn = true;
 
-                    Uri serverUri = new Uri("Resources/on.png", UriKind.Relative);
-                    BitmapImage serverImage = new BitmapImage(serverUri);
+                    Uri servoUri = new Uri("Resources/on.png", UriKind.Relative);
+                    BitmapImage servoImage = new BitmapImage(servoUri);
 
-                    image_x_servo_connect.Source = serverImage;
+                    image_x_servo_connect.Source = servoImage;
                     btn_motion_axisx_home.IsEnabled = true;
 
                     // The all-servo icon and home check are re-enabled only when the other axis is
                     // also on.
                     if (m_isXservoOn && m_isYservoOn)
                     {
-                        image_all_servo_connect.Source = serverImage;
+                        image_all_servo_connect.Source = servoImage;
                         btn_homecheck_all.IsEnabled = true;
                     }
 
@@ -654,11 +654,11 @@ namespace FENTADOR
                 {
                     m_isYservoOn = false;
 
-                    Uri serverUri = new Uri("Resources/off.png", UriKind.Relative);
-                    BitmapImage serverImage = new BitmapImage(serverUri);
+                    Uri servoUri = new Uri("Resources/off.png", UriKind.Relative);
+                    BitmapImage servoImage = new BitmapImage(servoUri);
 
-                    image_y_servo_connect.Source = serverImage;
-                    image_all_servo_connect.Source = serverImage;
+                    image_y_servo_connect.Source = servoImage;
+                    image_all_servo_connect.Source = servoImage;
 
                     btn_homecheck_all.IsEnabled = false;
                     btn_motion_axisy_home.IsEnabled = false;
@@ -670,15 +670,15 @@ namespace FENTADOR
                 {
                     m_isYservoOn = true;
 
-                    Uri serverUri = new Uri("Resources/on.png", UriKind.Relative);
-                    BitmapImage serverImage = new BitmapImage(serverUri);
+                    Uri servoUri = new Uri("Resources/on.png", UriKind.Relative);
+                    BitmapImage servoImage = new BitmapImage(servoUri);
 
-                    image_y_servo_connect.Source = serverImage;
+                    image_y_servo_connect.Source = servoImage;
                     btn_motion_axisy_home.IsEnabled = true;
 
                     if (m_isXservoOn && m_isYservoOn)
                     {
-                        image_all_servo_connect.Source = serverImage;
+                        image_all_servo_connect.Source = servoImage;
                         btn_homecheck_all.IsEnabled = true;
                     }
 

@@ -42,11 +42,11 @@ namespace FENTADOR
 
                 // Jog messages carry the stop command and the axis=jogstop field. The press
                 // handlers send the matching move command.
-                string[] strRecv =
+                string[] strData =
                 {
                     "y=jogstop"
                 };
-                m_socketServer.makeMessage("0", "WASABI", "0", "stop", strRecv.ToList());
+                m_socketServer.makeMessage("0", "WASABI", "0", "stop", strData.ToList());
             }
             else if( m_nMotionMode == 1)
             {
@@ -56,11 +56,11 @@ namespace FENTADOR
                 // numeric check.
                 if (textbox_distanceFeed.Text.Length > 0)
                 {
-                    string[] strRecv = {
-                        "y_r=-" + textbox_distanceFeed.Text.ToString(),
+                    string[] strData = {
+                        "y_r=-" + textbox_distanceFeed.Text,
                     };
 
-                    m_socketServer.makeMessage("0", "WASABI", "0", "move", strRecv.ToList());
+                    m_socketServer.makeMessage("0", "WASABI", "0", "move", strData.ToList());
                 }
                 else
                 {
@@ -82,11 +82,11 @@ namespace FENTADOR
                 // jog
 
 
-                string[] strRecv =
+                string[] strData =
                 {
                     "y=jogend"
                 };
-                m_socketServer.makeMessage("0", "WASABI", "0", "move", strRecv.ToList());
+                m_socketServer.makeMessage("0", "WASABI", "0", "move", strData.ToList());
             }
             else if( m_nMotionMode == 1)
             {
@@ -104,11 +104,11 @@ namespace FENTADOR
             {
                 // jog
 
-                string[] strRecv =
+                string[] strData =
                 {
                     "y=jogstop"
                 };
-                m_socketServer.makeMessage("0", "WASABI", "0", "stop", strRecv.ToList());
+                m_socketServer.makeMessage("0", "WASABI", "0", "stop", strData.ToList());
             }
             else if (m_nMotionMode == 1)
             {
@@ -116,11 +116,11 @@ namespace FENTADOR
 
                 if (textbox_distanceFeed.Text.Length > 0)
                 {
-                    string[] strRecv = {
-                        "y_r=" + textbox_distanceFeed.Text.ToString(),
+                    string[] strData = {
+                        "y_r=" + textbox_distanceFeed.Text,
                     };
 
-                    m_socketServer.makeMessage("0", "WASABI", "0", "move", strRecv.ToList());
+                    m_socketServer.makeMessage("0", "WASABI", "0", "move", strData.ToList());
                 }
                 else
                 {
@@ -143,11 +143,11 @@ namespace FENTADOR
                 // jog
 
 
-                string[] strRecv =
+                string[] strData =
                 {
                     "x=jogend"
                 };
-                m_socketServer.makeMessage("0", "WASABI", "0", "move", strRecv.ToList());
+                m_socketServer.makeMessage("0", "WASABI", "0", "move", strData.ToList());
             }
             else if (m_nMotionMode == 1)
             {
@@ -165,11 +165,11 @@ namespace FENTADOR
                 // jog
 
 
-                string[] strRecv =
+                string[] strData =
                 {
                     "x=jogstop"
                 };
-                m_socketServer.makeMessage("0", "WASABI", "0", "stop", strRecv.ToList());
+                m_socketServer.makeMessage("0", "WASABI", "0", "stop", strData.ToList());
             }
             else if (m_nMotionMode == 1)
             {
@@ -179,11 +179,11 @@ namespace FENTADOR
                 // pattern from the Y arrows.
                 if (textbox_distanceCarriage.Text.Length > 0)
                 {
-                    string[] strRecv = {
-                        "x_r=" + textbox_distanceCarriage.Text.ToString(),
+                    string[] strData = {
+                        "x_r=" + textbox_distanceCarriage.Text,
                     };
 
-                    m_socketServer.makeMessage("0", "WASABI", "0", "move", strRecv.ToList());
+                    m_socketServer.makeMessage("0", "WASABI", "0", "move", strData.ToList());
                 }
                 else
                 {
@@ -201,11 +201,11 @@ namespace FENTADOR
                 // jog
 
 
-                string[] strRecv =
+                string[] strData =
                 {
                     "x=joghome"
                 };
-                m_socketServer.makeMessage("0", "WASABI", "0", "move", strRecv.ToList());
+                m_socketServer.makeMessage("0", "WASABI", "0", "move", strData.ToList());
             }
             else if (m_nMotionMode == 1)
             {
@@ -222,11 +222,11 @@ namespace FENTADOR
                 // jog
 
 
-                string[] strRecv =
+                string[] strData =
                 {
                     "x=jogstop"
                 };
-                m_socketServer.makeMessage("0", "WASABI", "0", "stop", strRecv.ToList());
+                m_socketServer.makeMessage("0", "WASABI", "0", "stop", strData.ToList());
             }
             else if (m_nMotionMode == 1)
             {
@@ -234,11 +234,11 @@ namespace FENTADOR
 
                 if (textbox_distanceCarriage.Text.Length > 0)
                 {
-                    string[] strRecv = {
-                        "x_r=-" + textbox_distanceCarriage.Text.ToString(),
+                    string[] strData = {
+                        "x_r=-" + textbox_distanceCarriage.Text,
                     };
 
-                    m_socketServer.makeMessage("0", "WASABI", "0", "move", strRecv.ToList());
+                    m_socketServer.makeMessage("0", "WASABI", "0", "move", strData.ToList());
                 }
                 else
                 {
@@ -254,27 +254,27 @@ namespace FENTADOR
         private void btn_motion_jog_home_Click(object sender, RoutedEventArgs e)
         {
             // jog
-            string[] strRecv1 =
+            string[] strData1 =
             {
                         "x=jogstop"
             };
-            m_socketServer.makeMessage("0", "WASABI", "0", "stop", strRecv1.ToList());
+            m_socketServer.makeMessage("0", "WASABI", "0", "stop", strData1.ToList());
 
             System.Threading.Thread.Sleep(10);
 
-            string[] strRecv2 =
+            string[] strData2 =
             {
                         "y=jogstop"
             };
-            m_socketServer.makeMessage("0", "WASABI", "0", "stop", strRecv2.ToList());
+            m_socketServer.makeMessage("0", "WASABI", "0", "stop", strData2.ToList());
 
             System.Threading.Thread.Sleep(10);
 
-            string[] strRecv3 =
+            string[] strData3 =
             {
                         "b=jogstop"
             };
-            m_socketServer.makeMessage("0", "WASABI", "0", "stop", strRecv3.ToList());
+            m_socketServer.makeMessage("0", "WASABI", "0", "stop", strData3.ToList());
         }
 
         // X axis
@@ -286,13 +286,13 @@ namespace FENTADOR
             setWaitingStatus(WaitingStatus.SetX, 10000);
 
             // The one AccDec box supplies both acceleration and deceleration.
-            string[] strRecv =
+            string[] strData =
             {
-                "x_acc=" + textbox_axisxAccDec.Text.ToString(),
-                "x_dec=" + textbox_axisxAccDec.Text.ToString(),
-                "x_vel=" + textbox_axisxVelocity.Text.ToString()
+                "x_acc=" + textbox_axisxAccDec.Text,
+                "x_dec=" + textbox_axisxAccDec.Text,
+                "x_vel=" + textbox_axisxVelocity.Text
             };
-            m_socketServer.makeMessage("0", "WASABI", "0", "set", strRecv.ToList());
+            m_socketServer.makeMessage("0", "WASABI", "0", "set", strData.ToList());
         }
 
         private void btn_motion_axisx_arrowRight_Click(object sender, RoutedEventArgs e)
@@ -302,13 +302,13 @@ namespace FENTADOR
 
             setWaitingStatus(WaitingStatus.SetX, 10000);
 
-            string[] strRecv =
+            string[] strData =
             {
-                "x_acc=" + textbox_axisxAccDec.Text.ToString(),
-                "x_dec=" + textbox_axisxAccDec.Text.ToString(),
-                "x_vel=" + textbox_axisxVelocity.Text.ToString()
+                "x_acc=" + textbox_axisxAccDec.Text,
+                "x_dec=" + textbox_axisxAccDec.Text,
+                "x_vel=" + textbox_axisxVelocity.Text
             };
-            m_socketServer.makeMessage("0", "WASABI", "0", "set", strRecv.ToList());
+            m_socketServer.makeMessage("0", "WASABI", "0", "set", strData.ToList());
         }
 
         /// <summary>
@@ -337,13 +337,13 @@ namespace FENTADOR
 
                 setWaitingStatus(WaitingStatus.SetX, 10000);
 
-                string[] strRecv =
+                string[] strData =
                 {
-                    "x_acc=" + textbox_axisxAccDec.Text.ToString(),
-                    "x_dec=" + textbox_axisxAccDec.Text.ToString(),
-                    "x_vel=" + textbox_axisxVelocity.Text.ToString()
+                    "x_acc=" + textbox_axisxAccDec.Text,
+                    "x_dec=" + textbox_axisxAccDec.Text,
+                    "x_vel=" + textbox_axisxVelocity.Text
                 };
-                m_socketServer.makeMessage("0", "WASABI", "0", "set", strRecv.ToList());
+                m_socketServer.makeMessage("0", "WASABI", "0", "set", strData.ToList());
             }
         }
 
@@ -355,13 +355,13 @@ namespace FENTADOR
 
             setWaitingStatus(WaitingStatus.SetB, 10000);
 
-            string[] strRecv =
+            string[] strData =
             {
-                "b_acc=" + textbox_axisbAccDec.Text.ToString(),
-                "b_dec=" + textbox_axisbAccDec.Text.ToString(),
-                "b_vel=" + textbox_axisbVelocity.Text.ToString()
+                "b_acc=" + textbox_axisbAccDec.Text,
+                "b_dec=" + textbox_axisbAccDec.Text,
+                "b_vel=" + textbox_axisbVelocity.Text
             };
-            m_socketServer.makeMessage("0", "WASABI", "0", "set", strRecv.ToList());
+            m_socketServer.makeMessage("0", "WASABI", "0", "set", strData.ToList());
         }
 
         private void btn_motion_axisb_arrowDown_Click(object sender, RoutedEventArgs e)
@@ -371,13 +371,13 @@ namespace FENTADOR
 
             setWaitingStatus(WaitingStatus.SetB, 10000);
 
-            string[] strRecv =
+            string[] strData =
             {
-                "b_acc=" + textbox_axisbAccDec.Text.ToString(),
-                "b_dec=" + textbox_axisbAccDec.Text.ToString(),
-                "b_vel=" + textbox_axisbVelocity.Text.ToString()
+                "b_acc=" + textbox_axisbAccDec.Text,
+                "b_dec=" + textbox_axisbAccDec.Text,
+                "b_vel=" + textbox_axisbVelocity.Text
             };
-            m_socketServer.makeMessage("0", "WASABI", "0", "set", strRecv.ToList());
+            m_socketServer.makeMessage("0", "WASABI", "0", "set", strData.ToList());
         }
 
         private void btn_motion_axisb_repeat_Click(object sender, RoutedEventArgs e)
@@ -401,13 +401,13 @@ namespace FENTADOR
 
                 setWaitingStatus(WaitingStatus.SetB, 10000);
 
-                string[] strRecv =
+                string[] strData =
                 {
-                    "b_acc=" + textbox_axisbAccDec.Text.ToString(),
-                    "b_dec=" + textbox_axisbAccDec.Text.ToString(),
-                    "b_vel=" + textbox_axisbVelocity.Text.ToString()
+                    "b_acc=" + textbox_axisbAccDec.Text,
+                    "b_dec=" + textbox_axisbAccDec.Text,
+                    "b_vel=" + textbox_axisbVelocity.Text
                 };
-                m_socketServer.makeMessage("0", "WASABI", "0", "set", strRecv.ToList());
+                m_socketServer.makeMessage("0", "WASABI", "0", "set", strData.ToList());
             }
         }
 
@@ -420,13 +420,13 @@ namespace FENTADOR
 
             setWaitingStatus(WaitingStatus.SetY, 10000);
 
-            string[] strRecv =
+            string[] strData =
             {
-                "y_acc=" + textbox_axisyAccDec.Text.ToString(),
-                "y_dec=" + textbox_axisyAccDec.Text.ToString(),
-                "y_vel=" + textbox_axisyVelocity.Text.ToString()
+                "y_acc=" + textbox_axisyAccDec.Text,
+                "y_dec=" + textbox_axisyAccDec.Text,
+                "y_vel=" + textbox_axisyVelocity.Text
             };
-            m_socketServer.makeMessage("0", "WASABI", "0", "set", strRecv.ToList());
+            m_socketServer.makeMessage("0", "WASABI", "0", "set", strData.ToList());
         }
 
         private void btn_motion_axisy_arrowDown_Click(object sender, RoutedEventArgs e)
@@ -436,13 +436,13 @@ namespace FENTADOR
 
             setWaitingStatus(WaitingStatus.SetY, 10000);
 
-            string[] strRecv =
+            string[] strData =
             {
-                "y_acc=" + textbox_axisyAccDec.Text.ToString(),
-                "y_dec=" + textbox_axisyAccDec.Text.ToString(),
-                "y_vel=" + textbox_axisyVelocity.Text.ToString()
+                "y_acc=" + textbox_axisyAccDec.Text,
+                "y_dec=" + textbox_axisyAccDec.Text,
+                "y_vel=" + textbox_axisyVelocity.Text
             };
-            m_socketServer.makeMessage("0", "WASABI", "0", "set", strRecv.ToList());
+            m_socketServer.makeMessage("0", "WASABI", "0", "set", strData.ToList());
         }
 
         private void btn_motion_axisy_repeat_Click(object sender, RoutedEventArgs e)
@@ -466,13 +466,13 @@ namespace FENTADOR
 
                 setWaitingStatus(WaitingStatus.SetY, 10000);
 
-                string[] strRecv =
+                string[] strData =
                 {
-                    "y_acc=" + textbox_axisyAccDec.Text.ToString(),
-                    "y_dec=" + textbox_axisyAccDec.Text.ToString(),
-                    "y_vel=" + textbox_axisyVelocity.Text.ToString()
+                    "y_acc=" + textbox_axisyAccDec.Text,
+                    "y_dec=" + textbox_axisyAccDec.Text,
+                    "y_vel=" + textbox_axisyVelocity.Text
                 };
-                m_socketServer.makeMessage("0", "WASABI", "0", "set", strRecv.ToList());
+                m_socketServer.makeMessage("0", "WASABI", "0", "set", strData.ToList());
             }
         }
 
@@ -519,8 +519,8 @@ namespace FENTADOR
         {
             setWaitingStatus(WaitingStatus.CappingUp, 10000);
 
-            string[] strRecv = { "cap=up" };
-            m_socketServer.makeMessage("0", "WASABI", "0", "move", strRecv.ToList());
+            string[] strData = { "cap=up" };
+            m_socketServer.makeMessage("0", "WASABI", "0", "move", strData.ToList());
         }
 
         private void btn_cappingDown_Click(object sender, RoutedEventArgs e)
@@ -532,8 +532,8 @@ namespace FENTADOR
         {
             setWaitingStatus(WaitingStatus.CappingDown, 10000);
 
-            string[] strRecv = { "cap=down" };
-            m_socketServer.makeMessage("0", "WASABI", "0", "move", strRecv.ToList());
+            string[] strData = { "cap=down" };
+            m_socketServer.makeMessage("0", "WASABI", "0", "move", strData.ToList());
         }
         #endregion
 
@@ -647,8 +647,8 @@ namespace FENTADOR
 
         private void btn_message_Click(object sender, RoutedEventArgs e)
         {
-            Button otherButton = (Button)sender;
-            switch (otherButton.Name)
+            Button clickedButton = (Button)sender;
+            switch (clickedButton.Name)
             {
                 case "btn_play":
                     startPrint();
@@ -771,8 +771,8 @@ namespace FENTADOR
             // the jobs the processor is working on.
             foreach (object data in lvDataBinding.Items)
             {
-                ImageData copy = data as ImageData;
-                listImage.Add(copy.Clone());
+                ImageData image = data as ImageData;
+                listImage.Add(image.Clone());
             }
             
             // An empty list never reaches the processor. This matters when motion is disabled,
@@ -928,7 +928,7 @@ namespace FENTADOR
         /// </summary>
         private void setImagePosition(double dLeftMargin, double dTopMargin)
         {
-            Thickness top = imgPrintingPreview.Margin;
+            Thickness margin = imgPrintingPreview.Margin;
 
             if (dLeftMargin < 0 || dTopMargin < 0 || dLeftMargin + imgPrintingPreview.Width > tableBorder.Width || dTopMargin + imgPrintingPreview.Height > tableBorder.Height)
             {
@@ -936,15 +936,15 @@ namespace FENTADOR
                 return;
             }
 
-            top.Left = dLeftMargin;
-            top.Top = dTopMargin;
+            margin.Left = dLeftMargin;
+            margin.Top = dTopMargin;
 
-            imgPrintingPreview.Margin = top;
+            imgPrintingPreview.Margin = margin;
 
             // The outline border follows the image so the two stay aligned.
             printImageBorder.Width = imgPrintingPreview.Width;
             printImageBorder.Height = imgPrintingPreview.Height;
-            printImageBorder.Margin = top;
+            printImageBorder.Margin = margin;
         }
 
         private void setMarginUI(double dLeftMargin, double dTopMargin)

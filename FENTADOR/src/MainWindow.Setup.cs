@@ -26,14 +26,14 @@ namespace FENTADOR
         private void textbox_distanceFeed_TextChanged(object sender, TextChangedEventArgs e)
         {
             Console.WriteLine("preview - " + (textbox_distanceFeed.Text));
-            int temp;
-            if (!Int32.TryParse(textbox_distanceFeed.Text, out temp))
+            int nDistance;
+            if (!Int32.TryParse(textbox_distanceFeed.Text, out nDistance))
             {
                 return;
             }
             // Setting Text here raises TextChanged again, which then parses 350 and stops, so the
             // clamp does not loop.
-            if(temp>350)
+            if(nDistance>350)
             {
                 textbox_distanceFeed.Text = 350.ToString();
             }
@@ -53,21 +53,21 @@ namespace FENTADOR
         /// </summary>
         private void tb_spit_time_TextChanged(object sender, TextChangedEventArgs e)
         {
-            double iSpitTime;
-            if (!double.TryParse(tb_spit_time.Text, out iSpitTime))
+            double dSpitTime;
+            if (!double.TryParse(tb_spit_time.Text, out dSpitTime))
             {
                 return;
             }
             // Rounds to one decimal, e.g. 2.36 becomes 23.6, rounds to 24, and gives 2.4.
             // Math.Round uses banker's rounding on exact halves, so 0.25 gives 0.2.
-            iSpitTime = Math.Round(iSpitTime * 10) / 10;
-            Console.WriteLine("change - " + iSpitTime.ToString());
+            dSpitTime = Math.Round(dSpitTime * 10) / 10;
+            Console.WriteLine("change - " + dSpitTime.ToString());
             // Below 0.1 after rounding, e.g. 0.04, the field is forced to 0.1.
-            if (iSpitTime < 0.1)
+            if (dSpitTime < 0.1)
             {
                 tb_spit_time.Text = "0.1";
             }
-            else if (iSpitTime > 60)
+            else if (dSpitTime > 60)
             {
                 tb_spit_time.Text = "15";
             }
@@ -79,15 +79,15 @@ namespace FENTADOR
         /// </summary>
         private void tb_spit_time_LostFocus(object sender, RoutedEventArgs e)
         {
-            double iSpitTime;
-            if (!double.TryParse(tb_spit_time.Text, out iSpitTime))
+            double dSpitTime;
+            if (!double.TryParse(tb_spit_time.Text, out dSpitTime))
             {
                 return;
             }
-            iSpitTime = Math.Round(iSpitTime * 10) / 10;
-            tb_spit_time.Text = iSpitTime.ToString();
+            dSpitTime = Math.Round(dSpitTime * 10) / 10;
+            tb_spit_time.Text = dSpitTime.ToString();
             // Narrowed to float for the setting, then saved to disk at once.
-            m_setting.SpitTime = (float)iSpitTime;
+            m_setting.SpitTime = (float)dSpitTime;
             m_setting.saveSetting();
         }
         /// <summary>
@@ -542,31 +542,31 @@ namespace FENTADOR
             for (int i = 0; i < 4; i++)
             {
                 String strPath = "";
-                float nCalVolt = 0;
+                float fCalVolt = 0;
                 switch (i)
                 {
                     case 0:
                         strPath = m_setting.LastOpenWaveformK;
                         cWaveform = readWaveformFile(strPath);
-                        nCalVolt = float.Parse(tb_head_voltage_k.Text);
+                        fCalVolt = float.Parse(tb_head_voltage_k.Text);
                         bDropOnly = false;
                         break;
                     case 1:
                         strPath = m_setting.LastOpenWaveformC;
                         cWaveform = readWaveformFile(strPath);
-                        nCalVolt = float.Parse(tb_head_voltage_c.Text);
+                        fCalVolt = float.Parse(tb_head_voltage_c.Text);
                         bDropOnly = false;
                         break;
                     case 2:
                         strPath = m_setting.LastOpenWaveformM;
                         cWaveform = readWaveformFile(strPath);
-                        nCalVolt = float.Parse(tb_head_voltage_m.Text);
+                        fCalVolt = float.Parse(tb_head_voltage_m.Text);
                         bDropOnly = false;
                         break;
                     case 3:
                         strPath = m_setting.LastOpenWaveformY;
                         cWaveform = readWaveformFile(strPath);
-                        nCalVolt = float.Parse(tb_head_voltage_y.Text);
+                        fCalVolt = float.Parse(tb_head_voltage_y.Text);
                         bDropOnly = false;
                         break;
                 }
@@ -578,7 +578,7 @@ namespace FENTADOR
                     strArray.Add("wrow=" + i.ToString());
                     // The calibration voltage goes first for each row, before its waveform
                     // parameters.
-                    strArray.Add("wcalvolt=" + nCalVolt.ToString());
+                    strArray.Add("wcalvolt=" + fCalVolt.ToString());
                     m_socketServer.makeMessage("0", "PMB", "0", "wset", strArray);
 
                     if (bHeadCopy)
@@ -782,9 +782,9 @@ namespace FENTADOR
                         string strLine = line.Substring(nIndex + 1);
                         // Values are appended, so a repeated key adds to its list instead of
                         // replacing it.
-                        string[] delimiters = strLine.Split(',');
+                        string[] strValues = strLine.Split(',');
 
-                        foreach (var x in delimiters)
+                        foreach (var x in strValues)
                         {
                             cWaveform.fWdropt.Add(float.Parse(x));
                             Console.WriteLine("wdropt data = " + x);
@@ -794,9 +794,9 @@ namespace FENTADOR
                     {
                         int nIndex = line.IndexOf("=");
                         string strLine = line.Substring(nIndex + 1);
-                        string[] delimiters = strLine.Split(',');
+                        string[] strValues = strLine.Split(',');
 
-                        foreach (var x in delimiters)
+                        foreach (var x in strValues)
                         {
                             cWaveform.fWsection.Add(float.Parse(x));
                             Console.WriteLine("wsection data = " + x);
@@ -806,9 +806,9 @@ namespace FENTADOR
                     {
                         int nIndex = line.IndexOf("=");
                         string strLine = line.Substring(nIndex + 1);
-                        string[] delimiters = strLine.Split(',');
+                        string[] strValues = strLine.Split(',');
 
-                        foreach (var x in delimiters)
+                        foreach (var x in strValues)
                         {
                             cWaveform.fWtime.Add(float.Parse(x));
                             Console.WriteLine("wtime data = " + x);
@@ -818,9 +818,9 @@ namespace FENTADOR
                     {
                         int nIndex = line.IndexOf("=");
                         string strLine = line.Substring(nIndex + 1);
-                        string[] delimiters = strLine.Split(',');
+                        string[] strValues = strLine.Split(',');
 
-                        foreach (var x in delimiters)
+                        foreach (var x in strValues)
                         {
                             cWaveform.fWvolt.Add(float.Parse(x));
                             Console.WriteLine("wvolt data = " + x);
@@ -1041,14 +1041,14 @@ namespace FENTADOR
         /// </summary>
         private void setPreSpitTime()
         {
-            double iTime;
-            if (!double.TryParse(tb_pre_spit_time.Text, out iTime))
+            double dPreSpitTime;
+            if (!double.TryParse(tb_pre_spit_time.Text, out dPreSpitTime))
             {
                 return;
             }
-            iTime = Math.Round(iTime * 10) / 10;
-            tb_pre_spit_time.Text = iTime.ToString();
-            m_setting.PreSpitTime = (float)iTime;
+            dPreSpitTime = Math.Round(dPreSpitTime * 10) / 10;
+            tb_pre_spit_time.Text = dPreSpitTime.ToString();
+            m_setting.PreSpitTime = (float)dPreSpitTime;
             m_setting.saveSetting();
 
             List<string> strArray = new List<string>();
@@ -1160,12 +1160,12 @@ namespace FENTADOR
         {
             if (m_strCurrentImageDir != null && m_strCurrentImageDir.Length > 0)
             {
-                DirectoryInfo fi = new DirectoryInfo(m_strCurrentImageDir);
-                if (fi.Exists)
+                DirectoryInfo di = new DirectoryInfo(m_strCurrentImageDir);
+                if (di.Exists)
                 {
-                    string[] files = Directory.GetDirectories(m_strCurrentImageDir);
+                    string[] subDirs = Directory.GetDirectories(m_strCurrentImageDir);
 
-                    foreach (var x in files)
+                    foreach (var x in subDirs)
                     {
                         Console.WriteLine("dir = " + x);
                         string[] datFiles = Directory.GetFiles(x, "*.dat");

@@ -300,12 +300,12 @@ namespace FENTADOR
             // From here the init popup can no longer be closed early, because the checks below
             // change hardware state step by step.
             btn_init_close.Visibility = Visibility.Hidden;
-            int m_timer = 0;
+            int nTry = 0;
 
             label_init_text.Content = "Wabit Connection Checking";
             // Polls the link flag up to 20 times. The lamp blinks yellow-green and gray between
             // polls, so the total wait is 40 Delay calls of 250 ms.
-            for (; m_timer < 20; m_timer++)
+            for (; nTry < 20; nTry++)
             {
                 ellipse_wasabi_connection.Fill = new SolidColorBrush(Colors.YellowGreen);
 
@@ -328,13 +328,13 @@ namespace FENTADOR
             else
             {
                 Delay(500);
-                m_timer = 0;
+                nTry = 0;
                 label_init_text.Content = "USB Connection";
                 // resetUsb is asked to reset, and completion is reported through
                 // m_isUsbResetComplete, which this loop polls. The flag must be set from outside
                 // this method, or the loop always times out.
                 resetUsb(false);
-                for (; m_timer < 20; m_timer++)
+                for (; nTry < 20; nTry++)
                 {
                     ellipse_usb_connection.Fill = new SolidColorBrush(Colors.YellowGreen);
                     if (m_isUsbResetComplete)
@@ -392,9 +392,9 @@ namespace FENTADOR
                             // least one axis is off.
                             toggleServo();
 
-                            for (m_timer = 0; m_timer < 20; m_timer++)
+                            for (nTry = 0; nTry < 20; nTry++)
                             {
-                                Console.WriteLine("Servo On - " + m_timer.ToString());
+                                Console.WriteLine("Servo On - " + nTry.ToString());
                                 ellipse_servo.Fill = new SolidColorBrush(Colors.YellowGreen);
                                 if ((m_isXservoOn == true) && (m_isYservoOn == true))
                                 {
@@ -442,9 +442,9 @@ namespace FENTADOR
                             // steps, since axis movement takes longer than a status change.
                             homeCheckAll();
 
-                            for (m_timer = 0; m_timer < 60; m_timer++)
+                            for (nTry = 0; nTry < 60; nTry++)
                             {
-                                Console.WriteLine("Home Check - " + m_timer.ToString());
+                                Console.WriteLine("Home Check - " + nTry.ToString());
                                 ellipse_home_check.Fill = new SolidColorBrush(Colors.YellowGreen);
                                 if ((m_isXhomeChecked == true) && (m_isYhomeChecked == true))
                                 {
@@ -483,26 +483,26 @@ namespace FENTADOR
                         Delay(500);
                         label_init_text.Content = "Sensor Checking";
 
-                        // Despite their names, these flags are true when the sensors are clear.
+                        // These flags are true when the sensors are clear.
                         // The alarm check passes when neither servo alarm is set, and the limit
                         // check passes when no end or home limit is active on X or Y2.
-                        bool m_isAlarmOn = false;
-                        bool m_isLimitOn = false;
+                        bool isAlarmClear = false;
+                        bool isLimitClear = false;
 
                         // Sensors are sampled every 500 ms for up to 20 tries, about 10 seconds.
                         // The loop ends early only when both checks pass in the same sample.
-                        for (m_timer = 0; m_timer < 20; m_timer++)
+                        for (nTry = 0; nTry < 20; nTry++)
                         {
-                            Console.WriteLine("Sensor Check - " + m_timer.ToString());
+                            Console.WriteLine("Sensor Check - " + nTry.ToString());
                             // 서보에러 체크
                             if ((m_sensorStatus.ServoAlmX == false) && (m_sensorStatus.ServoAlmY2 == false))
                             {
-                                m_isAlarmOn = true;
+                                isAlarmClear = true;
                                 ellipse_alarm.Fill = new SolidColorBrush(Colors.YellowGreen);
                             }
                             else
                             {
-                                m_isAlarmOn = false;
+                                isAlarmClear = false;
                                 ellipse_alarm.Fill = new SolidColorBrush(Colors.Gray);
 
                             }
@@ -511,15 +511,15 @@ namespace FENTADOR
                                 (m_sensorStatus.EndLimitX == false) && (m_sensorStatus.EndLimitY2 == false) &&
                                 (m_sensorStatus.HomeLimitX == false) && (m_sensorStatus.HomeLimitY2 == false))
                             {
-                                m_isLimitOn = true;
+                                isLimitClear = true;
                                 ellipse_limit.Fill = new SolidColorBrush(Colors.YellowGreen);
                             }
                             else
                             {
-                                m_isLimitOn = false;
+                                isLimitClear = false;
                                 ellipse_limit.Fill = new SolidColorBrush(Colors.Gray);
                             }
-                            if (m_isAlarmOn && m_isLimitOn)
+                            if (isAlarmClear && isLimitClear)
                             {
                                 Console.WriteLine("Initialize Complete");
                                 break;
@@ -529,14 +529,14 @@ namespace FENTADOR
                         }
                         // The alarm check is reported before the limit check, so when both fail
                         // only "Alarm On" is shown.
-                        if (m_isAlarmOn == false)
+                        if (isAlarmClear == false)
                         {
                             Console.WriteLine("Sensor Check Fail");
                             label_init_text.Content = "Alarm On";
                             ellipse_alarm.Fill = new SolidColorBrush(Colors.Red);
                             btn_init_ok.Visibility = Visibility.Visible;
                         }
-                        else if (m_isLimitOn == false)
+                        else if (isLimitClear == false)
                         {
                             Console.WriteLine("Sensor Check Fail");
                             label_init_text.Content = "Limit On";
