@@ -130,14 +130,14 @@ namespace FENTADOR
 
             // Packed row bytes without padding. For example, width 100 at 2 bpp gives ceil(25.0) =
             // 25.
-            double dDstbmpstride = Math.Ceiling((double)(((m_nWidth) / 8D) * nBpp));
+            double dSrcStride = Math.Ceiling((double)(((m_nWidth) / 8D) * nBpp));
 
             // Width in 32-pixel words, rounded up; width 100 gives 4, doubled to 8. The output
             // holds 8*160*2 = 2560 ints.
-            int nOutHeightByWord = (m_nWidth + 31) >> 5; // to get lexel count, by dividing 8 and ceil to word(4 bytes), we shift 5, 
-            int nOutHeight = nOutHeightByWord * 2;
+            int nWidthWords = (m_nWidth + 31) >> 5; // to get lexel count, by dividing 8 and ceil to word(4 bytes), we shift 5, 
+            int nOutWords = nWidthWords * 2;
 
-            int nIsize = nOutHeight * 160 * 2;
+            int nIsize = nOutWords * 160 * 2;
             Console.WriteLine("isize = " + nIsize.ToString());
             int[] pdata = new int[nIsize];
 
@@ -146,7 +146,7 @@ namespace FENTADOR
                 return null;
             }
 
-            int nsrcstrideBytes = (int)dDstbmpstride;
+            int nsrcstrideBytes = (int)dSrcStride;
             // BMP rows are padded to 4 bytes; 25 becomes 28.
             if(nsrcstrideBytes % 4 != 0)
             {
@@ -298,7 +298,7 @@ namespace FENTADOR
         public int[] getPassData2(int nBpp, int nPass, int nCurrentPass, int nUsedNozzles, int plane, int nExtendLines, bool isOdd)
         {
             int nOutOffset = 0;
-            double dDstbmpstride = Math.Ceiling((double)(((m_nWidth) / 8D) * nBpp));
+            double dSrcStride = Math.Ceiling((double)(((m_nWidth) / 8D) * nBpp));
 
             // A bpp of 3 is counted as 4 bits per pixel.
             int nBitsPerPixel = (nBpp == 3) ? 4 : nBpp;
@@ -317,7 +317,7 @@ namespace FENTADOR
                 return null;
             }
 
-            int nsrcstrideBytes = (int)dDstbmpstride;
+            int nsrcstrideBytes = (int)dSrcStride;
             if (nsrcstrideBytes % 4 != 0)
             {
                 nsrcstrideBytes += 4 - (nsrcstrideBytes % 4);

@@ -27,45 +27,45 @@ namespace FENTADOR
 
             StreamReader resultReader = null;
             
-            string strString;
+            string strLine;
 
             using (StreamReader reader = new StreamReader(strFileName))
             {
-                if ((strString = reader.ReadLine()) != null)       // Ricoh 또는 A147이냐를 구분해서 처리한다.
+                if ((strLine = reader.ReadLine()) != null)       // Ricoh 또는 A147이냐를 구분해서 처리한다.
                 {
                     // Spaces are removed from every line before any matching.
-                    strString = strString.Replace(" ", "");
-                    Console.WriteLine(strString);
+                    strLine = strLine.Replace(" ", "");
+                    Console.WriteLine(strLine);
 
-                    if (strString.IndexOf("Ricoh") > -1)
+                    if (strLine.IndexOf("Ricoh") > -1)
                     {
-                        if (strString.IndexOf("v4.0") > -1)
+                        if (strLine.IndexOf("v4.0") > -1)
                         {
                             float fStartTime = 0;
                             float fStartVoltage = 0;
                             float fEndVoltage = 0;
                             List<int> dropArray = new List<int>();
-                            List<int> dropArrayOrg = new List<int>();
+                            List<int> pulseDropArray = new List<int>();
                             List<float> sectionArray = new List<float>();
                             List<float> voltArray = new List<float>();
                             List<float> timeArray = new List<float>();
 
                             timeArray.Add(0f);
 
-                            while ((strString = reader.ReadLine()) != null)
+                            while ((strLine = reader.ReadLine()) != null)
                             {
-                                strString = strString.Replace(" ", "");
-                                Console.WriteLine(strString);
+                                strLine = strLine.Replace(" ", "");
+                                Console.WriteLine(strLine);
                                 nLineIndex++;
 
-                                if (strString.Length <= 0)
+                                if (strLine.Length <= 0)
                                     continue;
 
-                                if (strString.IndexOf("MN") > -1)
+                                if (strLine.IndexOf("MN") > -1)
                                 {
                                     // "MN" lines list drop numbers after the second field. Drop n sets
                                     // bit n, so bit 0 is never used; drops 1 and 3 give 10.
-                                    string strIndex = strString.Substring(2);
+                                    string strIndex = strLine.Substring(2);
                                     string[] parts = strIndex.Split(',');
 
                                     if (parts.Length < 3)
@@ -92,7 +92,7 @@ namespace FENTADOR
                                     continue;
                                 }
 
-                                string[] strArray = strString.Split(',');
+                                string[] strArray = strLine.Split(',');
 
                                 // Segment rows need at least 6 fields: start volt, ramp time, end
                                 // volt, duration, pulse flag and more.
@@ -139,7 +139,7 @@ namespace FENTADOR
                                 if(isPulse)
                                 {
                                     // A flagged row closes a pulse at the running end time.
-                                    sectionArray.Add((float)fStartTime);
+                                    sectionArray.Add(fStartTime);
 
                                     nPulseCount++;
                                 }
@@ -150,33 +150,33 @@ namespace FENTADOR
                             {
                                 // Keeps one drop mask per pulse. There must be at least as many MN
                                 // rows as pulses, or indexing throws.
-                                dropArrayOrg.Add(dropArray[i]);
+                                pulseDropArray.Add(dropArray[i]);
                             }
 
                             voltArray.Add(fEndVoltage);
-                            resultReader = convertWaveformDataToStream(fStartVoltage, dropArrayOrg, sectionArray, timeArray, voltArray);
+                            resultReader = convertWaveformDataToStream(fStartVoltage, pulseDropArray, sectionArray, timeArray, voltArray);
                         }
                     }
-                    else if(strString.IndexOf("A147") > -1)
+                    else if(strLine.IndexOf("A147") > -1)
                     {
-                        while ((strString = reader.ReadLine()) != null)
+                        while ((strLine = reader.ReadLine()) != null)
                         {
-                            strString = strString.Replace(" ", "");
-                            Console.WriteLine(strString);
+                            strLine = strLine.Replace(" ", "");
+                            Console.WriteLine(strLine);
                             nLineIndex++;
 
                             // HeadType and Version must come first, in that order. Lines before each
                             // of them are dropped.
                             if (strHeadType.CompareTo("") == 0)
                             {
-                                if (strString.IndexOf("HeadType") > -1)
+                                if (strLine.IndexOf("HeadType") > -1)
                                 {
-                                    int nStartIndex = strString.IndexOf('"');
-                                    int nEndIndex = strString.IndexOf('"', nStartIndex + 1);
+                                    int nStartIndex = strLine.IndexOf('"');
+                                    int nEndIndex = strLine.IndexOf('"', nStartIndex + 1);
 
                                     // The start index points at the opening quote, so the stored type
                                     // keeps that quote.
-                                    strHeadType = strString.Substring(nStartIndex, nEndIndex - nStartIndex);
+                                    strHeadType = strLine.Substring(nStartIndex, nEndIndex - nStartIndex);
                                     Console.WriteLine("strHeadType = " + strHeadType);
                                 }
                                 continue;
@@ -184,16 +184,16 @@ namespace FENTADOR
 
                             if (strVersion.CompareTo("") == 0)
                             {
-                                if (strString.IndexOf("Version") > -1)
+                                if (strLine.IndexOf("Version") > -1)
                                 {
-                                    int nStartIndex = strString.IndexOf('=');
-                                    strVersion = strString.Substring(nStartIndex + 1);
+                                    int nStartIndex = strLine.IndexOf('=');
+                                    strVersion = strLine.Substring(nStartIndex + 1);
                                     Console.WriteLine("strVersion = " + strVersion);
                                 }
                                 continue;
                             }
 
-                            if (strString.IndexOf("Pulse") > -1)
+                            if (strLine.IndexOf("Pulse") > -1)
                             {
                                 nPulseCount++;
                                 PulseData pulseData = new PulseData();
@@ -203,13 +203,13 @@ namespace FENTADOR
                                 continue;
                             }
 
-                            if(strString.IndexOf("GLMask") > -1)
+                            if(strLine.IndexOf("GLMask") > -1)
                             {
-                                int nStartIndex = strString.IndexOf('=');
+                                int nStartIndex = strLine.IndexOf('=');
 
                                 // GLMask and Seg lines before the first Pulse line index -1 and throw.
                                 var pulseData = pulseDatas[nPulseCount - 1];
-                                pulseData.strGLMask = strString.Substring(nStartIndex + 1);
+                                pulseData.strGLMask = strLine.Substring(nStartIndex + 1);
 
                                 int idx = pulseData.strGLMask.IndexOf(";");
 
@@ -222,23 +222,23 @@ namespace FENTADOR
                                 continue;
                             }
 
-                            if(strString.IndexOf("Seg") > -1)
+                            if(strLine.IndexOf("Seg") > -1)
                             {
-                                int nStartIndex = strString.IndexOf('=');
+                                int nStartIndex = strLine.IndexOf('=');
 
                                 var pulseData = pulseDatas[nPulseCount - 1];
 
-                                var strTestData = new List<float>();
-                                string strData = strString.Substring(nStartIndex + 1);
+                                var segValues = new List<float>();
+                                string strData = strLine.Substring(nStartIndex + 1);
                                 string[] dataArray = strData.Split(',');
 
                                 foreach (string str in dataArray)
                                 {
-                                    strTestData.Add(float.Parse(str));
+                                    segValues.Add(float.Parse(str));
                                     Console.WriteLine("data = " + str);
                                 }
 
-                                pulseData.segDatas.Add(strTestData);
+                                pulseData.segDatas.Add(segValues);
                             }
                         }
 

@@ -146,26 +146,26 @@ namespace FENTADOR
                                                 // The job's base path: the XML and channel bitmaps
                                                 // sit beside the preview, e.g. "C:\drop\job1.xml"
                                                 // and "C:\drop\job1_C.bmp".
-                                                string file = imageFolder + "\\" + imageFile;
+                                                string jobBasePath = imageFolder + "\\" + imageFile;
 
 
-                                                String imageInfo = file + ".xml";
+                                                String xmlPath = jobBasePath + ".xml";
 
-                                                FileInfo xmlInfo = new FileInfo(imageInfo);
+                                                FileInfo xmlInfo = new FileInfo(xmlPath);
 
                                                 // A preview without its XML is treated as leftover
                                                 // and removed in the else branch, but only when no
                                                 // folder named after its prefix exists.
                                                 if (xmlInfo.Exists)
                                                 {
-                                                    ImageInfo xmlinfo = m_xmlParser.DirectPrintimageInfoParse(imageInfo);
+                                                    ImageInfo jobInfo = m_xmlParser.DirectPrintimageInfoParse(xmlPath);
 
-                                                    if (xmlinfo != null)
+                                                    if (jobInfo != null)
                                                     {
-                                                        foreach (string ch in xmlinfo.ChannelColors)
+                                                        foreach (string ch in jobInfo.ChannelColors)
                                                         {
 
-                                                            String channelFile = file + "_" + ch + ".bmp";
+                                                            String channelFile = jobBasePath + "_" + ch + ".bmp";
 
                                                             FileInfo bmpInfo = new FileInfo(channelFile);
 
@@ -183,12 +183,12 @@ namespace FENTADOR
                                                         // Total bytes over all channel bitmaps; the preview
                                                         // image itself is not counted.
                                                         double bmpSize = 0;
-                                                        String bmpFileSize = "B";
+                                                        String sizeUnit = "B";
 
-                                                        foreach (string ch in xmlinfo.ChannelColors)
+                                                        foreach (string ch in jobInfo.ChannelColors)
                                                         {
 
-                                                            String channelFile = file + "_" + ch + ".bmp";
+                                                            String channelFile = jobBasePath + "_" + ch + ".bmp";
 
                                                             FileInfo bmpInfo = new FileInfo(channelFile);
 
@@ -197,7 +197,7 @@ namespace FENTADOR
                                                                 bmpSize += bmpInfo.Length;
                                                             }
                                                         }
-                                                        double tmpSize = (double)bmpSize;
+                                                        double tmpSize = bmpSize;
 
                                                         // Scales to KB or MB for display. Example: 3,145,728
                                                         // bytes becomes 3 "MB"; an exact 1024 stays as
@@ -205,11 +205,11 @@ namespace FENTADOR
                                                         if (tmpSize > 1024.0)
                                                         {
                                                             tmpSize = tmpSize / 1024.0;
-                                                            bmpFileSize = "KB";
+                                                            sizeUnit = "KB";
                                                             if (tmpSize > 1024.0)
                                                             {
                                                                 tmpSize = tmpSize / 1024.0;
-                                                                bmpFileSize = "MB";
+                                                                sizeUnit = "MB";
                                                             }
                                                         }
 
@@ -230,15 +230,15 @@ namespace FENTADOR
                                                         // Prefers the C DPI pair and falls back to the W
                                                         // pair only when both C values are zero; if neither
                                                         // pair is complete the text reads "0 X 0".
-                                                        if (xmlinfo.XCDpi != 0 && xmlinfo.YCDpi != 0)
+                                                        if (jobInfo.XCDpi != 0 && jobInfo.YCDpi != 0)
                                                         {
-                                                            xResolution = xmlinfo.XCDpi;
-                                                            yResolution = xmlinfo.YCDpi;
+                                                            xResolution = jobInfo.XCDpi;
+                                                            yResolution = jobInfo.YCDpi;
                                                         }
-                                                        else if (xmlinfo.XWDpi != 0 && xmlinfo.YWDpi != 0)
+                                                        else if (jobInfo.XWDpi != 0 && jobInfo.YWDpi != 0)
                                                         {
-                                                            xResolution = xmlinfo.XWDpi;
-                                                            yResolution = xmlinfo.YWDpi;
+                                                            xResolution = jobInfo.XWDpi;
+                                                            yResolution = jobInfo.YWDpi;
                                                         }
 
                                                         string resolutionText = xResolution.ToString() + " X " + yResolution.ToString();
@@ -296,15 +296,15 @@ namespace FENTADOR
                                                         // are converted and truncated, e.g. 0.5 inch gives
                                                         // 12 mm, and any other unit leaves both margins at
                                                         // 0.
-                                                        if (xmlinfo.Measure.CompareTo("mm") == 0)
+                                                        if (jobInfo.Measure.CompareTo("mm") == 0)
                                                         {
-                                                            leftMargin = (int)xmlinfo.LeftMargin;
-                                                            topMargin = (int)xmlinfo.TopMargin;
+                                                            leftMargin = (int)jobInfo.LeftMargin;
+                                                            topMargin = (int)jobInfo.TopMargin;
                                                         }
-                                                        else if (xmlinfo.Measure.CompareTo("inch") == 0)
+                                                        else if (jobInfo.Measure.CompareTo("inch") == 0)
                                                         {
-                                                            leftMargin = (int)(xmlinfo.LeftMargin * PrintJobProcessor.INCH);
-                                                            topMargin = (int)(xmlinfo.TopMargin * PrintJobProcessor.INCH);
+                                                            leftMargin = (int)(jobInfo.LeftMargin * PrintJobProcessor.INCH);
+                                                            topMargin = (int)(jobInfo.TopMargin * PrintJobProcessor.INCH);
                                                         }
 
                                                         // Invoked on the timer thread, so the callback has
@@ -314,25 +314,25 @@ namespace FENTADOR
                                                         {
                                                             Image = info.FullName,
                                                             Name = name,
-                                                            Size = (tmpSize).ToString("#,#") + bmpFileSize,
+                                                            Size = (tmpSize).ToString("#,#") + sizeUnit,
                                                             SizeByte = bmpSize,
                                                             Date = writeTime,
                                                             Resolution = resolution,
                                                             ResolutionText = resolutionText,
-                                                            Grayscale = xmlinfo.BitPerPixel.ToString(),
+                                                            Grayscale = jobInfo.BitPerPixel.ToString(),
                                                             Order = 0,
                                                             Index = index,
                                                             BackGround = "W",
                                                             OrderFrom = "ALLEVAN",
-                                                            ImageInformation = xmlinfo,
+                                                            ImageInformation = jobInfo,
                                                             LeftMargin = leftMargin,
                                                             TopMargin = topMargin,
-                                                            PrintDirection = xmlinfo.Direction,
-                                                            PrintMode = xmlinfo.Mode,
-                                                            Table = xmlinfo.Table,
-                                                            Copy = xmlinfo.Copy,
-                                                            LayerWhite = xmlinfo.LayerW,
-                                                            LayerColor = xmlinfo.LayerC,
+                                                            PrintDirection = jobInfo.Direction,
+                                                            PrintMode = jobInfo.Mode,
+                                                            Table = jobInfo.Table,
+                                                            Copy = jobInfo.Copy,
+                                                            LayerWhite = jobInfo.LayerW,
+                                                            LayerColor = jobInfo.LayerC,
                                                             LeftMarginString = leftMargin.ToString() + "mm",
                                                             TopMarginString = topMargin.ToString() + "mm",
                                                             IsDirectPrint = true,

@@ -60,9 +60,9 @@ namespace FENTADOR
             double dh = Height - m_dBottomMargin - m_dTopMargin;
 
             // The plot width is split into m_nMaxCount equal slots, with each point at a slot
-            // centre. For example, Width 325 and m_nMaxCount 10 give dw 300 and dw2 30, so point 0
+            // centre. For example, Width 325 and m_nMaxCount 10 give dw 300 and dSlotWidth 30, so point 0
             // sits at x 15+25 = 40.
-            double dw2 = dw / m_nMaxCount;
+            double dSlotWidth = dw / m_nMaxCount;
             Console.WriteLine(dw.ToString() + " " + dh.ToString());
 
             addLabel(0, 0, 25, 20, m_nMax.ToString());
@@ -74,7 +74,7 @@ namespace FENTADOR
 
             for (int i = 0; i < m_values.Count; i++)
             {
-                int nValueX = (int)(dw2 * i + dw2 / 2 + m_dLeftMargin);
+                int nValueX = (int)(dSlotWidth * i + dSlotWidth / 2 + m_dLeftMargin);
                 // The value is scaled by dh over the range and measured up from the bottom of the
                 // plot, and the trailing 10 equals the top margin. With dh 100 and a range of
                 // 0–100, value 50 gives y 60.
@@ -84,12 +84,12 @@ namespace FENTADOR
                 drawEllipse(nValueX, nValueY);
                 // Centring on nValueX minus half a slot makes the key label span the point's slot,
                 // just below the plot area.
-                addLabel(nValueX - (int)(dw2 / 2), (int)(dh + m_dTopMargin), (int)dw2, 20, m_values[i].Key);
+                addLabel(nValueX - (int)(dSlotWidth / 2), (int)(dh + m_dTopMargin), (int)dSlotWidth, 20, m_values[i].Key);
                 if (i < m_values.Count - 1)
                 {
                     // The next point is recomputed with the same formula so the line ends at the
                     // centre of the next dot. The last value gets no line.
-                    int nValueX2 = (int)(dw2 * (i + 1) + dw2 / 2 + m_dLeftMargin);
+                    int nValueX2 = (int)(dSlotWidth * (i + 1) + dSlotWidth / 2 + m_dLeftMargin);
                     int nValueY2 = (int)(dh - dh / (m_nMax - m_nMin) * (m_values[i + 1].Value - m_nMin)) + 10;
                     Console.WriteLine(nValueX2.ToString() + " " + nValueY2.ToString());
 

@@ -37,9 +37,6 @@ namespace FENTADOR
 	{
 		Thread m_thread;
 		public OnDataSet m_callback = null;
-		/// <summary>
-		/// 32 * 10 gives 320.
-		/// </summary>
 		public const int NOZZLES = 32 * 10;
 		public string m_strImagePath = null;
 		public long m_lLoadImageTime = 0;
@@ -140,27 +137,27 @@ namespace FENTADOR
 				strDatFilePath = m_strImagePath + "_" + i.ToString() + ".dat";
 
 				Console.WriteLine("#2 - " + m_nXpixel.ToString() + ", " + m_dUsedNozzle.ToString() + ", " + m_nPrintPassNum.ToString());
-				int[] nImage = null;
-				byte[] b;
+				int[] passWords = null;
+				byte[] passBytes;
 				if (isExist)
 				{
 					// The nozzle count is cast to int, which cuts off any fraction, so 319.7
 					// becomes 319.
-					nImage = bmpParser.getPassData(m_nBpp, m_nPass, i, (int)m_dUsedNozzle, m_nChannel, m_nExtendLines, m_isOdd);
+					passWords = bmpParser.getPassData(m_nBpp, m_nPass, i, (int)m_dUsedNozzle, m_nChannel, m_nExtendLines, m_isOdd);
 					Console.WriteLine("image load " + m_nChannel.ToString() + "-" + i.ToString() + " : " + m_stopwatch.ElapsedMilliseconds.ToString());
 
-					b = new byte[nImage.Length * 4];
+					passBytes = new byte[passWords.Length * 4];
 					// Copies the raw int memory at 4 bytes per int in the machine's native byte
 					// order, so an array of 100 ints gives 400 bytes.
-					Buffer.BlockCopy(nImage, 0, b, 0, b.Length);
+					Buffer.BlockCopy(passWords, 0, passBytes, 0, passBytes.Length);
 				}
 				else
 				{
 					// Rounds the width up to a multiple of 32 and uses two bits per pixel for 320
 					// rows, as a loaded channel does, so 1000 pixels gives 1024 and 320 * 1024 / 4 = 81920 bytes.
 					var nBitmapWidth = (int)Math.Ceiling(m_nXpixel / 32.0) * 32;
-					int nMemorySize = 320 * nBitmapWidth / 4;
-					b = new byte[nMemorySize];
+					int nMemorySize = NOZZLES * nBitmapWidth / 4;
+					passBytes = new byte[nMemorySize];
 				}
 				
 
@@ -171,9 +168,9 @@ namespace FENTADOR
 					Thread.Sleep(50);
 				}
 				Console.WriteLine(m_nChannel.ToString()+ " Channel - " + i.ToString() + " Pass");
-				m_callback(m_nChannel, i, b, strDatFilePath);
-				b = null;
-				nImage = null;
+				m_callback(m_nChannel, i, passBytes, strDatFilePath);
+				passBytes = null;
+				passWords = null;
 				// Drops this pass's buffers and forces a collection, so that large pass arrays are
 				// released before the next pass allocates.
 				GC.Collect();

@@ -228,8 +228,8 @@ namespace FENTADOR
             string dataStr = label_number.Content.ToString();
             if (dataStr.Length < m_nMaxLength)
             {
-                int nTmp = int.Parse(btn.Content.ToString());
-                dataStr += nTmp.ToString();
+                int nDigit = int.Parse(btn.Content.ToString());
+                dataStr += nDigit.ToString();
                 label_number.Content = dataStr;
             }
         }

@@ -17,16 +17,16 @@ namespace FENTADOR
         public static void saveErrorLog(List<ErrorLogData> errorLogList, string strPath)
         {
             var fileDirectory = System.IO.Path.GetDirectoryName(strPath);
-            DirectoryInfo drtInfo = new DirectoryInfo(fileDirectory);
-            if (drtInfo.Exists == false)
+            DirectoryInfo directoryInfo = new DirectoryInfo(fileDirectory);
+            if (directoryInfo.Exists == false)
             {
-                drtInfo.Create();
+                directoryInfo.Create();
                 // Exists on a DirectoryInfo keeps the state read earlier, so a fresh object is
                 // made to confirm that the folder now exists before writing.
-                drtInfo = new DirectoryInfo(fileDirectory);
+                directoryInfo = new DirectoryInfo(fileDirectory);
             }
 
-            if (drtInfo.Exists == true)
+            if (directoryInfo.Exists == true)
             {
                 try
                 {

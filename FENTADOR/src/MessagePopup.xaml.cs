@@ -25,7 +25,7 @@ namespace FENTADOR
         /// This handler is wired to the OK button's Click in the XAML. It returns no result to the
         /// caller and only dismisses the window.
         /// </summary>
-        private void Btn_maintenance_load_Click(object sender, RoutedEventArgs e)
+        private void Btn_ok_Click(object sender, RoutedEventArgs e)
         {
             Close();
         }

@@ -127,15 +127,15 @@ namespace FENTADOR
 
         void addLabel(Canvas canvas, double dX, double dY, double dWidth, double dHeight, string strText)
         {
-            Label AddLabel = new Label();
-            AddLabel.Margin = new System.Windows.Thickness(dX, dY, 0, 0);
-            AddLabel.Width = dWidth;
-            AddLabel.HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center;
-            AddLabel.VerticalContentAlignment = System.Windows.VerticalAlignment.Center;
-            AddLabel.Content = strText;
-            AddLabel.Foreground = new SolidColorBrush(Colors.Black);
-            AddLabel.FontSize = 9;
-            canvas.Children.Add(AddLabel);
+            Label label = new Label();
+            label.Margin = new System.Windows.Thickness(dX, dY, 0, 0);
+            label.Width = dWidth;
+            label.HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center;
+            label.VerticalContentAlignment = System.Windows.VerticalAlignment.Center;
+            label.Content = strText;
+            label.Foreground = new SolidColorBrush(Colors.Black);
+            label.FontSize = 9;
+            canvas.Children.Add(label);
         }
     }
 }

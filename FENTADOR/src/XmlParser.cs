@@ -106,21 +106,21 @@ namespace FENTADOR
 				Console.WriteLine("imageInfo.ChannelNum = " + imageInfo.ChannelNum.ToString());
 				// Ten slots, one per entry of m_colorOrder, so each known channel lands at its own
 				// index.
-				string[] arrStr = new string[10];
+				string[] channelSlots = new string[10];
 				// Searches the whole document, not only the current info node, so channels from
 				// every info element land in the same array.
 				XmlNodeList nodeChannelList = doc.GetElementsByTagName("channel");
-				foreach (XmlNode node2 in nodeChannelList)
+				foreach (XmlNode channelNode in nodeChannelList)
 				{
-					Console.WriteLine("Channel = " + node2.InnerText);
+					Console.WriteLine("Channel = " + channelNode.InnerText);
 					// A name outside m_colorOrder gives -1 and the next line throws; in this
 					// method nothing catches it, so the exception reaches the caller.
-					int idx = m_colorOrder.IndexOf(node2.InnerText);
-					arrStr[idx] = node2.InnerText;
+					int idx = m_colorOrder.IndexOf(channelNode.InnerText);
+					channelSlots[idx] = channelNode.InnerText;
 				}
 				// OfType<string> drops the null slots, so a file listing C, K and W1 yields K, C,
 				// W1.
-				imageInfo.ChannelColors = arrStr.OfType<string>().ToList();
+				imageInfo.ChannelColors = channelSlots.OfType<string>().ToList();
 
 				// Print mode.
 				imageInfo.MultiLayer = int.Parse(node["print_mode"]["multi_layer"].InnerText);
@@ -194,16 +194,16 @@ namespace FENTADOR
 					// Channel info.
 					// https://ittutorial.org/how-to-parse-xml-files-using-c/
 					imageInfo.ChannelNum = int.Parse(node["channel_info"]["channel_num"].InnerText);
-					string[] arrStr = new string[10];
+					string[] channelSlots = new string[10];
 					XmlNodeList nodeChannelList = doc.GetElementsByTagName("channel");
-					foreach (XmlNode node2 in nodeChannelList)
+					foreach (XmlNode channelNode in nodeChannelList)
 					{
 						// An unknown channel name gives -1, which throws here and ends in the null
 						// return below.
-						int idx = m_colorOrder.IndexOf(node2.InnerText);
-						arrStr[idx] = node2.InnerText;
+						int idx = m_colorOrder.IndexOf(channelNode.InnerText);
+						channelSlots[idx] = channelNode.InnerText;
 					}
-					imageInfo.ChannelColors = arrStr.OfType<string>().ToList();
+					imageInfo.ChannelColors = channelSlots.OfType<string>().ToList();
 
 					// Print mode.
 					imageInfo.MultiLayer = int.Parse(node["print_mode"]["multi_layer"].InnerText);
