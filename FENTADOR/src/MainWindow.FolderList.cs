@@ -378,7 +378,7 @@ namespace FENTADOR
         {
             // Jobs are added only when the processor is idle or has finished loading the image.
             // Any other status ignores the click without a message.
-            if ((int)m_printJobProcessor.getStatus() == (int)PrintJobProcessor.PRINT_STATUS.PRINT_STATUS_STOP ||
+            if (m_printJobProcessor.getStatus() == PrintJobProcessor.PRINT_STATUS.PRINT_STATUS_STOP ||
                 m_printJobProcessor.getStatus() == PrintJobProcessor.PRINT_STATUS.PRINT_STATUS_LOAD_IMAGE_COMPLETE)
             {
                 // A negative index means no folder is selected, and nothing is done.
@@ -394,10 +394,9 @@ namespace FENTADOR
                         // a backslash, or Substring/Remove throw. Example:
                         // "C:\abc\Data\img-Preview.png" gives "C:\abc\Data\img-Preview" here.
                         string strImagePathWithoutExtension = strImagePath.Substring(0, strImagePath.LastIndexOf("."));
-                        int nLength = strImagePathWithoutExtension.Length;
                         // This assumes the file name ends in the 8-character "-Preview". The
                         // example becomes "C:\abc\Data\img".
-                        strImagePathWithoutExtension = strImagePathWithoutExtension.Remove(nLength - 8, 8); // "-Preview" 제거
+                        strImagePathWithoutExtension = strImagePathWithoutExtension.Remove(strImagePathWithoutExtension.Length - 8, 8); // "-Preview" 제거
 
                         string strLast; // "-Preview" 제거 후 마지막 패스 ex) imageName
                         // The cut starts at the backslash, so strLast keeps it, e.g. "\img".

@@ -493,7 +493,7 @@ namespace FENTADOR
                 {
                     System.Console.WriteLine(childNode.Name);
                     System.Console.WriteLine(childNode.InnerText);
-                    string strValue = childNode.InnerText.ToString();
+                    string strValue = childNode.InnerText;
 
                     // Each parse type must match the field type: float for the home, feed and bi
                     // offsets, double for the mechanical offsets, int for the spit and dot/clk

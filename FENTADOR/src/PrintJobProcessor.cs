@@ -312,9 +312,7 @@ namespace FENTADOR
         }
 
         public double calcMmFromPixel(int nPixels, int nDpi) {
-			double res = 0.0;
-			res = (INCH / nDpi) * nPixels;
-			return res;
+			return (INCH / nDpi) * nPixels;
 		}
 
 		public void startPrintJobThread() {
@@ -352,8 +350,7 @@ namespace FENTADOR
             // files are "D:\a\job\job_1.dat" and so on. A name shorter than 8 characters before
             // the extension makes Remove throw.
             string tmpSourceFile = sourceFile.Substring(0, sourceFile.LastIndexOf("."));
-            int tmpLength = tmpSourceFile.Length;
-            tmpSourceFile = tmpSourceFile.Remove(tmpLength - 8, 8);
+            tmpSourceFile = tmpSourceFile.Remove(tmpSourceFile.Length - 8, 8);
             var folderName = tmpSourceFile.Substring(tmpSourceFile.LastIndexOf("\\"));
             string strFilePath = tmpSourceFile + folderName;
 
@@ -1088,8 +1085,7 @@ namespace FENTADOR
             {
                 string sourceFile = m_currentImageData.Image;
                 string tmpSourceFile = sourceFile.Substring(0, sourceFile.LastIndexOf("."));
-                int tmpLength = tmpSourceFile.Length;
-                tmpSourceFile = tmpSourceFile.Remove(tmpLength - 8, 8);
+                tmpSourceFile = tmpSourceFile.Remove(tmpSourceFile.Length - 8, 8);
                 var folderName = tmpSourceFile.Substring(tmpSourceFile.LastIndexOf("\\"));
                 string strFilePath = tmpSourceFile + folderName;
 
@@ -1153,8 +1149,7 @@ namespace FENTADOR
 
             string sourceFile = m_currentImageData.Image;
             string tmpSourceFile = sourceFile.Substring(0, sourceFile.LastIndexOf("."));
-            int tmpLength = tmpSourceFile.Length;
-            tmpSourceFile = tmpSourceFile.Remove(tmpLength - 8, 8);
+            tmpSourceFile = tmpSourceFile.Remove(tmpSourceFile.Length - 8, 8);
             var folderName = tmpSourceFile.Substring(tmpSourceFile.LastIndexOf("\\"));
             string strFilePath = tmpSourceFile + folderName;
 
@@ -1260,8 +1255,7 @@ namespace FENTADOR
 
             string sourceFile = m_currentImageData.Image;
             string tmpSourceFile = sourceFile.Substring(0, sourceFile.LastIndexOf("."));
-            int tmpLength = tmpSourceFile.Length;
-            tmpSourceFile = tmpSourceFile.Remove(tmpLength - 8, 8);
+            tmpSourceFile = tmpSourceFile.Remove(tmpSourceFile.Length - 8, 8);
             var folderName = tmpSourceFile.Substring(tmpSourceFile.LastIndexOf("\\"));
             string strFilePath = tmpSourceFile + folderName + "_" + nPass;
 
@@ -1379,7 +1373,7 @@ namespace FENTADOR
                 uValue |= (uint)MCB_CONFIG.UNI_REVERSE;
             }
 
-            if (nValue == (int)MCB_CONFIG.ENCODER) {
+            if (nValue == (uint)MCB_CONFIG.ENCODER) {
                 uValue |= (uint)(MCB_CONFIG.ENCODER_MPGPIN1X | MCB_CONFIG.ENCODER_MPGPIN1Y);
             }
             return uValue;
@@ -1623,8 +1617,7 @@ namespace FENTADOR
                 string sourceFile = m_currentImageData.Image;
                 string tmpSourceFile = sourceFile.Substring(0, sourceFile.LastIndexOf("."));
                 Console.WriteLine("delete : " + tmpSourceFile);
-                int tmpLength = tmpSourceFile.Length;
-                tmpSourceFile = tmpSourceFile.Remove(tmpLength - 8, 8);
+                tmpSourceFile = tmpSourceFile.Remove(tmpSourceFile.Length - 8, 8);
                 DirectoryInfo directoryInfo = new DirectoryInfo(tmpSourceFile);
 
                 if (directoryInfo.Exists)
@@ -3105,8 +3098,7 @@ namespace FENTADOR
 			double dFeedingGap = nBlankLine * dFeedingAdjust;
 			// Divides by m_dDotDistanceY, while the feed above uses YCDpi. The two agree only when
 			// the current Y resolution came from YCDpi.
-			int result = (int)((HEAD_WHITE_COLOR_DISTANCE + dFeedingGap) / m_dDotDistanceY);
-			return result;
+			return (int)((HEAD_WHITE_COLOR_DISTANCE + dFeedingGap) / m_dDotDistanceY);
 		}
 
 		/// <summary>
@@ -3141,7 +3133,7 @@ namespace FENTADOR
 			// 추가Feeding 해야 하는 경우 계산
 			if (nAdditionalHeight > 0) {
 				// 추가 필요한 노즐 배열 수(높이)를 패스로 나누어 추가 Feeding 시 프린팅 해야 할 패스 수
-				nAdditionalPassCount = (int)Math.Ceiling((double)nAdditionalHeight / (double)nNozzleCount);
+				nAdditionalPassCount = (int)Math.Ceiling((double)nAdditionalHeight / nNozzleCount);
 			}
 
 			// 총 필요한 패스

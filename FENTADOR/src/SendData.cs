@@ -314,10 +314,9 @@ namespace FENTADOR
             String strFilePath = m_currentImageData.Image;
             String strDir = strFilePath.Substring(0, strFilePath.LastIndexOf("."));
 
-            int i = strDir.Length;
             // Cuts the last 8 characters off the path with its extension removed; a name shorter
             // than 8 characters throws here.
-            strDir = strDir.Remove(i - 8, 8);
+            strDir = strDir.Remove(strDir.Length - 8, 8);
 
             // strFileName keeps its leading backslash, so the data file goes inside a folder named
             // after the image. Example: "C:\a\job12345678.png" gives "C:\a\job\job".
@@ -426,8 +425,7 @@ namespace FENTADOR
             String strFilePath = m_currentImageData.Image;
             String strDir = strFilePath.Substring(0, strFilePath.LastIndexOf("."));
 
-            int i = strDir.Length;
-            strDir = strDir.Remove(i - 8, 8);
+            strDir = strDir.Remove(strDir.Length - 8, 8);
 
             String strFileName = strDir.Substring(strDir.LastIndexOf("\\"));
             String strTempPath = strDir + strFileName;
@@ -545,8 +543,7 @@ namespace FENTADOR
             String strFilePath = m_currentImageData.Image;
             String strDir = strFilePath.Substring(0, strFilePath.LastIndexOf("."));
 
-            int i = strDir.Length;
-            strDir = strDir.Remove(i - 8 , 8);
+            strDir = strDir.Remove(strDir.Length - 8 , 8);
 
             String strFileName = strDir.Substring(strDir.LastIndexOf("\\"));
             String strTempPath = strDir + strFileName;

@@ -216,7 +216,7 @@ namespace FENTADOR
                     Console.WriteLine(node.Name);
                     Console.WriteLine(node.InnerText);
 
-                    String value = node.InnerText.ToString();
+                    String value = node.InnerText;
 
                     switch (node.Name)
                     {

@@ -186,13 +186,10 @@ namespace FENTADOR
 
         public string GetIP()
         {
-            string strHostName = "";
-            strHostName = Dns.GetHostName();
+            string strHostName = Dns.GetHostName();
             IPHostEntry iPHostEntry = Dns.GetHostEntry(strHostName);
             IPAddress[] arrIP = iPHostEntry.AddressList;
-            string strIpAddress = string.Empty;
-            strIpAddress = arrIP[arrIP.Length - 1].ToString();
-            return strIpAddress;
+            return arrIP[arrIP.Length - 1].ToString();
         }
 
         public void setPrintCallback(onMessage _callMessageMethod)
