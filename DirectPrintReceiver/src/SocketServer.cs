@@ -436,7 +436,6 @@ namespace DirectPrintReceiver
                         (m_strFileName.Length > 0)) &&
                         (m_nFileLength > 0))
                     {
-                        #region NEW
                         if (m_buffer == null)
                         {
                             m_buffer = new byte[m_nFileLength];
@@ -473,13 +472,11 @@ namespace DirectPrintReceiver
                             m_strFileName = ""; m_nFileLength = 0;
                             GC.Collect();
                         }
-                        #endregion
                     }
                     #endregion
                 }
             }
 
-            #region NEW
             try
             {
                 asyncObject.ClearBuffer();
@@ -490,7 +487,6 @@ namespace DirectPrintReceiver
                 string strException = string.Format("Receive Error : {0}", ex.Message);
                 m_mainCallback(strException, 0);
             }
-            #endregion
         }
 
         // 경로 구분자 없이 한 폴더 안의 이름으로만 쓰일 수 있는지 확인
