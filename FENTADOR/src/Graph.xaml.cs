@@ -60,8 +60,8 @@ namespace FENTADOR
             double dh = Height - m_dBottomMargin - m_dTopMargin;
 
             // The plot width is split into m_nMaxCount equal slots, with each point at a slot
-            // centre. For example, Width 325 and m_nMaxCount 10 give dw 300 and dSlotWidth 30, so point 0
-            // sits at x 15+25 = 40.
+            // centre. For example, Width 325 and m_nMaxCount 10 give dw 300 and dSlotWidth 30, so
+            // point 0 sits at x 15+25 = 40.
             double dSlotWidth = dw / m_nMaxCount;
             Console.WriteLine(dw.ToString() + " " + dh.ToString());
 
